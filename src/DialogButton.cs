@@ -1,0 +1,62 @@
+using System;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DialogButton : MonoBehaviour {
+    public Text text;
+    public Image coverImage;
+    public MouseEventDetection mouseEventDetection;
+
+    public event Action<DialogButton> OnSelectedByMouse;
+    public event Action<DialogButton> OnClickedByMouse;
+
+    private Tween _activeTween;
+    private bool _isBroken = false;
+
+    private void Start() {
+        if (mouseEventDetection != null) {
+            mouseEventDetection.OnHoverEnter += OnHover;
+            mouseEventDetection.OnClicked += OnClicked;
+        }
+    }
+
+    public void SetText(string buttonText) {
+        text.text = buttonText;
+    }
+    
+    /// <summary>
+    /// Selecting fills the cover image from 0 to 1; deselecting stops a running fill and clears it
+    /// at once.
+    /// </summary>
+    public void SetSelectedState( bool isSelected, float duration = 0.25f ) {
+
+        if( isSelected ){
+            // The previous tween is overwritten without being killed, so two selects in a row can
+            // run two fills on the same image.
+            _activeTween = DOVirtual.Float(0, 1, duration, (value) => {
+                coverImage.fillAmount = value;
+            }).SetEase(Ease.OutQuad);
+        }
+        else{
+            if( _activeTween != null && _activeTween.IsPlaying() ){
+                _activeTween.Kill();
+                _activeTween = null;
+            }
+            coverImage.fillAmount = 0f;
+        }
+        // The colours are literals here; the white matches Define.COLOR_WHITE, but there is no
+        // link between them.
+        text.color = isSelected
+            ? ColorGetter.GetColorFromHTMLColorCode("#EEEEEE")
+            : ColorGetter.GetColorFromHTMLColorCode("#5D5152");
+    }
+
+    private void OnHover() {
+        OnSelectedByMouse?.Invoke(this);
+    }
+    
+    private void OnClicked() {
+        OnClickedByMouse?.Invoke(this);
+    }
+}

@@ -1,0 +1,27 @@
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+
+public class TestShare : MonoBehaviour
+{
+
+    #region #####MONOBEHAVIOUR METHODS#####
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DECIDE))
+        {
+            // A null image is passed to check the upload and posting path; the result is only
+            // logged.
+            ShareTweet.Instance.UploadAndTweet(null, Define.IMGUR_CLIENT_ID, "テスト", new string[]{ "test" }, (result) =>
+            {
+                Debug.LogError(result);
+
+            });
+        }
+    }
+}
+#endregion
