@@ -664,7 +664,7 @@ public class ChapterResultSceneManager : MonoBehaviour
         {
             case 0:
                 {
-                    var shareDialog = SelectDialog.SimpleShow(StringMasterManager.Instance.Get("CHAPTER_RESULT_SHARE_WAIT"), (isOk) =>
+                    SelectDialog.SimpleShow(StringMasterManager.Instance.Get("CHAPTER_RESULT_SHARE_WAIT"), (isOk) =>
                     {
                         if (isOk == false)
                         {

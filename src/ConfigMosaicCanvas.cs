@@ -463,7 +463,7 @@ public class ConfigMosaicCanvas :MonoBehaviour
         {
             ConfigMosaicMenu mosaicMenu = UnityEngine.Object.Instantiate(mosaicMenuObjPrefab, mosaicMenuContentNode).GetComponent<ConfigMosaicMenu>();
 
-            mosaicMenu.SetText(text: word);
+            mosaicMenu.SetText(textBody: word);
             mosaicMenu.SetState(SaveDataAccessor.GetWordMosaic(word));
             mosaicMenu.OnSelectedByMouse += OnMosaicWordSelectedByMouse;
             mosaicMenu.OnClickedByMouse += OnMosaicWordClickedByMouse;

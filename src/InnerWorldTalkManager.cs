@@ -312,7 +312,7 @@ public class InnerWorldTalkManager : MonoBehaviour
         {
             foreach (TalkHiddenWordResultData oneTalkHiddenWordResultData in oneTalkWordResultData.talkHiddenWordResultDataList)
             {
-                if (oneTalkHiddenWordResultData.result != TalkHiddenWordResultData.RESULT.MISS)
+                if (oneTalkHiddenWordResultData.result != HIDDEN_WORD_RESULT.NO_HIT)
                 {
                     if (!hiddenWordAddHitCountDictionary.ContainsKey(oneTalkHiddenWordResultData.hiddenWord))
                     {

@@ -111,7 +111,7 @@ public static class SaveDataAccessor
         // デフォルト名の取得（セーブされていない場合はデフォルト名)
         if (name == "")
         {
-            name = StringMasterManager.Instance.Get("DEFAULT_PLAYER_NAME", null);
+            name = StringMasterManager.Instance.Get("DEFAULT_PLAYER_NAME");
         }
 
         return name;

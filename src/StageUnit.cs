@@ -341,8 +341,8 @@ public class StageUnit : MonoBehaviour
         if (configDifficulty == this.lastDifficultyWhenUpdateSelfRequireHeartNum) return;
         this.lastDifficultyWhenUpdateSelfRequireHeartNum = configDifficulty;
         
-        // Difficulties other than easy all use the non-easy requirement.
-        bool isEasy = (configDifficulty == (int) ConfigCanvas.DIFFICULTY.EASY); 
+        // Difficulties other than easy (0, as in DifficultySelectDialog) all use the non-easy requirement.
+        bool isEasy = (configDifficulty == 0); 
 
         switch (this.stageUnitType)
         {

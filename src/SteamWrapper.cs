@@ -48,7 +48,7 @@ public class SteamWrapper : MonoBehaviour
     public bool Initialize()
     {
         // PS4は判定しない
-        if(Define.platform != Define.Platform.PC)
+        if(Define.platform != Define.PLATFORM.Steam)
         {  
             // On non-PC platforms no Steam API is touched and _initialized stays false.
             return false;
@@ -80,7 +80,7 @@ public class SteamWrapper : MonoBehaviour
     public void UnlockAchievement(string achievementName)
     {
         // PS4は判定しない
-        if(Define.platform != Define.Platform.PC)
+        if(Define.platform != Define.PLATFORM.Steam)
         {
             return;
         }

@@ -37,7 +37,7 @@ public class StoryMailObj : MonoBehaviour
         // and the callback is passed to the fade cover.
         var time = 5f;
 
-        AudioManager.Instance.StopBgm(fadeTime: time);
+        AudioManager.Instance.StopBgm(duration: time);
         FadeCover.ShowFadeCover(FadeCover.FADE_TYPE.FADE_OUT, FadeCover.FADE_COLOR.BLACK, time, callback);
     }
 }

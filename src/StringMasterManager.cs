@@ -153,7 +153,7 @@ public class StringMasterManager : MasterManager
     }
 
     // key指定して翻訳データを取得し、プレースホルダーを{0}で置き換えたそれぞれの引数に置き換える
-    public string Get(string key, string[] replaceArgs = null)
+    public string Get(string key, params string[] replaceArgs)
     {
         StringMaster stringMaster = GetMasterData(key);
 

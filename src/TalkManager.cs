@@ -804,7 +804,7 @@ public class TalkManager : MonoBehaviour
                 {
                     // Every result that is not a miss counts. A word's id is saved once, but its
                     // hit count grows for each hit.
-                    if(hiddenWordResultData.result != TalkWordResultData.TALK_HIDDEN_WORD_RESULT.MISS)
+                    if(hiddenWordResultData.result != HIDDEN_WORD_RESULT.NO_HIT)
                     {
                         if(wordCountDictionary.ContainsKey(hiddenWordResultData.hiddenWord))
                         {

@@ -46,7 +46,7 @@ public class TalkReultHistoryTextContainer : MonoBehaviour
         {
             // A hit from this attempt takes priority over the hint colour for a word already hit
             // before.
-            if (hiddenWordResultData.result != HIDDEN_WORD_RESULT.NONE)
+            if (hiddenWordResultData.result != HIDDEN_WORD_RESULT.NO_HIT)
             {
                 ExecTextColorChange(hiddenWordResultData.dispWordStartIndex, hiddenWordResultData.dispWord.Length,
                     hiddenWordResultData.result);

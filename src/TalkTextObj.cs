@@ -430,7 +430,7 @@ public class TalkTextObj : MonoBehaviour
         if (!_isNowClickable) return null;
 
         // クリック位置からすぐ近くの文字のインデックスを取得してみる
-        int characterIndex = text.FindNearestCharacterWithOffset(pos, 0.1f, uiCamera, true);
+        int characterIndex = GetClickTextIndexWithOffset(pos, uiCamera, 0.1f);
         if (characterIndex == -1)
         {
             return null;

@@ -1,0 +1,89 @@
+// Stand-in for DOTween Pro: DOTweenAnimation (a component holding one looping tween, created at
+// Start unless paused), DOTweenTMPAnimator (per-character tweens on a TMP text) and the TMP shortcuts.
+using System;
+using System.Collections.Generic;
+using DG.Tweening.Plugins.Options;
+using TMPro;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public class DOTweenAnimation : MonoBehaviour
+    {
+        public enum AnimationType { None, Move, LocalMove, Rotate, LocalRotate, Scale, Fade }
+        public AnimationType animationType = AnimationType.LocalRotate;
+        public Vector3 endValueV3 = new Vector3(0, 0, 360);
+        public float duration = 1f;
+        public float delay;
+        public int loops = -1;
+        public LoopType loopType = LoopType.Incremental;
+        public Ease easeType = Ease.Linear;
+        public bool isRelative = true;
+        public bool autoPlay = true;
+        public Tween tween;
+
+        void Awake() => CreateTween();
+        public void CreateTween()
+        {
+            switch (animationType)
+            {
+                case AnimationType.LocalRotate: tween = transform.DOLocalRotate(endValueV3, duration, RotateMode.FastBeyond360); break;
+                case AnimationType.Rotate: tween = transform.DORotate(endValueV3, duration, RotateMode.FastBeyond360); break;
+                case AnimationType.LocalMove: tween = transform.DOLocalMove(endValueV3, duration); break;
+                case AnimationType.Scale: tween = transform.DOScale(endValueV3, duration); break;
+                default: return;
+            }
+            tween.SetDelay(delay).SetLoops(loops, loopType).SetEase(easeType).SetRelative(isRelative);
+            if (!autoPlay) tween.Pause();
+        }
+        public void DOPlay() => tween?.Play();
+        public void DOPause() => tween?.Pause();
+        public void DORestart() => tween?.Restart();
+        public void DOKill() => tween?.Kill();
+    }
+
+    /// <summary>Per-character offset, rotation, scale and colour of a TMP text, applied by tweens.</summary>
+    public class DOTweenTMPAnimator
+    {
+        public TMP_Text target { get; }
+        public TMP_TextInfo textInfo => target.textInfo;
+        readonly Dictionary<int, (Vector3 offset, Vector3 rotation, Vector3 scale)> chars = new Dictionary<int, (Vector3, Vector3, Vector3)>();
+
+        public DOTweenTMPAnimator(TMP_Text target) { this.target = target; }
+
+        (Vector3 offset, Vector3 rotation, Vector3 scale) Get(int i) => chars.TryGetValue(i, out var c) ? c : (Vector3.zero, Vector3.zero, Vector3.one);
+        public Vector3 GetCharOffset(int i) => Get(i).offset;
+        public Vector3 GetCharRotation(int i) => Get(i).rotation;
+        public Vector3 GetCharScale(int i) => Get(i).scale;
+        public void SetCharOffset(int i, Vector3 v) { var c = Get(i); chars[i] = (v, c.rotation, c.scale); }
+        public void SetCharRotation(int i, Vector3 v) { var c = Get(i); chars[i] = (c.offset, v, c.scale); }
+        public void SetCharScale(int i, Vector3 v) { var c = Get(i); chars[i] = (c.offset, c.rotation, v); }
+        public Color32 GetCharColor(int i) => i < target.textInfo.meshInfo[0].colors32.Length / 4 ? target.textInfo.meshInfo[0].colors32[4 * i] : (Color32)target.color;
+        public void SetCharColor(int i, Color32 c)
+        {
+            var colors = target.textInfo.meshInfo[0].colors32;
+            for (int k = 4 * i; k < 4 * i + 4 && k < colors.Length; k++) colors[k] = c;
+        }
+        public void ResetAllCharacters() => chars.Clear();
+        public void Refresh() { }
+
+        public Tweener DOFadeChar(int i, float end, float d)
+            => ShortcutExtensions.Make<Color, Color, ColorOptions>(() => GetCharColor(i), v => SetCharColor(i, v), default, d, target, s => { s.a = end; return s; });
+        public Tweener DOColorChar(int i, Color end, float d)
+            => ShortcutExtensions.Make<Color, Color, ColorOptions>(() => GetCharColor(i), v => SetCharColor(i, v), end, d, target);
+        public Tweener DOOffsetChar(int i, Vector3 end, float d)
+            => ShortcutExtensions.Make<Vector3, Vector3, VectorOptions>(() => GetCharOffset(i), v => SetCharOffset(i, v), end, d, target);
+        public Tweener DORotateChar(int i, Vector3 end, float d, RotateMode mode = RotateMode.Fast)
+            => ShortcutExtensions.Make<Vector3, Vector3, VectorOptions>(() => GetCharRotation(i), v => SetCharRotation(i, v), end, d, target);
+        public Tweener DOScaleChar(int i, float end, float d)
+            => ShortcutExtensions.Make<Vector3, Vector3, VectorOptions>(() => GetCharScale(i), v => SetCharScale(i, v), new Vector3(end, end, end), d, target);
+        public Tweener DOScaleChar(int i, Vector3 end, float d)
+            => ShortcutExtensions.Make<Vector3, Vector3, VectorOptions>(() => GetCharScale(i), v => SetCharScale(i, v), end, d, target);
+    }
+
+    public static class ShortcutExtensionsTMPText
+    {
+        public static TweenerCore<int, int, NoOptions> DOCounter(this TMP_Text t, int from, int end, float d, bool addThousandsSeparator = true)
+            => ShortcutExtensions.Make<int, int, NoOptions>(() => from, v => t.text = v.ToString(), end, d, t);
+    }
+}

@@ -1,0 +1,363 @@
+// Stand-in for UnityEngine's assets and built-in components. Visual and audio parts are plain data
+// holders: they record what was asked (the clip an AudioSource plays, a trigger set on an Animator).
+// Rigidbody2D integrates velocity and gravity each frame. Camera maps screen to world with one rule.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StubEngine;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        public string text { get; }
+        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { this.text = text; }
+    }
+    public class Texture : Object
+    {
+        public int width { get; protected set; } = 1;
+        public int height { get; protected set; } = 1;
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+    }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+        public Texture2D() : this(1, 1) { }
+        public Texture2D(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
+        public Texture2D(int w, int h, TextureFormat f, bool mipChain) : this(w, h) { }
+        public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
+        public Color GetPixel(int x, int y) => pixels[y * width + x];
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+        public void SetPixels(Color[] c) => pixels = (Color[])c.Clone();
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void Apply() { }
+        /// <summary>An uncompressed image: width, height (4 bytes each) and RGBA bytes.</summary>
+        public byte[] EncodeToPNG()
+        {
+            var b = new List<byte>();
+            b.AddRange(BitConverter.GetBytes(width)); b.AddRange(BitConverter.GetBytes(height));
+            foreach (Color32 c in pixels.Select(p => (Color32)p)) b.AddRange(new[] { c.r, c.g, c.b, c.a });
+            return b.ToArray();
+        }
+    }
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int w, int h, int depth) { width = w; height = h; }
+        public static RenderTexture active { get; set; }
+    }
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; } = new Texture2D();
+        public Rect rect => new Rect(0, 0, 100, 100);
+        public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) => new Sprite { name = t?.name ?? "" };
+    }
+    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        public Material() { }
+        public Material(Shader s) { shader = s; }
+        public Material(Material m) { name = m.name; shader = m.shader; foreach (var kv in m.props) props[kv.Key] = kv.Value; }
+        public Shader shader { get; set; }
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public void SetFloat(string n, float v) => props[n] = v;
+        public float GetFloat(string n) => props.TryGetValue(n, out var v) ? (float)v : 0;
+        public void SetColor(string n, Color v) => props[n] = v;
+        public Color GetColor(string n) => props.TryGetValue(n, out var v) ? (Color)v : Color.white;
+        public void SetTextureOffset(string n, Vector2 v) => props[n + "_ST"] = v;
+        public Vector2 GetTextureOffset(string n) => props.TryGetValue(n + "_ST", out var v) ? (Vector2)v : Vector2.zero;
+        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+        public void SetInt(string n, int v) => props[n] = v;
+        public void EnableKeyword(string k) { }
+        public void DisableKeyword(string k) { }
+    }
+    public class Font : Object { }
+    public class AudioClip : Object { public float length { get; set; } = 1f; }
+    public class Mesh : Object { }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float time { get; set; }
+        public bool isPlaying { get; private set; }
+        /// <summary>Every clip asked for, with its volume (PlayOneShot and Play), in order.</summary>
+        public readonly List<(string clip, float volume)> played = new List<(string, float)>();
+        public void Play() { isPlaying = clip != null; if (clip != null) played.Add((clip.name, volume)); }
+        public void PlayDelayed(float d) => Play();
+        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
+        public void PlayOneShot(AudioClip c, float v) { if (c != null) played.Add((c.name, v * volume)); }
+        public void Stop() => isPlaying = false;
+        public void Pause() => isPlaying = false;
+        public void UnPause() => isPlaying = clip != null;
+    }
+
+    public class AudioListener : Behaviour { }
+
+    public class Renderer : Component
+    {
+        Material materialValue = new Material();
+        public bool enabled { get; set; } = true;
+        public Material material { get => materialValue; set => materialValue = value; }
+        public Material sharedMaterial { get => materialValue; set => materialValue = value; }
+        public Material[] materials { get => new[] { materialValue }; set => materialValue = value.FirstOrDefault(); }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+    }
+    public class MeshRenderer : Renderer { }
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public Vector2 size { get; set; } = Vector2.one;
+    }
+    public class LineRenderer : Renderer { }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public bool isStopped => !isPlaying;
+        public int playCount { get; private set; }
+        public MainModule main => new MainModule(this);
+        public EmissionModule emission => new EmissionModule();
+        public void Play() => Play(true);
+        public void Play(bool withChildren) { isPlaying = true; playCount++; }
+        public void Stop() => isPlaying = false;
+        public void Stop(bool withChildren) => isPlaying = false;
+        public void Stop(bool withChildren, ParticleSystemStopBehavior b) => isPlaying = false;
+        public void Pause() => isPlaying = false;
+        public void Clear() { }
+        public void Emit(int count) => playCount++;
+        public bool IsAlive() => isPlaying;
+        public float simulationSpeedValue = 1f;
+        public struct MainModule
+        {
+            readonly ParticleSystem ps;
+            internal MainModule(ParticleSystem ps) { this.ps = ps; }
+            public float simulationSpeed { get => ps.simulationSpeedValue; set => ps.simulationSpeedValue = value; }
+            public MinMaxGradient startColor { get; set; }
+            public float duration => 1f;
+            public bool loop { get; set; }
+        }
+        public struct EmissionModule { public bool enabled { get; set; } }
+        public struct MinMaxGradient
+        {
+            public Color color;
+            public MinMaxGradient(Color c) { color = c; }
+            public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c);
+        }
+    }
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+
+    public class RuntimeAnimatorController : Object { }
+    public class Animator : Behaviour
+    {
+        /// <summary>Every trigger, bool and state asked for, in order.</summary>
+        public readonly List<string> calls = new List<string>();
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public float speed { get; set; } = 1f;
+        public void SetTrigger(string n) { calls.Add("trigger:" + n); }
+        public void ResetTrigger(string n) { }
+        public void SetBool(string n, bool v) { parameters[n] = v; calls.Add("bool:" + n + "=" + v); }
+        public bool GetBool(string n) => parameters.TryGetValue(n, out var v) && (bool)v;
+        public void SetInteger(string n, int v) { parameters[n] = v; calls.Add("int:" + n + "=" + v); }
+        public int GetInteger(string n) => parameters.TryGetValue(n, out var v) ? (int)v : 0;
+        public void SetFloat(string n, float v) { parameters[n] = v; }
+        public float GetFloat(string n) => parameters.TryGetValue(n, out var v) ? (float)v : 0;
+        public void Play(string state) { calls.Add("play:" + state); }
+        public void Play(string state, int layer, float t) { calls.Add("play:" + state); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { normalizedTime = 1f };
+    }
+    public struct AnimatorStateInfo
+    {
+        public float normalizedTime;
+        public bool IsName(string n) => false;
+    }
+
+    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum ForceMode2D { Force, Impulse }
+    public class Rigidbody2D : Component
+    {
+        public Vector2 velocity { get; set; }
+        public float angularVelocity { get; set; }
+        public float gravityScale { get; set; } = 1f;
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public bool simulated { get; set; } = true;
+        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        public RigidbodyType2D bodyType { get; set; }
+        public Vector2 position { get => transform.position; set => transform.position = value; }
+        public void AddForce(Vector2 f) => AddForce(f, ForceMode2D.Force);
+        public void AddForce(Vector2 f, ForceMode2D mode) => velocity += mode == ForceMode2D.Impulse ? f / mass : f / mass * Time.deltaTime;
+        public void AddTorque(float t) => angularVelocity += t / mass;
+        public void MovePosition(Vector2 p) => position = p;
+        /// <summary>Physics units are pixels here: gravity is 9.81 * 100 per second squared.</summary>
+        internal void Simulate(float dt)
+        {
+            if (!simulated || bodyType != RigidbodyType2D.Dynamic) return;
+            velocity += new Vector2(0, -981f * gravityScale * dt);
+            transform.position += (Vector3)(velocity * dt);
+            transform.Rotate(0, 0, angularVelocity * dt);
+        }
+        void FixedUpdate() { }
+    }
+    public class Collider2D : Behaviour { public bool isTrigger { get; set; } }
+    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } }
+    public class CircleCollider2D : Collider2D { public float radius { get; set; } }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceCamera;
+        public Camera worldCamera { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public float planeDistance { get; set; } = 100;
+        public float scaleFactor { get; set; } = 1;
+        public static void ForceUpdateCanvases() { }
+    }
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+    }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    /// <summary>
+    /// One plain rule for the whole game: the screen is 1920x1080 pixels and world units are screen
+    /// pixels with the origin at the screen's centre (a camera's own position shifts it).
+    /// </summary>
+    public class Camera : Behaviour
+    {
+        public static Camera main => Player.AllComponents().OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+        public float orthographicSize { get; set; } = 540;
+        public bool orthographic { get; set; } = true;
+        public float fieldOfView { get; set; } = 60;
+        public float depth { get; set; }
+        public Color backgroundColor { get; set; } = Color.black;
+        public CameraClearFlags clearFlags { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public RenderTexture targetTexture { get; set; }
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        Vector3 Origin => new Vector3(transform.position.x, transform.position.y, 0);
+        public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, p.z) + Origin;
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            var d = p - Origin;
+            return new Vector3(d.x + Screen.width / 2f, d.y + Screen.height / 2f, p.z);
+        }
+        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
+        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
+        public Vector3 WorldToViewportPoint(Vector3 p) => ScreenToViewportPoint(WorldToScreenPoint(p));
+        public void Render() { }
+    }
+
+    public static class ScreenCapture
+    {
+        /// <summary>A blank screen-sized image: rendering is not stood in for.</summary>
+        public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width / 8, Screen.height / 8) { name = "screenshot" };
+        public static void CaptureScreenshot(string path) { }
+    }
+
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time, value;
+        public Keyframe(float t, float v) { time = t; value = v; }
+    }
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public int length => keys.Length;
+        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
+        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
+        public float Evaluate(float t)
+        {
+            if (keys == null || keys.Length == 0) return 0;
+            if (t <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+                if (t <= keys[i].time)
+                {
+                    var a = keys[i - 1]; var b = keys[i];
+                    return Mathf.Lerp(a.value, b.value, (t - a.time) / (b.time - a.time));
+                }
+            return keys[keys.Length - 1].value;
+        }
+    }
+    [Serializable]
+    public class Gradient { public Color Evaluate(float t) => Color.white; }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public bool isLoaded => true;
+        public int buildIndex => 0;
+        public bool IsValid() => true;
+    }
+    public enum LoadSceneMode { Single, Additive }
+    public static class SceneManager
+    {
+        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        internal static void RaiseSceneLoaded(string name)
+        {
+            var h = sceneLoaded;
+            if (h != null) Player.Call(() => h(new Scene { name = name }, LoadSceneMode.Single));
+        }
+        public static Scene GetActiveScene() => new Scene { name = Player.activeScene };
+        public static void LoadScene(string name) => Player.pendingScene = name;
+        public static void LoadScene(string name, LoadSceneMode mode) => Player.pendingScene = name;
+        public static AsyncOperation LoadSceneAsync(string name)
+        {
+            Player.pendingScene = name;
+            return Player.pendingSceneOperation = new AsyncOperation();
+        }
+        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => LoadSceneAsync(name);
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 a);
+    public delegate void UnityAction<T0, T1>(T0 a, T1 b);
+    public class UnityEvent
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction a) => calls.Add(a);
+        public void RemoveListener(UnityAction a) => calls.Remove(a);
+        public void RemoveAllListeners() => calls.Clear();
+        public void Invoke() { foreach (var c in calls.ToList()) c(); }
+    }
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> a) => calls.Add(a);
+        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
+        public void RemoveAllListeners() => calls.Clear();
+        public void Invoke(T0 v) { foreach (var c in calls.ToList()) c(v); }
+    }
+}

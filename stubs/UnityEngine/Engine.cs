@@ -1,0 +1,324 @@
+// Stand-in for UnityEngine's services: attributes, Debug, Time, Input, Application, Resources,
+// PlayerPrefs, Screen, Cursor, GUI, JsonUtility, coroutine yield types. Frame-driven parts are run by
+// StubEngine.Player.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using StubEngine;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
+    public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
+    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
+    public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    public class HideInInspector : Attribute { }
+    public class ContextMenu : Attribute { public ContextMenu(string name) { } }
+    public class ExecuteInEditMode : Attribute { }
+    public class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1;
+        public RequireComponent(Type t) { m_Type0 = t; }
+        public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
+    }
+    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, AfterAssembliesLoaded, BeforeSplashScreen, SubsystemRegistration }
+    [AttributeUsage(AttributeTargets.Method)]
+    public class RuntimeInitializeOnLoadMethodAttribute : Attribute
+    {
+        public RuntimeInitializeLoadType loadType { get; }
+        public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
+        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType t) { loadType = t; }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public interface ILogger { bool logEnabled { get; set; } LogType filterLogType { get; set; } }
+    class Logger : ILogger { public bool logEnabled { get; set; } = true; public LogType filterLogType { get; set; } = LogType.Log; }
+    public static class Debug
+    {
+        public static ILogger unityLogger { get; } = new Logger();
+        static void Write(LogType t, object m)
+        {
+            var s = m?.ToString() ?? "Null";
+            Player.Logs.Add((t, s));
+            if (t == LogType.Error || t == LogType.Exception || t == LogType.Assert)
+                Console.Error.WriteLine("[" + t + "] " + s);
+            else if (Player.EchoLog && unityLogger.logEnabled && t <= unityLogger.filterLogType) Console.WriteLine("[" + t + "] " + s);
+        }
+        public static void Log(object m) => Write(LogType.Log, m);
+        public static void Log(object m, Object context) => Write(LogType.Log, m);
+        public static void LogFormat(string f, params object[] a) => Write(LogType.Log, string.Format(f, a));
+        public static void LogWarning(object m) => Write(LogType.Warning, m);
+        public static void LogWarning(object m, Object context) => Write(LogType.Warning, m);
+        public static void LogError(object m) => Write(LogType.Error, m);
+        public static void LogError(object m, Object context) => Write(LogType.Error, m);
+        public static void LogErrorFormat(string f, params object[] a) => Write(LogType.Error, string.Format(f, a));
+        public static void LogException(Exception e) => Write(LogType.Exception, e.ToString());
+        public static void Assert(bool c) { if (!c) Write(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool c, object m) { if (!c) Write(LogType.Assert, m); }
+        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
+    }
+
+    public static class Time
+    {
+        public static float timeScale { get; set; } = 1f;
+        public static float deltaTime => Player.FrameTime * timeScale;
+        public static float unscaledDeltaTime => Player.FrameTime;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float time { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float realtimeSinceStartup => unscaledTime;
+        internal static float timeSinceLevelLoadValue;
+        public static float timeSinceLevelLoad => timeSinceLevelLoadValue;
+        public static int frameCount => Player.Frame;
+        internal static void Advance()
+        {
+            time += deltaTime; unscaledTime += unscaledDeltaTime; timeSinceLevelLoadValue += deltaTime;
+        }
+        internal static void Reset() { timeScale = 1; time = 0; unscaledTime = 0; timeSinceLevelLoadValue = 0; }
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
+        public static Vector3 mousePosition { get; set; }
+        public static Vector2 mouseScrollDelta { get; set; }
+        public static bool GetKey(KeyCode k) => held.Contains(k);
+        public static bool GetKeyDown(KeyCode k) => down.Contains(k);
+        public static bool GetKeyUp(KeyCode k) => up.Contains(k);
+        public static bool GetMouseButton(int b) => mouseHeld[b];
+        public static bool GetMouseButtonDown(int b) => mouseDown[b];
+        public static bool GetMouseButtonUp(int b) => mouseUp[b];
+        public static bool anyKey => held.Count > 0 || mouseHeld.Any(x => x);
+        public static bool anyKeyDown => down.Count > 0 || mouseDown.Any(x => x);
+        public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? mouseScrollDelta.y : axis == "Horizontal"
+            ? (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1 : 0)
+            : axis == "Vertical" ? (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1 : 0) : 0;
+        public static float GetAxisRaw(string axis) => GetAxis(axis);
+
+        /// <summary>Driver: the key goes down in the next frame and stays held until released.</summary>
+        public static void PressKey(KeyCode k) { if (held.Add(k)) down.Add(k); }
+        public static void ReleaseKey(KeyCode k) { if (held.Remove(k)) up.Add(k); }
+        public static void PressMouse(int b) { if (!mouseHeld[b]) mouseDown[b] = true; mouseHeld[b] = true; }
+        public static void ReleaseMouse(int b) { if (mouseHeld[b]) mouseUp[b] = true; mouseHeld[b] = false; }
+        internal static void EndFrame()
+        {
+            down.Clear(); up.Clear();
+            for (int i = 0; i < 3; i++) { mouseDown[i] = false; mouseUp[i] = false; }
+            mouseScrollDelta = Vector2.zero;
+        }
+        internal static void Reset()
+        {
+            held.Clear(); EndFrame();
+            for (int i = 0; i < 3; i++) mouseHeld[i] = false;
+            mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public enum SystemLanguage { Chinese = 6, English = 10, Japanese = 22, Korean = 23, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
+    public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, OSXPlayer = 1, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8, Switch = 32 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        internal static string persistentDataPathValue = Path.Combine(Path.GetTempPath(), "ProgramData");
+        public static string persistentDataPath => persistentDataPathValue;
+        public static string dataPath => AppContext.BaseDirectory;
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string version => "1.0.0";
+        public static int targetFrameRate { get; set; } = 60;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
+        public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static void OpenURL(string url) { Player.OpenedUrls.Add(url); Console.WriteLine("[OpenURL] " + url); }
+        public static void Quit() { Player.QuitRequested = true; Console.WriteLine("[Quit]"); }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type type)
+        {
+            if (type == typeof(GameObject) || type == typeof(Object))
+            {
+                var p = Player.LoadPrefab(path);
+                if (p != null || type == typeof(GameObject)) return p;
+            }
+            if (type == typeof(TextAsset) || type == typeof(Object))
+            {
+                var file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+                var found = new[] { ".csv", ".txt", ".json", "" }.Select(e => file + e).FirstOrDefault(File.Exists);
+                if (found != null) return new TextAsset(File.ReadAllText(found)) { name = Path.GetFileName(path) };
+                if (type == typeof(TextAsset)) return null;
+            }
+            var key = type.Name + ":" + path;
+            if (!assets.TryGetValue(key, out var a) || a == null)
+            {
+                a = (Object)Activator.CreateInstance(type == typeof(Object) ? typeof(Texture2D) : type, true);
+                a.name = path.Substring(path.LastIndexOf('/') + 1);
+                assets[key] = a;
+            }
+            return a;
+        }
+        public static T[] LoadAll<T>(string path) where T : Object => new[] { Load<T>(path) }.Where(x => x != null).ToArray();
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
+    }
+
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> values = new Dictionary<string, string>();
+        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
+        internal static void Reload()
+        {
+            values = new Dictionary<string, string>();
+            if (!File.Exists(FilePath)) return;
+            foreach (var line in File.ReadAllLines(FilePath))
+            {
+                var i = line.IndexOf('\t');
+                if (i > 0) values[Uri.UnescapeDataString(line.Substring(0, i))] = Uri.UnescapeDataString(line.Substring(i + 1));
+            }
+        }
+        public static void Save()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllLines(FilePath, values.Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(kv.Value)));
+        }
+        public static void SetInt(string k, int v) => values[k] = "i" + v;
+        public static void SetFloat(string k, float v) => values[k] = "f" + v.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        public static void SetString(string k, string v) => values[k] = "s" + v;
+        public static int GetInt(string k, int d = 0) => values.TryGetValue(k, out var v) && v[0] == 'i' ? int.Parse(v.Substring(1)) : d;
+        public static float GetFloat(string k, float d = 0) => values.TryGetValue(k, out var v) && v[0] == 'f' ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : d;
+        public static string GetString(string k, string d = "") => values.TryGetValue(k, out var v) && v[0] == 's' ? v.Substring(1) : d;
+        public static bool HasKey(string k) => values.ContainsKey(k);
+        public static void DeleteKey(string k) => values.Remove(k);
+        public static void DeleteAll() => values.Clear();
+    }
+
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public struct Resolution { public int width, height; public int refreshRate; }
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static bool fullScreen { get; set; }
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution[] resolutions => new[] { currentResolution };
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
+    }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+        public static void SetCursor(Texture2D t, Vector2 hotspot, CursorMode mode) { }
+    }
+    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorMode { Auto, ForceSoftware }
+
+    public static class JsonUtility
+    {
+        static readonly Newtonsoft.Json.JsonSerializerSettings settings = new Newtonsoft.Json.JsonSerializerSettings
+        {
+            ContractResolver = new FieldsResolver(),
+        };
+        class FieldsResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+        {
+            protected override List<System.Reflection.MemberInfo> GetSerializableMembers(Type t)
+                => t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                    .Where(f => f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0).Cast<System.Reflection.MemberInfo>().ToList();
+            protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(System.Reflection.MemberInfo m, Newtonsoft.Json.MemberSerialization ms)
+            {
+                var p = base.CreateProperty(m, ms); p.Readable = true; p.Writable = true; return p;
+            }
+        }
+        public static string ToJson(object o) => Newtonsoft.Json.JsonConvert.SerializeObject(o, settings);
+        public static T FromJson<T>(string json) => Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json, settings);
+    }
+
+    // ---------- coroutine types ----------
+    public class YieldInstruction { }
+    public sealed class Coroutine : YieldInstruction { internal bool done; }
+    public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public void Reset() { }
+    }
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        public float waitTime;
+        float end = -1;
+        public WaitForSecondsRealtime(float t) { waitTime = t; }
+        public override bool keepWaiting
+        {
+            get { if (end < 0) end = Time.unscaledTime + waitTime; return Time.unscaledTime < end; }
+        }
+    }
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> p; public WaitUntil(Func<bool> p) { this.p = p; }
+        public override bool keepWaiting => !p();
+    }
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> p; public WaitWhile(Func<bool> p) { this.p = p; }
+        public override bool keepWaiting => p();
+    }
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+        public float progress => isDone ? 1 : 0.9f;
+        public bool allowSceneActivation { get; set; } = true;
+        public event Action<AsyncOperation> completed;
+        internal void Complete() { isDone = true; completed?.Invoke(this); }
+    }
+
+    // ---------- GUI (debug menus) ----------
+    public static class GUI
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Color backgroundColor { get; set; } = Color.white;
+        public static GUISkin skin { get; } = new GUISkin();
+        public static bool Button(Rect r, string label)
+        {
+            if (Player.PendingGuiLabel != label) return false;
+            Player.PendingGuiLabel = null;
+            return true;
+        }
+        public static void Label(Rect r, string text) { }
+        public static void Box(Rect r, string text) { }
+        public static bool Toggle(Rect r, bool value, string text) => value;
+        public static string TextField(Rect r, string text) => text;
+    }
+    public class GUISkin { public GUIStyle button = new GUIStyle(); public GUIStyle label = new GUIStyle(); public GUIStyle box = new GUIStyle(); }
+    public class GUIStyle { public int fontSize; }
+}

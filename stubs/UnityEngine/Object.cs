@@ -1,0 +1,341 @@
+// Stand-in for UnityEngine's object model (Object, GameObject, Component, Behaviour, MonoBehaviour,
+// Transform, RectTransform). Messages and the frame loop are run by StubEngine.Player.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using StubEngine;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextId;
+        internal readonly int id = ++nextId;
+        internal bool destroyed;
+        internal bool destroyRequested;
+        public string name { get; set; } = "";
+        public HideFlags hideFlags { get; set; }
+
+        public int GetInstanceID() => id;
+        public override string ToString() => name + " (" + GetType().Name + ")";
+        public override int GetHashCode() => id;
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
+
+        static bool IsNull(Object o) => o is null || o.destroyed;
+        public static bool operator ==(Object a, Object b)
+        {
+            if (IsNull(a) || IsNull(b)) return IsNull(a) && IsNull(b);
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
+
+        public static void Destroy(Object obj) => Player.Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t) => Player.Destroy(obj, t);
+        public static void DestroyImmediate(Object obj) => Player.DestroyNow(obj);
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject.dontDestroy = true;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Player.Instantiate(original, null, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Player.Instantiate(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Player.Instantiate(original, parent, instantiateInWorldSpace);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            var o = (T)Player.Instantiate(original, null, false);
+            Player.TransformOf(o).position = position;
+            return o;
+        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            var o = (T)Player.Instantiate(original, parent, false);
+            Player.TransformOf(o).position = position;
+            return o;
+        }
+        public static Object Instantiate(Object original) => Player.Instantiate(original, null, false);
+        public static Object Instantiate(Object original, Transform parent) => Player.Instantiate(original, parent, false);
+
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+        public static Object FindObjectOfType(Type type) => Player.FindObjects(type, false).FirstOrDefault();
+        public static Object[] FindObjectsOfType(Type type) => Player.FindObjects(type, false).ToArray();
+        public static T[] FindObjectsOfType<T>() where T : Object => Player.FindObjects(typeof(T), false).Cast<T>().ToArray();
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)Player.FindObjects(typeof(T), includeInactive).FirstOrDefault();
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Player.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
+    }
+
+    public enum Space { World, Self }
+    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool dontDestroy;
+        internal bool isPrefab;
+        bool activeSelfValue = true;
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, new Type[0]) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            Player.Register(this);
+            AddComponentInternal(typeof(RectTransform));
+            foreach (var t in components) AddComponent(t);
+        }
+
+        public Transform transform => (Transform)components[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => activeSelfValue;
+        public bool activeInHierarchy => activeSelfValue && !isPrefab && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool CompareTag(string t) => tag == t;
+        public UnityEngine.SceneManagement.Scene scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene();
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value) return;
+            bool was = activeInHierarchy;
+            activeSelfValue = value;
+            bool now = activeInHierarchy;
+            if (was != now) Player.ActiveChanged(this, now);
+        }
+
+        internal Component AddComponentInternal(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.gameObjectValue = this;
+            c.name = name;
+            if (type == typeof(RectTransform) || type == typeof(Transform)) components.Insert(0, c); else components.Add(c);
+            Player.RegisterComponent(c);
+            return c;
+        }
+
+        public Component AddComponent(Type type)
+        {
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var rt in new[] { req.m_Type0, req.m_Type1 })
+                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+            if (typeof(Transform).IsAssignableFrom(type)) return transform;
+            var c = AddComponentInternal(type);
+            Player.Created(c);
+            return c;
+        }
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
+
+        public static GameObject Find(string name) => Player.FindGameObject(name);
+        public static GameObject FindWithTag(string tag) => Player.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Player.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+
+        public void SendMessage(string methodName, object value = null)
+        {
+            foreach (var c in components.ToArray()) Player.Invoke(c, methodName, value);
+        }
+        public void BroadcastMessage(string methodName, object value = null)
+        {
+            foreach (var t in transform.GetComponentsInChildren<Component>(false)) Player.Invoke(t, methodName, value);
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject gameObjectValue;
+        public GameObject gameObject => gameObjectValue;
+        public Transform transform => gameObjectValue.transform;
+        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public bool CompareTag(string t) => gameObject.tag == t;
+        public Component GetComponent(Type type) => gameObject.GetComponent(type);
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
+        public Component GetComponent(string type) => gameObject.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
+        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
+        public void BroadcastMessage(string methodName, object value = null) => gameObject.BroadcastMessage(methodName, value);
+    }
+
+    public class Behaviour : Component
+    {
+        bool enabledValue = true;
+        public bool enabled
+        {
+            get => enabledValue;
+            set
+            {
+                if (enabledValue == value) return;
+                bool was = isActiveAndEnabled;
+                enabledValue = value;
+                if (was != isActiveAndEnabled) Player.EnabledChanged(this, value);
+            }
+        }
+        public bool isActiveAndEnabled => enabledValue && gameObject != null && gameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
+        public Coroutine StartCoroutine(string methodName)
+            => StartCoroutine((IEnumerator)Player.Invoke(this, methodName, null));
+        public void StopCoroutine(Coroutine routine) => Player.StopCoroutine(this, routine);
+        public void StopCoroutine(IEnumerator routine) => Player.StopCoroutine(this, routine);
+        public void StopAllCoroutines() => Player.StopAllCoroutines(this);
+        public void Invoke(string methodName, float time) => StartCoroutine(Player.InvokeLater(this, methodName, time, -1));
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => StartCoroutine(Player.InvokeLater(this, methodName, time, repeatRate));
+        public void CancelInvoke() => Player.StopAllCoroutines(this, onlyInvokes: true);
+        public static void print(object message) => Debug.Log(message);
+        public bool useGUILayout { get; set; } = true;
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentValue;
+        internal readonly List<Transform> children = new List<Transform>();
+        Vector3 localPositionValue;
+        Vector3 localScaleValue = Vector3.one;
+        Quaternion localRotationValue = Quaternion.identity;
+
+        public Transform parent { get => parentValue; set => SetParent(value, true); }
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            var pos = position;
+            bool was = gameObject.activeInHierarchy;
+            parentValue?.children.Remove(this);
+            parentValue = p;
+            p?.children.Add(this);
+            if (p != null && p.gameObject.isPrefab) gameObject.isPrefab = true;
+            if (worldPositionStays) position = pos;
+            bool now = gameObject.activeInHierarchy;
+            if (was != now) Player.ActiveChanged(gameObject, now);
+        }
+        public Transform root => parentValue == null ? this : parentValue.root;
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
+        public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
+        public void SetSiblingIndex(int index)
+        {
+            if (parentValue == null) return;
+            parentValue.children.Remove(this);
+            parentValue.children.Insert(Math.Max(0, Math.Min(index, parentValue.children.Count)), this);
+        }
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
+        public bool IsChildOf(Transform p) => this == p || (parentValue != null && parentValue.IsChildOf(p));
+        public Transform Find(string path)
+        {
+            Transform cur = this;
+            foreach (var part in path.Split('/'))
+            {
+                cur = cur.children.FirstOrDefault(c => !c.destroyed && c.name == part);
+                if (cur == null) return null;
+            }
+            return cur;
+        }
+        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+
+        public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
+        public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
+        public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
+        public Vector3 localEulerAngles { get => localRotationValue.eulerAngles; set => localRotationValue = Quaternion.Euler(value); }
+        public Vector3 lossyScale => parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue);
+        public Vector3 position
+        {
+            get => parentValue == null ? localPositionValue : parentValue.position + Vector3.Scale(parentValue.lossyScale, localPositionValue);
+            set
+            {
+                if (parentValue == null) { localPositionValue = value; return; }
+                var s = parentValue.lossyScale;
+                var d = value - parentValue.position;
+                localPositionValue = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
+            }
+        }
+        public Quaternion rotation
+        {
+            get => parentValue == null ? localRotationValue : parentValue.rotation * localRotationValue;
+            set => localRotationValue = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
+        }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 right => rotation * Vector3.right;
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 forward => rotation * Vector3.forward;
+        public void Translate(Vector3 v) => localPosition += v;
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void Rotate(Vector3 eulers, Space space) { if (space == Space.Self) Rotate(eulers); else rotation = Quaternion.Euler(eulers) * rotation; }
+        public void LookAt(Transform target) { }
+        public Vector3 TransformPoint(Vector3 p) => position + Vector3.Scale(lossyScale, p);
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            var s = lossyScale; var d = p - position;
+            return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
+        }
+
+        public new T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public new T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            Collect(this, list, includeInactive);
+            return list.ToArray();
+        }
+        static void Collect<T>(Transform t, List<T> list, bool includeInactive)
+        {
+            if (t.destroyed || (!includeInactive && !t.gameObject.activeInHierarchy && !t.gameObject.isPrefab)) return;
+            list.AddRange(t.gameObject.components.Where(c => !c.destroyed).OfType<T>());
+            foreach (var c in t.children.ToArray()) Collect(c, list, includeInactive);
+        }
+        public new T GetComponentInParent<T>()
+        {
+            for (var t = this; t != null; t = t.parentValue)
+            {
+                var c = t.gameObject.GetComponent<T>();
+                if (c != null) return c;
+            }
+            return default;
+        }
+    }
+
+    public sealed class RectTransform : Transform
+    {
+        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 offsetMin { get; set; }
+        public Vector2 offsetMax { get; set; }
+        public Vector2 anchoredPosition
+        {
+            get => localPosition;
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
+        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
+        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+            => sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            var r = rect; var s = lossyScale; var p = position;
+            corners[0] = p + new Vector3(r.xMin * s.x, r.yMin * s.y);
+            corners[1] = p + new Vector3(r.xMin * s.x, r.yMax * s.y);
+            corners[2] = p + new Vector3(r.xMax * s.x, r.yMax * s.y);
+            corners[3] = p + new Vector3(r.xMax * s.x, r.yMin * s.y);
+        }
+        public enum Axis { Horizontal, Vertical }
+    }
+}
