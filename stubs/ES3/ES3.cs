@@ -32,7 +32,7 @@ public static class ES3
     {
         var o = Read(filePath);
         if (!o.TryGetValue(key, out var v)) throw new KeyNotFoundException("Key \"" + key + "\" was not found in file \"" + filePath + "\"");
-        return JsonConvert.DeserializeObject<T>(v.ToString(), settings);
+        return JsonConvert.DeserializeObject<T>(v.ToString(Formatting.None), settings);
     }
     public static bool KeyExists(string key, string filePath) => Read(filePath).ContainsKey(key);
     public static void DeleteKey(string key, string filePath)

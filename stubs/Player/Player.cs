@@ -55,10 +55,45 @@ namespace StubEngine
             DG.Tweening.DOTween.ResetAll();
             Application.persistentDataPathValue = dataPath;
             PlayerPrefs.Reload();
-            StaticReset?.Invoke();
+            ResetStatics();
         }
-        /// <summary>Clears the statics of the game's own classes between tests (set by the table).</summary>
-        public static Action StaticReset;
+
+        /// <summary>The game's assemblies: their static fields start fresh at each Reset, as after a domain reload.</summary>
+        public static readonly List<Assembly> GameAssemblies = new List<Assembly>();
+        static Dictionary<FieldInfo, object> staticSnapshot;
+        static void ResetStatics()
+        {
+            if (staticSnapshot == null)
+            {
+                // the first reset runs before any game code: the values now are the initial ones
+                staticSnapshot = new Dictionary<FieldInfo, object>();
+                var fields = GameAssemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters && !t.Name.StartsWith("<"))
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly);
+                foreach (var f in fields) staticSnapshot[f] = DeepCopy(f.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+                return;
+            }
+            foreach (var kv in staticSnapshot) kv.Key.SetValue(null, DeepCopy(kv.Value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance)));
+        }
+        static object DeepCopy(object v, Dictionary<object, object> seen)
+        {
+            if (v == null || v is string || v is Delegate || v is Object || v is Type || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
+            if (seen.TryGetValue(v, out var done)) return done;
+            var type = v.GetType();
+            if (v is Array arr)
+            {
+                var a = (Array)arr.Clone();
+                seen[v] = a;
+                for (int i = 0; i < a.Length; i++) a.SetValue(DeepCopy(arr.GetValue(i), seen), i);
+                return a;
+            }
+            var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+            seen[v] = copy;
+            for (var t = type; t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.FieldType.IsPrimitive) f.SetValue(copy, DeepCopy(f.GetValue(v), seen));
+            return copy;
+        }
 
         /// <summary>Runs every [RuntimeInitializeOnLoadMethod] of the assembly, then loads the first scene.</summary>
         public static void Boot(Assembly game, string firstScene)
@@ -435,6 +470,8 @@ namespace StubEngine
         {
             Frame++;
             Time.Advance();
+            foreach (var rb in allComponents.OfType<Rigidbody2D>().Where(r => !r.destroyed && r.gameObject.activeInHierarchy && !r.gameObject.isPrefab).ToList())
+                rb.Simulate(Time.deltaTime);
             var list = allComponents.Where(c => c is MonoBehaviour && createdFrame[c] < Frame).ToList();
             foreach (var c in list)
                 if (Alive(c) && !started.Contains(c) && awoken.Contains(c)) { started.Add(c); Send(c, "Start"); }

@@ -1,0 +1,134 @@
+// The start: plays the Unity player's part. It boots the game on the stand-in engine, reads
+// commands from stdin (one a line) and prints what the screen shows. See shared/DESIGN.md.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using StubEngine;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Example
+{
+    public static class Game
+    {
+        /// <summary>Fresh engine, save folder and table, then the boot and the first scene.</summary>
+        public static void Start(string dataDir, string scene = "InitScene")
+        {
+            if (Player.GameAssemblies.Count == 0) Player.GameAssemblies.Add(typeof(StartupInitializer).Assembly);
+            Player.Reset(dataDir);
+            Scenes.Install();
+            var imgur = Environment.GetEnvironmentVariable("IMGUR_API_URL");
+            if (!string.IsNullOrEmpty(imgur)) ImgurUploader.apiUrl = imgur;
+            Player.Boot(typeof(StartupInitializer).Assembly, scene);
+        }
+
+        static KeyCode Key(string name) => Enum.TryParse(name, true, out KeyCode k) ? k : throw new ArgumentException("unknown key: " + name);
+
+        /// <summary>Runs one command line; returns false on quit.</summary>
+        public static bool Execute(string line, TextWriter output)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+            var arg = parts.Length > 1 ? parts[1] : "";
+            try
+            {
+            switch (parts[0])
+            {
+                case "key":
+                    Input.PressKey(Key(arg)); Player.Step(); Input.ReleaseKey(Key(arg)); Player.Step();
+                    break;
+                case "hold":
+                    {
+                        var a = arg.Split(' ');
+                        Input.PressKey(Key(a[0])); Player.Run(float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture)); Input.ReleaseKey(Key(a[0])); Player.Step();
+                        break;
+                    }
+                case "mouse":
+                    {
+                        var a = arg.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        Input.mousePosition = new Vector3(a[0], a[1]); Player.Step();
+                        break;
+                    }
+                case "click": Click(arg, output); break;
+                case "wait": Player.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "gui": Player.PendingGuiLabel = arg; Player.Step(); break;
+                case "screen": foreach (var s in ScreenLines()) output.WriteLine(s); break;
+                case "log": foreach (var l in Player.Logs) output.WriteLine("[" + l.type + "] " + l.message); break;
+                case "quit": return false;
+                default: output.WriteLine("unknown command: " + parts[0]); break;
+            }
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+            {
+                output.WriteLine(e.Message);
+            }
+            return true;
+        }
+
+        /// <summary>Left click at a named object: the mouse moves there, then its pointer handlers get enter, down, up and click.</summary>
+        static void Click(string name, TextWriter output)
+        {
+            var go = Player.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            if (go == null) { output.WriteLine("no object: " + name); return; }
+            var cam = Camera.main;
+            Input.mousePosition = cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
+            Player.Step();
+            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, button = PointerEventData.InputButton.Left, pointerEnter = go, pointerPress = go };
+            Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
+            Input.PressMouse(0);
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            Player.Step();
+            Input.ReleaseMouse(0);
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            Player.Step();
+        }
+
+        /// <summary>Sends to the handlers on the object, or on its nearest parent that has one.</summary>
+        static void Send<T>(GameObject go, Action<T> send) where T : class
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var handlers = t.gameObject.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+                if (handlers.Count == 0) continue;
+                foreach (var h in handlers) Player.Call(() => send(h));
+                return;
+            }
+        }
+
+        /// <summary>The scene name, then every visible text in hierarchy order.</summary>
+        public static List<string> ScreenLines()
+        {
+            var lines = new List<string> { "scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name };
+            foreach (var root in Player.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy))
+                foreach (var c in root.GetComponentsInChildren<UnityEngine.UI.Graphic>())
+                {
+                    string text = c is TMPro.TMP_Text t ? t.GetParsedText() : c is UnityEngine.UI.Text u ? u.text : null;
+                    if (string.IsNullOrWhiteSpace(text) || !c.enabled || c.color.a <= 0) continue;
+                    var parent = c.transform.parent;
+                    lines.Add((parent != null ? parent.name + "/" : "") + c.gameObject.name + ": " + text.Replace("\n", "\\n"));
+                }
+            return lines;
+        }
+
+        public static void Main(string[] args)
+        {
+            string scene = "InitScene", data = Path.Combine(Path.GetTempPath(), "ProgramSave");
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--scene") scene = args[++i];
+                else if (args[i] == "--data") data = args[++i];
+            }
+            Directory.CreateDirectory(data);
+            Start(data, scene);
+            Player.Run(0.1f);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (!Execute(line, Console.Out)) break;
+                if (Player.QuitRequested) break;
+            }
+        }
+    }
+}

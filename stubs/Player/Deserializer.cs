@@ -1,0 +1,98 @@
+// Stand-in for Unity's scene and prefab deserializer: fills each component's serialized fields
+// (public or [SerializeField]) the way a scene that leaves them unset would, with the links the
+// table gives (see shared/DESIGN.md, "Scenes and prefabs").
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace StubEngine
+{
+    public static class Deserializer
+    {
+        static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
+        {
+            [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI),
+            [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image),
+            [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image),
+            [typeof(Renderer)] = typeof(MeshRenderer),
+            [typeof(Behaviour)] = typeof(MonoBehaviour),
+            [typeof(Collider2D)] = typeof(BoxCollider2D),
+        };
+
+        public static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsInitOnly
+                        && f.GetCustomAttribute<NonSerializedAttribute>() == null)
+                        yield return f;
+        }
+
+        static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly || t.Namespace == "uTools";
+
+        /// <summary>Fills the null serialized fields of every component under the roots.</summary>
+        public static void FillAll(IEnumerable<GameObject> roots)
+        {
+            foreach (var root in roots.ToList())
+                foreach (var c in root.GetComponentsInChildren<Component>(true).ToList())
+                    if (!IsEngineType(c.GetType())) Fill(c);
+        }
+
+        public static void Fill(Component c)
+        {
+            foreach (var f in SerializedFields(c.GetType()))
+            {
+                if (f.GetValue(c) != null) continue;
+                var ft = f.FieldType;
+                object v = null;
+                if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                else if (ft == typeof(GameObject)) { if (!f.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) v = Child(c, f.Name).gameObject; }
+                else if (ft == typeof(Transform) || ft == typeof(RectTransform)) v = Child(c, f.Name);
+                else if (typeof(Component).IsAssignableFrom(ft) && IsEngineType(ft))
+                {
+                    var type = concrete.TryGetValue(ft, out var ct) ? ct : ft;
+                    if (type.IsAbstract) continue;
+                    v = Child(c, f.Name).gameObject.AddComponent(type);
+                }
+                else if (typeof(Object).IsAssignableFrom(ft) && !typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && IsEngineType(ft))
+                {
+                    var asset = (Object)Activator.CreateInstance(ft, true);
+                    asset.name = f.Name;
+                    v = asset;
+                }
+                else if (ft == typeof(string)) v = "";
+                else if (ft == typeof(AnimationCurve)) v = AnimationCurve.Linear(0, 0, 1, 1);
+                if (v != null) f.SetValue(c, v);
+            }
+        }
+
+        static Transform Child(Component c, string name)
+        {
+            var existing = c.transform.Find(name);
+            if (existing != null) return existing;
+            var go = new GameObject(name);
+            go.transform.SetParent(c.transform, false);
+            return go.transform;
+        }
+
+        /// <summary>Sets a serialized field by name (a link in the table).</summary>
+        public static T Link<T>(this T c, string field, object value) where T : Component
+        {
+            var f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == field)
+                ?? throw new ArgumentException(c.GetType().Name + " has no serialized field " + field);
+            if (value is IEnumerable e && !(value is string) && f.FieldType != value.GetType())
+            {
+                var list = (IList)Activator.CreateInstance(f.FieldType.IsArray ? typeof(List<>).MakeGenericType(f.FieldType.GetElementType()) : f.FieldType);
+                foreach (var x in e) list.Add(x);
+                value = f.FieldType.IsArray ? list.GetType().GetMethod("ToArray").Invoke(list, null) : list;
+            }
+            f.SetValue(c, value);
+            return c;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
+using StubEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test gets a fresh engine and save folder; a run that logs an error fails it.</summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "ProgramTests", Guid.NewGuid().ToString("N"));
+
+    protected GameTest() { Directory.CreateDirectory(DataDir); Player.EchoLog = false; }
+
+    /// <summary>Boots the game from the start (or at a scene) in the test's save folder.</summary>
+    protected void Boot(string scene = "InitScene") { Game.Start(DataDir, scene); Player.Run(0.1f); }
+
+    /// <summary>Runs example commands, one a line.</summary>
+    protected void Run(params string[] lines) { foreach (var l in lines) Game.Execute(l, TextWriter.Null); }
+
+    protected string Screen => string.Join("\n", Game.ScreenLines());
+    protected string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+    public virtual void Dispose()
+    {
+        var errors = Player.Logs.Where(l => l.type == UnityEngine.LogType.Error || l.type == UnityEngine.LogType.Exception).Select(l => l.message).ToList();
+        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        Assert.True(errors.Count == 0, "logged errors:\n" + string.Join("\n", errors));
+    }
+}
