@@ -69,7 +69,7 @@ namespace Example
         /// <summary>Left click at a named object: the mouse moves there, then its pointer handlers get enter, down, up and click.</summary>
         static void Click(string name, TextWriter output)
         {
-            var go = Player.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            var go = Find(name);
             if (go == null) { output.WriteLine("no object: " + name); return; }
             var cam = Camera.main;
             Input.mousePosition = cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
@@ -83,6 +83,17 @@ namespace Example
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             Player.Step();
+        }
+
+        /// <summary>An active object by name ("NAME#N" for the Nth of that name), else the text object showing NAME.</summary>
+        public static GameObject Find(string name)
+        {
+            int n = 0, hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+            var active = Player.AllGameObjects().Where(g => g.activeInHierarchy).ToList();
+            var byName = active.Where(g => g.name == name).ToList();
+            if (byName.Count > n) return byName[n];
+            return active.Where(g => g.GetComponent<TMPro.TMP_Text>()?.text == name || g.GetComponent<UnityEngine.UI.Text>()?.text == name).Skip(n).FirstOrDefault();
         }
 
         /// <summary>Sends to the handlers on the object, or on its nearest parent that has one.</summary>

@@ -21,6 +21,9 @@ public abstract class GameTest : IDisposable
     protected void Run(params string[] lines) { foreach (var l in lines) Game.Execute(l, TextWriter.Null); }
 
     protected string Screen => string.Join("\n", Game.ScreenLines());
+    /// <summary>The sound effects played so far, in order.</summary>
+    protected System.Collections.Generic.List<string> Se => AudioManager.Instance.SeAudioSource.played.Select(p => p.clip).ToList();
+
     protected string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
     public virtual void Dispose()

@@ -418,7 +418,7 @@ namespace StubEngine
             }
             return go;
         }
-        static readonly HashSet<string> engineOnlyFields = new HashSet<string> { "id", "destroyed", "destroyRequested", "gameObjectValue", "parentValue", "children", "components", "dontDestroy", "isPrefab", "activeSelfValue", "<name>k__BackingField" };
+        static readonly HashSet<string> engineOnlyFields = new HashSet<string> { "id", "destroyed", "destroyRequested", "gameObjectValue", "parentValue", "children", "components", "dontDestroy", "isPrefab", "activeSelfValue", "nameValue" };
         static void CopyFields(Object src, Object dst, Dictionary<Object, Object> map)
         {
             if (src is GameObject) return;

@@ -14,7 +14,8 @@ namespace UnityEngine
         internal readonly int id = ++nextId;
         internal bool destroyed;
         internal bool destroyRequested;
-        public string name { get; set; } = "";
+        string nameValue = "";
+        public virtual string name { get => nameValue; set => nameValue = value ?? ""; }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => id;
@@ -108,7 +109,6 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectValue = this;
-            c.name = name;
             if (type == typeof(RectTransform) || type == typeof(Transform)) components.Insert(0, c); else components.Add(c);
             Player.RegisterComponent(c);
             return c;
@@ -154,6 +154,7 @@ namespace UnityEngine
     {
         internal GameObject gameObjectValue;
         public GameObject gameObject => gameObjectValue;
+        public override string name { get => gameObjectValue?.name ?? base.name; set { if (gameObjectValue != null) gameObjectValue.name = value; else base.name = value; } }
         public Transform transform => gameObjectValue.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public bool CompareTag(string t) => gameObject.tag == t;
