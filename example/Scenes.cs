@@ -116,6 +116,7 @@ namespace Example
         {
             var m = Mouse(Child<ConfigMenu>(parent, "closeConfigMenu"));
             m.Link("text", Child<UnityEngine.UI.Text>(m, "text")).text.text = "CONFIG_BACK";
+            parent.Link("closeConfigMenu", m);
             return m;
         }
 
