@@ -16,6 +16,7 @@ namespace Example
     {
         public static void Install()
         {
+            Deserializer.NoAutoFill.Add(typeof(StageUnit));
             Player.SceneBuilder = BuildScene;
             Player.PrefabBuilder = BuildPrefab;
         }
@@ -112,6 +113,47 @@ namespace Example
             return s;
         }
 
+        /// <summary>A stage unit two levels under its chapter parent, with the parts its type uses.</summary>
+        static StageUnit Unit(Transform units, StageUnit.STAGE_UNIT_TYPE type, int id, float x, float y, StageUnit requires = null)
+        {
+            var u = Child<StageUnit>(units, type + "_" + id, typeof(MouseEventDetection));
+            u.stageUnitType = type;
+            u.stageUnitTypeId = id;
+            u.openRequireClearStage = requires;
+            u.mouseEventDetection = u.GetComponent<MouseEventDetection>();
+            u.selfRect = (RectTransform)u.transform;
+            u.selfRect.localPosition = new Vector3(x, y);
+            u.selfImage = Child<UnityEngine.UI.Image>(u, "selfImage");
+            u.openedContentParent = Child<RectTransform>(u, "opened").gameObject;
+            u.notOpenedContentParent = Child<RectTransform>(u, "notOpened").gameObject;
+            u.hearObjList = new List<GameObject>();
+            if (type == StageUnit.STAGE_UNIT_TYPE.TALK || type == StageUnit.STAGE_UNIT_TYPE.STORY)
+            {
+                u.fukidashiRect = Child<RectTransform>(u, "fukidashi");
+                u.requireHeartNumText = Child<UnityEngine.UI.Text>(u.fukidashiRect, "requireHeartNum");
+            }
+            if (type == StageUnit.STAGE_UNIT_TYPE.TALK)
+            {
+                u.stageNoText = Child<UnityEngine.UI.Text>(u.openedContentParent.transform, "stageNo");
+                u.hearObjList.AddRange(Enumerable.Range(0, 3).Select(i => Child<RectTransform>(u, "heart" + i).gameObject));
+                u.keyLockIconObj = Child<RectTransform>(u, "keyLock").gameObject;
+                u.keyLockIconOpenObj = Child<RectTransform>(u, "keyLockOpen").gameObject;
+            }
+            return u;
+        }
+
+        /// <summary>Connects two units both ways: b is in direction dir (up, right, down, left) of a.</summary>
+        static void Connect(StageUnit a, string dir, StageUnit b)
+        {
+            switch (dir)
+            {
+                case "up": a.upConnectUnit = b; b.downConnectUnit = a; break;
+                case "right": a.rightConnectUnit = b; b.leftConnectUnit = a; break;
+                case "down": a.downConnectUnit = b; b.upConnectUnit = a; break;
+                default: a.leftConnectUnit = b; b.rightConnectUnit = a; break;
+            }
+        }
+
         static ConfigMenu CloseMenu(Component parent)
         {
             var m = Mouse(Child<ConfigMenu>(parent, "closeConfigMenu"));
@@ -124,6 +166,56 @@ namespace Example
         {
             ["InitScene"] = () => Root<InitSceneManager>(),
             ["ChapterScene"] = () => Root<ChapterSceneManager>(),
+            ["StageSelectScene"] = () =>
+            {
+                var m = Root<StageSelectManager>();
+                m.Link("heartMoveObjPrefab", Prefab("Scene/HeartMoveObj")).Link("coinMoveObjPrefab", Prefab("Scene/CoinMoveObj"));
+                m.Link("ownPlayerStatusObjPrefab", Prefab("Scene/StageSelectOwnPlayerStatusObj"));
+                var parent = Child<RectTransform>(m, "stageUnitsParent");
+                m.Link("stageUnitsParent", parent.gameObject);
+                var chapters = Enumerable.Range(1, 2).Select(i => Child<RectTransform>(Child<RectTransform>(parent, "Chapter" + i), "units")).ToList();
+                m.Link("stageUnitsChapterParentList", chapters.Select(c => c.parent.gameObject));
+                const StageUnit.STAGE_UNIT_TYPE TALK = StageUnit.STAGE_UNIT_TYPE.TALK, STORY = StageUnit.STAGE_UNIT_TYPE.STORY;
+                // chapter 1: story 1 opens talk 1, which opens story 2 and the rest around it
+                var story1 = Unit(chapters[0], STORY, 1, 0, 0);
+                var talk1 = Unit(chapters[0], TALK, 1, 200, 0, story1);
+                var tutorial = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.TUTORIAL, 1, 0, 200);
+                var statusUp = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.STATUS_UP, 1, 200, 200, story1);
+                var treasure = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.TREASURE, 1, 200, -200, story1);
+                var story2 = Unit(chapters[0], STORY, 2, 400, 0, talk1);
+                var talk2 = Unit(chapters[0], TALK, 2, 600, 0, story2);
+                var changer2 = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER, 2, 400, -200, story2);
+                Connect(story1, "right", talk1); Connect(story1, "up", tutorial); Connect(talk1, "up", statusUp);
+                Connect(talk1, "down", treasure); Connect(talk1, "right", story2); Connect(story2, "right", talk2);
+                Connect(story2, "down", changer2);
+                // chapter 2: story 3, and the way back to chapter 1
+                var story3 = Unit(chapters[1], STORY, 3, 0, 0);
+                Connect(story3, "left", Unit(chapters[1], StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER, 1, -200, 0));
+            },
+            ["EndingScene"] = () =>
+            {
+                var m = Root<EndingSceneManager>();
+                m.Link("endingListContainerPrefab", Prefab("Scene/EndingListContainer"));
+                m.shotWordRankText.AddRange(Enumerable.Range(0, 3).Select(i => Child<TMPro.TextMeshProUGUI>(m, "shotWordRank" + i)));
+                m.shotWordRankCountText.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Text>(m, "shotWordRankCount" + i)));
+                m.shotWordRankLayoutGroup.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.HorizontalLayoutGroup>(m, "shotWordRankLayout" + i)));
+                var list = Child<RectTransform>(m, "endingListParent");
+                m.Link("endingListParent", list.gameObject).Link("endingListParentRect", Child<RectTransform>(list, "endingList"));
+                m.afterCommonButtonsConfigMenus.AddRange(new[] { "ENDING_BUTTON_TWITTER", "ENDING_BUTTON_STORE_PAGE", "ENDING_BUTTON_EXIT" }.Select(label =>
+                {
+                    var b = Mouse(Child<ConfigMenu>(list, label));
+                    b.Link("text", Child<UnityEngine.UI.Text>(b, "text")).text.text = label;
+                    return b.Link("selfRect", b.transform);
+                }));
+            },
+            ["StoryScene"] = () =>
+            {
+                var m = Root<StoryManager>();
+                m.Link("storyPcObjPrefab", Prefab("Scene/StoryPcObj")).Link("storyLetterObjPrefab", Prefab("Scene/StoryLetterObj"));
+                m.Link("storyMailObjPrefab", Prefab("Scene/StoryMailObj")).Link("storyCharacterThinkObjPrefab", Prefab("Scene/StoryCharacterThinkObj"));
+                m.Link("storyCutInText", Child<StoryCutInText>(m));
+                m.storyCutInText.cutinMosaicFontMaterials.Add(new Material { name = "cutin_mosaic" });
+            },
             ["TitleScene"] = () =>
             {
                 var buttons = Enumerable.Range(0, 3).Select(i =>
@@ -147,6 +239,28 @@ namespace Example
             ["Prefab/common/InControlManager"] = () => Root<InControl.InControlManager>().gameObject,
             ["Prefab/ui/FadeCanvas"] = () => Child<UnityEngine.UI.Image>(Root<Canvas>(), "Image").transform.parent.gameObject,
             ["Scene/TitleBgTextObj"] = () => Root<TitleBgTextObj>().gameObject,
+            ["Scene/EndingListContainer"] = () => Root<EndingListContainer>().gameObject,
+            ["Scene/HeartMoveObj"] = () => Root<HeartMoveObj>().gameObject,
+            ["Scene/CoinMoveObj"] = () => Root<CoinMoveObj>().gameObject,
+            ["Scene/StageSelectOwnPlayerStatusObj"] = () => Mouse(Root<StageSelectOwnPlayerStatusObj>()).gameObject,
+            ["Prefab/ui/PlayerStatusPurchaseDialog"] = SelectDialogPrefab<PlayerStatusPurchaseDialog>,
+            ["Scene/StoryPcObj"] = () =>
+            {
+                var pc = Root<StoryPcObj>();
+                pc.lineTextList.AddRange(Enumerable.Range(0, 6).Select(i => Child<UnityEngine.UI.Text>(pc, "line" + i)));
+                return pc.gameObject;
+            },
+            ["Scene/StoryLetterObj"] = () => Root<StoryLetterObj>().gameObject,
+            ["Scene/StoryMailObj"] = () =>
+            {
+                var mail = Root<StoryMailObj>();
+                return mail.Link("contents", new[] { Child<UnityEngine.UI.Text>(mail, "mailText") }).gameObject;
+            },
+            ["Scene/StoryCharacterThinkObj"] = () =>
+            {
+                var think = Root<StoryCharacterThinkObj>();
+                return think.Link("charaImages", Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Image>(think, "chara" + i))).gameObject;
+            },
             ["Prefab/ui/DefaultDialog"] = () => Ui<DefaultDialog>().gameObject,
             ["Prefab/ui/TitleBodyDialog"] = () => Ui<TitleBodyDialog>().gameObject,
             ["Prefab/ui/PopUpDialog"] = () => Ui<PopUpDialog>().gameObject,

@@ -17,6 +17,9 @@ public abstract class GameTest : IDisposable
     /// <summary>Boots the game from the start (or at a scene) in the test's save folder.</summary>
     protected void Boot(string scene = "InitScene") { Game.Start(DataDir, scene); Player.Run(0.1f); }
 
+    /// <summary>Loads a scene as the game does (the load happens at the end of the frame).</summary>
+    protected void Load(string scene) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); Player.Step(); }
+
     /// <summary>Runs example commands, one a line.</summary>
     protected void Run(params string[] lines) { foreach (var l in lines) Game.Execute(l, TextWriter.Null); }
 

@@ -32,6 +32,9 @@ namespace StubEngine
                         yield return f;
         }
 
+        /// <summary>Types whose fields the table sets itself (the deserializer leaves them as they are).</summary>
+        public static readonly HashSet<Type> NoAutoFill = new HashSet<Type>();
+
         static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly || t.Namespace == "uTools";
 
         /// <summary>Fills the null serialized fields of every component under the roots.</summary>
@@ -39,7 +42,7 @@ namespace StubEngine
         {
             foreach (var root in roots.ToList())
                 foreach (var c in root.GetComponentsInChildren<Component>(true).ToList())
-                    if (!IsEngineType(c.GetType())) Fill(c);
+                    if (!IsEngineType(c.GetType()) && !NoAutoFill.Contains(c.GetType())) Fill(c);
         }
 
         public static void Fill(Component c)
