@@ -116,7 +116,9 @@ namespace Example
                 foreach (var c in root.GetComponentsInChildren<UnityEngine.UI.Graphic>())
                 {
                     string text = c is TMPro.TMP_Text t ? t.GetParsedText() : c is UnityEngine.UI.Text u ? u.text : null;
-                    if (string.IsNullOrWhiteSpace(text) || !c.enabled || c.color.a <= 0) continue;
+                    // a TMP text is seen when any of its characters is (their colours are animated one by one)
+                    bool seen = c is TMPro.TMP_Text tmp && tmp.textInfo.characterCount > 0 ? tmp.textInfo.meshInfo[0].colors32.Any(k => k.a > 0) : c.color.a > 0;
+                    if (string.IsNullOrWhiteSpace(text) || !c.enabled || !seen) continue;
                     var parent = c.transform.parent;
                     lines.Add((parent != null ? parent.name + "/" : "") + c.gameObject.name + ": " + text.Replace("\n", "\\n"));
                 }

@@ -68,6 +68,14 @@ namespace Example
 
         static GameObject Prefab(string path) => Resources.Load<GameObject>(path);
 
+        /// <summary>Links the component's selfRect / selfRectTransform field to its own transform.</summary>
+        static T Self<T>(T c) where T : Component
+        {
+            foreach (var f in Deserializer.SerializedFields(c.GetType()).Where(f => f.Name == "selfRect" || f.Name == "selfRectTransform"))
+                f.SetValue(c, c.transform);
+            return c;
+        }
+
         /// <summary>A UI prefab's root: a Canvas with the component.</summary>
         static T Ui<T>() where T : Component => Root<T>(null, typeof(Canvas));
 
@@ -154,6 +162,58 @@ namespace Example
             }
         }
 
+        /// <summary>
+        /// The talk stage: the cursor first (its Start hides it before TalkManager shows it), then
+        /// the managers. Text, cursor and effects share one canvas space at the origin.
+        /// </summary>
+        static void TalkScene()
+        {
+            var common = Root<TalkModeCommonManager>();
+            common.cutinMosaicFontMaterials.Add(new Material { name = "cutin_mosaic" });
+            var cursor = Root<TalkCursorObj>(null, typeof(Canvas));
+            var cursorRect = Child<RectTransform>(cursor, "cursor");
+            cursor.Link("canvas", cursor.GetComponent<Canvas>()).Link("canvasRect", cursor.transform).Link("cursorObjRect", cursorRect);
+            cursor.Link("selfImage", cursorRect.gameObject.AddComponent<UnityEngine.UI.Image>());
+            cursor.Link("selfRotateAnimation", cursorRect.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>());
+            var uiCamera = roots.Single(r => r.name == "UICamera").GetComponent<Camera>();
+            cursor.canvas.worldCamera = uiCamera;
+            var effects = Root<RectTransform>("UiEffectCanvas", typeof(Canvas));
+            var texts = Root<RectTransform>("TalkTextCanvas", typeof(Canvas));
+
+            var click = Root<TalkCursorClickManager>();
+            click.Link("uiCamera", uiCamera).Link("talkArrowObjPrefab", Prefab("Scene/TalkArrowObj"));
+            click.Link("uiEffectCanvasRect", effects).Link("cursorObjRect", cursorRect);
+            var normalHit = Child<TalkNormalHitAnimation>(effects);
+            normalHit.Link("uiEffectCanvasRect", effects).Link("normalHitEffectPrefab", Prefab("Scene/Effect"));
+            normalHit.Link("headShotHitEffectParticlePrefab", Prefab("Scene/Effect")).Link("headShotHitEffectTextPrefab", Prefab("Scene/TalkHeadShotEffect"));
+            var doubleShot = Child<TalkDoubleShotAnimation>(effects);
+            doubleShot.Link("uiEffectCanvasRect", effects).Link("hitEffectPrefab", Prefab("Scene/Effect")).Link("doubleHitConfettiEffectPrefab", Prefab("Scene/Effect"));
+            click.Link("talkNormalHitAnimation", normalHit).Link("talkDoubleShotAnimation", doubleShot);
+
+            var talk = Root<TalkManager>();
+            talk.Link("talkTextPrefab", Prefab("Scene/TalkTextObj")).Link("talkKeyLockPrefab", Prefab("Scene/TalkKeyLockObj"));
+            talk.Link("talkTextObjParentRectTransform", texts);
+            Root<TalkHitAnimationClickWaitManager>();
+            Root<TalkTutorialManager>();
+            Root<TalkSlowModeManager>();
+            Root<TalkDamageObjManager>().Link("damageObjParentRect", effects).Link("cursorObjRect", cursorRect);
+            var coins = Root<TalkCoinObjManager>();
+            coins.Link("coinObjPrefab", Prefab("Scene/TalkCoinObj")).Link("coinGetTextObjPrefab", Prefab("Scene/TalkCoinGetTextObj"));
+            coins.Link("coinGetEffectPrefab", Prefab("Scene/Effect")).Link("coinObjParentRect", effects).Link("cursorObjRect", cursorRect);
+            var score = Root<TalkScoreResultManager>(null, typeof(Canvas));
+            score.Link("particlePrefab", Prefab("Scene/Effect")).Link("historyTextObjPrefab", Prefab("Scene/TalkReultHistoryTextContainer"));
+            var scoreBase = Child<RectTransform>(score, "scoreBaseObj");
+            var history = Child<RectTransform>(scoreBase, "historyContainer");
+            var progress = Child<RectTransform>(history, "historyMenuProgressButtonContainer");
+            score.Link("scoreBaseObj", scoreBase.gameObject).Link("historyContainer", history.gameObject).Link("historyMenuProgressButtonContainer", progress.gameObject);
+            score.Link("historyScrollRect", Scroll(history, 2000));
+            score.Link("historyTextObjParentRect", score.historyScrollRect.content);
+            score.Link("historyMenuProgressDialogButton", DialogButton(progress, "Next"));
+            score.resultHeartImageObjList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Image>(scoreBase, "resultHeart" + i).gameObject));
+            score.resultHeartRequireScoreTextList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Text>(scoreBase, "resultHeartRequireScore" + i)));
+            Deserializer.Fill(score, scoreBase);
+        }
+
         static ConfigMenu CloseMenu(Component parent)
         {
             var m = Mouse(Child<ConfigMenu>(parent, "closeConfigMenu"));
@@ -208,6 +268,7 @@ namespace Example
                     return b.Link("selfRect", b.transform);
                 }));
             },
+            ["TalkScene"] = TalkScene,
             ["StoryScene"] = () =>
             {
                 var m = Root<StoryManager>();
@@ -240,8 +301,27 @@ namespace Example
             ["Prefab/ui/FadeCanvas"] = () => Child<UnityEngine.UI.Image>(Root<Canvas>(), "Image").transform.parent.gameObject,
             ["Scene/TitleBgTextObj"] = () => Root<TitleBgTextObj>().gameObject,
             ["Scene/EndingListContainer"] = () => Root<EndingListContainer>().gameObject,
-            ["Scene/HeartMoveObj"] = () => Root<HeartMoveObj>().gameObject,
-            ["Scene/CoinMoveObj"] = () => Root<CoinMoveObj>().gameObject,
+            ["Scene/Effect"] = () => Root<ParticleSystem>("Effect", typeof(ParticleAutoDestroyer)).gameObject,
+            ["Scene/TalkArrowObj"] = () => Self(Root<TalkArrowObj>()).gameObject,
+            ["Scene/TalkHeadShotEffect"] = () => Root<TalkHeadShotEffect>().gameObject,
+            ["Scene/TalkTextObj"] = () =>
+            {
+                var t = Self(Root<TalkTextObj>());
+                var child = Child<RectTransform>(t, "child");
+                t.Link("childRectTransform", child).Link("text", Child<TMPro.TextMeshProUGUI>(child, "text"));
+                t.text.rectTransform.sizeDelta = new Vector2(1200, 60);
+                return t.gameObject;
+            },
+            ["Scene/TalkKeyLockObj"] = () =>
+            {
+                return Self(Root<TalkKeyLockObj>()).gameObject;
+            },
+            ["Scene/TalkCoinObj"] = () => Self(Root<TalkCoinObj>(null, typeof(Rigidbody2D))).gameObject,
+            ["Scene/TalkCoinGetTextObj"] = () => Self(Root<TalkCoinGetTextObj>()).gameObject,
+            ["Scene/TalkReultHistoryTextContainer"] = () => Root<TalkReultHistoryTextContainer>().gameObject,
+            ["Prefab/ui/TalkPauseCanvas"] = () => MenuCanvas<TalkPauseCanvas>().gameObject,
+            ["Scene/HeartMoveObj"] = () => Self(Root<HeartMoveObj>()).gameObject,
+            ["Scene/CoinMoveObj"] = () => Self(Root<CoinMoveObj>()).gameObject,
             ["Scene/StageSelectOwnPlayerStatusObj"] = () => Mouse(Root<StageSelectOwnPlayerStatusObj>()).gameObject,
             ["Prefab/ui/PlayerStatusPurchaseDialog"] = SelectDialogPrefab<PlayerStatusPurchaseDialog>,
             ["Scene/StoryPcObj"] = () =>

@@ -45,7 +45,8 @@ namespace StubEngine
                     if (!IsEngineType(c.GetType()) && !NoAutoFill.Contains(c.GetType())) Fill(c);
         }
 
-        public static void Fill(Component c)
+        /// <summary>Fills the component's null serialized fields; fresh objects go under the given parent (default: the component's object).</summary>
+        public static void Fill(Component c, Transform under = null)
         {
             foreach (var f in SerializedFields(c.GetType()))
             {
@@ -54,13 +55,13 @@ namespace StubEngine
                 object v = null;
                 if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
-                else if (ft == typeof(GameObject)) { if (!f.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) v = Child(c, f.Name).gameObject; }
-                else if (ft == typeof(Transform) || ft == typeof(RectTransform)) v = Child(c, f.Name);
+                else if (ft == typeof(GameObject)) { if (!f.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase)) v = Child(under ?? c.transform, f.Name).gameObject; }
+                else if (ft == typeof(Transform) || ft == typeof(RectTransform)) v = Child(under ?? c.transform, f.Name);
                 else if (typeof(Component).IsAssignableFrom(ft) && IsEngineType(ft))
                 {
                     var type = concrete.TryGetValue(ft, out var ct) ? ct : ft;
                     if (type.IsAbstract) continue;
-                    v = Child(c, f.Name).gameObject.AddComponent(type);
+                    v = Child(under ?? c.transform, f.Name).gameObject.AddComponent(type);
                 }
                 else if (typeof(Object).IsAssignableFrom(ft) && !typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && IsEngineType(ft))
                 {
@@ -74,12 +75,12 @@ namespace StubEngine
             }
         }
 
-        static Transform Child(Component c, string name)
+        static Transform Child(Transform parent, string name)
         {
-            var existing = c.transform.Find(name);
+            var existing = parent.Find(name);
             if (existing != null) return existing;
             var go = new GameObject(name);
-            go.transform.SetParent(c.transform, false);
+            go.transform.SetParent(parent, false);
             return go.transform;
         }
 

@@ -126,19 +126,23 @@ namespace UnityEngine
     }
     public class LineRenderer : Renderer { }
 
+    /// <summary>Plays on creation; a non-looping system is alive for its duration (1 s) after Play.</summary>
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
+        float playTime = Time.time;
+        bool playing = true;
+        public bool isPlaying => playing && (mainLoop || Time.time - playTime < 1f);
+        internal bool mainLoop;
         public bool isStopped => !isPlaying;
         public int playCount { get; private set; }
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule();
         public void Play() => Play(true);
-        public void Play(bool withChildren) { isPlaying = true; playCount++; }
-        public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren) => isPlaying = false;
-        public void Stop(bool withChildren, ParticleSystemStopBehavior b) => isPlaying = false;
-        public void Pause() => isPlaying = false;
+        public void Play(bool withChildren) { playing = true; playTime = Time.time; playCount++; }
+        public void Stop() => playing = false;
+        public void Stop(bool withChildren) => playing = false;
+        public void Stop(bool withChildren, ParticleSystemStopBehavior b) => playing = false;
+        public void Pause() => playing = false;
         public void Clear() { }
         public void Emit(int count) => playCount++;
         public bool IsAlive() => isPlaying;
@@ -150,7 +154,7 @@ namespace UnityEngine
             public float simulationSpeed { get => ps.simulationSpeedValue; set => ps.simulationSpeedValue = value; }
             public MinMaxGradient startColor { get; set; }
             public float duration => 1f;
-            public bool loop { get; set; }
+            public bool loop { get => ps.mainLoop; set => ps.mainLoop = value; }
         }
         public struct EmissionModule { public bool enabled { get; set; } }
         public struct MinMaxGradient

@@ -1,0 +1,54 @@
+using System.Linq;
+using StubEngine;
+using UnityEngine;
+using Xunit;
+
+public class TalkTests : GameTest
+{
+    /// <summary>Talk stage 1 with the initial tutorial done, waited until its first line is shootable.</summary>
+    void Stage(int stageId = 1)
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_INITIAL_TUTORIAL, true);
+        TalkManager.playStageId = stageId;
+        Load("TalkScene");
+        Run("wait 4.2");
+    }
+
+    [Fact]
+    public void ShootingAHiddenWordHitsWaitsAtTheCutInAndAShotBesideIsAMiss()
+    {
+        Stage();
+        Assert.Contains("こんにちは、りんごを食べた？", Screen);
+        Run("mouse 700 300", "wait 0.1");
+        Assert.Equal(new Vector3(-260, -240), TalkCursorObj.Instance.cursorObjRect.localPosition);
+        Run("key Return", "wait 0.5");
+        Assert.Contains("0/2", Screen);
+        Run("mouse 1020 750", "wait 0.1", "key Return", "wait 1");
+        Assert.Contains("1/2", Screen);
+        Assert.Contains("TalkNormalHitAnimation/text: りんご", Screen);
+        Run("wait 1");
+        Assert.Contains("TalkNormalHitAnimation/text: りんご", Screen);
+        Run("key Return", "wait 0.5");
+        Assert.DoesNotContain("TalkNormalHitAnimation", Screen);
+    }
+
+    [Fact]
+    public void TheStageEndsWithScoreHeartsHistoryThenStageSelectWithTheSavedHits()
+    {
+        Stage();
+        Run("mouse 1020 750", "wait 0.1", "key Return", "wait 1", "key Return", "wait 2.6");
+        Assert.Contains("みかんもぶどうもあるよ", Screen);
+        Run("mouse 780 650", "wait 0.1", "key Return", "wait 1", "key Return", "wait 8");
+        Assert.Contains("findNumText: 2", Screen);
+        Run("key Return", "wait 1");
+        Assert.Contains("text: こんにちは、りんごを食べた？", Screen);
+        Run("key Return", "wait 2");
+        Assert.Equal("StageSelectScene", Scene);
+        Assert.Equal(new[] { 0, 10 }, SaveDataAccessor.GetTalkStageHitWordIdList(1).OrderBy(i => i));
+        Assert.Equal(1, SaveDataAccessor.GetTalkWordHitCountListOrderByCount().Single(k => k.Key == "りんご").Value);
+        Run("wait 3");
+        Assert.Equal(40, SaveDataAccessor.GetTalkStageMaxScore(1));
+        Assert.Equal(2, SaveDataAccessor.GetTotalHeartNum());
+    }
+}
