@@ -71,6 +71,16 @@ public class StageSelectTests : GameTest
     }
 
     [Fact]
+    public void ATalkUnitWithEnoughHeartsLoadsItsStage()
+    {
+        Map(StageUnit.STAGE_UNIT_TYPE.TALK, 1);
+        Run("key Return", "wait 1.5");
+        Assert.Equal("TalkScene", Scene);
+        Assert.Equal(1, TalkManager.playStageId);
+        Assert.Equal(StageUnit.STAGE_UNIT_TYPE.TALK, SaveDataAccessor.GetLastPlayerStageType());
+    }
+
+    [Fact]
     public void AStoryUnitPlaysOnceAndATalkUnitNeedsItsHearts()
     {
         Boot("TitleScene");

@@ -51,4 +51,59 @@ public class TalkTests : GameTest
         Assert.Equal(40, SaveDataAccessor.GetTalkStageMaxScore(1));
         Assert.Equal(2, SaveDataAccessor.GetTotalHeartNum());
     }
+
+    [Fact]
+    public void PauseResumesRestartsGoesBackToTheMapAndShowsTheManual()
+    {
+        Stage();
+        Run("key Escape", "wait 0.2");
+        Assert.Equal(TalkManager.STATE.PAUSE, TalkManager.Instance.GetSate());
+        Run("key Escape", "wait 0.2");
+        Assert.NotEqual(TalkManager.STATE.PAUSE, TalkManager.Instance.GetSate());
+
+        Run("key P", "wait 0.2", "key DownArrow", "key DownArrow", "key Return", "wait 0.2");
+        Assert.NotNull(Object.FindObjectOfType<ConfigManualCanvas>());
+        Run("key Return", "wait 0.2", "key UpArrow", "key UpArrow", "key Return", "wait 1.5");
+        Assert.Equal("TalkScene", Scene);
+        Assert.Equal(TalkManager.STATE.ANIMATION_WAIT, TalkManager.Instance.GetSate());
+
+        Run("wait 4", "key Escape", "wait 0.2", "key DownArrow", "key Return", "wait 1.5");
+        Assert.Equal("StageSelectScene", Scene);
+        Assert.Equal(0, StageSelectManager.playedStageScore);
+    }
+
+    [Fact]
+    public void TheInitialTutorialTeachesMovingShootingAndHittingThenReloadsTheStage()
+    {
+        Boot("TitleScene");
+        TalkManager.playStageId = 1;
+        Load("TalkScene");
+        Run("wait 1.5", "key Return", "key Return", "key Return", "key Return", "wait 0.5");
+        Assert.Contains("TUTORIAL_TALK_INITIAL_MOVE_3", Screen);
+        Run("hold RightArrow 2.2", "wait 0.5", "key Return", "key Return", "key Return", "wait 0.5");
+        Assert.Contains("TUTORIAL_TALK_INITIAL_ACTION_3", Screen);
+        Run("key Return", "wait 1", "key Return", "wait 1", "key Return", "wait 1.5", "key Return", "key Return", "key Return", "wait 1");
+        Assert.Contains("ここをねらってうってね", Screen);
+        Assert.False(SaveDataAccessor.GetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_INITIAL_TUTORIAL));
+        Run("mouse 300 550", "wait 0.2", "key Return", "wait 2", "key Return", "wait 1");
+        Assert.Contains("TUTORIAL_TALK_INITIAL_END_1", Screen);
+        for (int i = 0; i < 5; i++) Run("key Return");
+        Run("wait 2");
+        Assert.True(SaveDataAccessor.GetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_INITIAL_TUTORIAL));
+        Run("wait 3");
+        Assert.Contains("こんにちは、りんごを食べた？", Screen);
+    }
+
+    [Fact]
+    public void AStatusTutorialShowsOnceWhenItsStatusFirstApplies()
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.AddStatusLv(PlayerStatusManager.STATUS_TYPE.HEAD_SHOT);
+        Stage();
+        Assert.Contains("TUTORIAL_TALK_HEAD_SHOT_1", Screen);
+        Run("key Return", "key Return", "wait 0.5");
+        Assert.True(SaveDataAccessor.GetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_HEAD_SHOT));
+        Stage();
+        Assert.DoesNotContain("TUTORIAL_TALK_HEAD_SHOT_1", Screen);
+    }
 }
