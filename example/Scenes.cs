@@ -35,6 +35,7 @@ namespace Example
             Root<EventSystem>("EventSystem");
             build();
             Deserializer.FillAll(roots);
+            ScaleCanvases(roots);
             return true;
         }
 
@@ -47,7 +48,15 @@ namespace Example
             roots = sceneRoots;
             root.name = path.Substring(path.LastIndexOf('/') + 1);
             Deserializer.FillAll(new[] { root });
+            ScaleCanvases(new[] { root });
             return root;
+        }
+
+        /// <summary>Root canvases fill the view as Unity's canvas scaler does (see Camera's rule).</summary>
+        static void ScaleCanvases(IEnumerable<GameObject> gameObjects)
+        {
+            foreach (var go in gameObjects.Where(g => g.transform.parent == null && g.GetComponent<Canvas>() != null))
+                go.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
         }
 
         /// <summary>A root object named after its component (or the name given), with more components.</summary>

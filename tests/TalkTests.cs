@@ -16,15 +16,15 @@ public class TalkTests : GameTest
     }
 
     [Fact]
-    public void ShootingAHiddenWordHitsWaitsAtTheCutInAndAShotBesideIsAMiss()
+    public void TheCursorFollowsTheMouseAHiddenWordHitsWaitsAtTheCutInAndAShotBesideIsAMiss()
     {
         Stage();
         Assert.Contains("こんにちは、りんごを食べた？", Screen);
-        Run("mouse 700 300", "wait 0.1");
-        Assert.Equal(new Vector3(-260, -240), TalkCursorObj.Instance.cursorObjRect.localPosition);
+        Run("mouse 720 300", "wait 0.1");
+        Assert.Equal(new Vector3(-200, -200), TalkCursorObj.Instance.cursorObjRect.localPosition);
         Run("key Return", "wait 0.5");
         Assert.Contains("0/2", Screen);
-        Run("mouse 1020 750", "wait 0.1", "key Return", "wait 1");
+        Run("mouse 1032 792", "wait 0.1", "key Return", "wait 1");
         Assert.Contains("1/2", Screen);
         Assert.Contains("TalkNormalHitAnimation/text: りんご", Screen);
         Run("wait 1");
@@ -37,9 +37,9 @@ public class TalkTests : GameTest
     public void TheStageEndsWithScoreHeartsHistoryThenStageSelectWithTheSavedHits()
     {
         Stage();
-        Run("mouse 1020 750", "wait 0.1", "key Return", "wait 1", "key Return", "wait 2.6");
+        Run("mouse 1032 792", "wait 0.1", "key Return", "wait 1", "key Return", "wait 2.6");
         Assert.Contains("みかんもぶどうもあるよ", Screen);
-        Run("mouse 780 650", "wait 0.1", "key Return", "wait 1", "key Return", "wait 8");
+        Run("mouse 744 672", "wait 0.1", "key Return", "wait 1", "key Return", "wait 8");
         Assert.Contains("findNumText: 2", Screen);
         Run("key Return", "wait 1");
         Assert.Contains("text: こんにちは、りんごを食べた？", Screen);

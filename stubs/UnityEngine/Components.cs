@@ -209,11 +209,11 @@ namespace UnityEngine
         public void AddForce(Vector2 f, ForceMode2D mode) => velocity += mode == ForceMode2D.Impulse ? f / mass : f / mass * Time.deltaTime;
         public void AddTorque(float t) => angularVelocity += t / mass;
         public void MovePosition(Vector2 p) => position = p;
-        /// <summary>Physics units are pixels here: gravity is 9.81 * 100 per second squared.</summary>
+        /// <summary>Velocity is in world units a second; gravity is 9.81 units a second squared.</summary>
         internal void Simulate(float dt)
         {
             if (!simulated || bodyType != RigidbodyType2D.Dynamic) return;
-            velocity += new Vector2(0, -981f * gravityScale * dt);
+            velocity += new Vector2(0, -9.81f * gravityScale * dt);
             transform.position += (Vector3)(velocity * dt);
             transform.Rotate(0, 0, angularVelocity * dt);
         }
@@ -244,13 +244,15 @@ namespace UnityEngine
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     /// <summary>
-    /// One plain rule for the whole game: the screen is 1920x1080 pixels and world units are screen
-    /// pixels with the origin at the screen's centre (a camera's own position shifts it).
+    /// One plain rule for the whole game: the screen is 1920x1080 pixels and the view is 16x9 world
+    /// units (120 pixels a unit) centred on the camera's x and y. Canvases are scaled 0.01, so a
+    /// canvas spans 1600x900 of its own units.
     /// </summary>
     public class Camera : Behaviour
     {
+        public const float PixelsPerUnit = 120f;
         public static Camera main => Player.AllComponents().OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
-        public float orthographicSize { get; set; } = 540;
+        public float orthographicSize { get; set; } = 4.5f;
         public bool orthographic { get; set; } = true;
         public float fieldOfView { get; set; } = 60;
         public float depth { get; set; }
@@ -262,11 +264,11 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         Vector3 Origin => new Vector3(transform.position.x, transform.position.y, 0);
-        public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, p.z) + Origin;
+        public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3((p.x - Screen.width / 2f) / PixelsPerUnit, (p.y - Screen.height / 2f) / PixelsPerUnit, p.z) + Origin;
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             var d = p - Origin;
-            return new Vector3(d.x + Screen.width / 2f, d.y + Screen.height / 2f, p.z);
+            return new Vector3(d.x * PixelsPerUnit + Screen.width / 2f, d.y * PixelsPerUnit + Screen.height / 2f, p.z);
         }
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
         public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
