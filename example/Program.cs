@@ -71,7 +71,9 @@ namespace Example
         {
             var go = Find(name);
             if (go == null) { output.WriteLine("no object: " + name); return; }
-            var cam = Camera.main;
+            // UI is seen through its canvas's camera (the UI camera), the rest through the main camera
+            var canvas = go.GetComponentInParent<Canvas>();
+            var cam = canvas != null ? canvas.worldCamera ?? GameObject.FindWithTag("UICamera")?.GetComponent<Camera>() : Camera.main;
             Input.mousePosition = cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
             Player.Step();
             var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, button = PointerEventData.InputButton.Left, pointerEnter = go, pointerPress = go };

@@ -197,6 +197,10 @@ namespace Example
             normalHit.Link("headShotHitEffectParticlePrefab", Prefab("Scene/Effect")).Link("headShotHitEffectTextPrefab", Prefab("Scene/TalkHeadShotEffect"));
             var doubleShot = Child<TalkDoubleShotAnimation>(effects);
             doubleShot.Link("uiEffectCanvasRect", effects).Link("hitEffectPrefab", Prefab("Scene/Effect")).Link("doubleHitConfettiEffectPrefab", Prefab("Scene/Effect"));
+            var allParent = Child<RectTransform>(doubleShot, "allParent");
+            doubleShot.Link("allParent", allParent.gameObject).Link("doubleShotText", Child<TMPro.TextMeshProUGUI>(allParent, "doubleShotText"));
+            doubleShot.doubleShotText.text = "DOUBLE SHOT!";
+            Deserializer.Fill(doubleShot, allParent);
             click.Link("talkNormalHitAnimation", normalHit).Link("talkDoubleShotAnimation", doubleShot);
 
             var talk = Root<TalkManager>();
@@ -320,6 +324,11 @@ namespace Example
                 t.Link("childRectTransform", child).Link("text", Child<TMPro.TextMeshProUGUI>(child, "text"));
                 t.text.rectTransform.sizeDelta = new Vector2(1200, 60);
                 return t.gameObject;
+            },
+            ["Prefab/talk_damage_obj/damage_ball"] = () =>
+            {
+                var d = Self(Root<TalkDamageObj>(null, typeof(UnityEngine.UI.Image)));
+                return d.Link("selfImage", d.GetComponent<UnityEngine.UI.Image>()).gameObject;
             },
             ["Scene/TalkKeyLockObj"] = () =>
             {

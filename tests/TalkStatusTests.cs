@@ -1,0 +1,123 @@
+using System.Linq;
+using StubEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>What the status upgrades bought on the map change in a talk stage.</summary>
+public class TalkStatusTests : GameTest
+{
+    /// <summary>A talk stage with the initial tutorial and every status tutorial done, statuses given, waited until it runs.</summary>
+    void Stage(int stageId, params PlayerStatusManager.STATUS_TYPE[] statuses) => Stage(stageId, 4.2f, statuses);
+
+    void Stage(int stageId, float wait, params PlayerStatusManager.STATUS_TYPE[] statuses)
+    {
+        Boot("TitleScene");
+        foreach (SaveDataAccessor.TUTORIAL_TYPE t in System.Enum.GetValues(typeof(SaveDataAccessor.TUTORIAL_TYPE)))
+            SaveDataAccessor.SetTutorialDoneFlag(t, true);
+        foreach (var s in statuses) SaveDataAccessor.AddStatusLv(s);
+        TalkManager.playStageId = stageId;
+        Load("TalkScene");
+        Run("wait " + wait);
+    }
+
+    /// <summary>The mouse at a point of the talk canvas (canvas units, 1.2 screen pixels each).</summary>
+    static string Mouse(float x, float y) => "mouse " + (960 + 1.2f * x) + " " + (540 + 1.2f * y);
+
+    /// <summary>Waits out the stage, then reads the score result.</summary>
+    string Result()
+    {
+        Run("wait 12");
+        return Screen;
+    }
+
+    [Fact]
+    public void AHeadShotOnTheFirstCharacterAndADoubleShotOnASharedOneScoreExtra()
+    {
+        Stage(3, PlayerStatusManager.STATUS_TYPE.HEAD_SHOT);
+        Run(Mouse(-180, 210), "wait 0.1", "key Return", "wait 1.5");
+        Assert.NotNull(Object.FindObjectOfType<TalkHeadShotEffect>());
+        Run("key Return", "wait 0.5", Mouse(60, 210), "wait 0.1", "key Return", "wait 2");
+        Assert.Contains("allParent/leftText: ぶどうみかん", Screen);
+        Run("wait 12");
+        Assert.DoesNotContain("allParent", Screen);
+        var result = Result();
+        Assert.Contains("hShotScoreText: 10", result);
+        Assert.Contains("doubleShotScoreText: 50", result);
+        Assert.Contains("findNumText: 3", result);
+    }
+
+    [Fact]
+    public void TimeStopHoldsTheLinesForTheGaugeWithTheDogAndAHitEndsIt()
+    {
+        Stage(1, PlayerStatusManager.STATUS_TYPE.SLOW);
+        var line = Object.FindObjectOfType<TalkTextObj>().selfRectTransform;
+        Input.PressKey(KeyCode.E);
+        Run("wait 0.5");
+        var stopped = line.localPosition;
+        Assert.True(TalkSlowModeManager.Instance.IsSlowModeNow());
+        Assert.Contains("trigger:sit", TalkSlowModeManager.Instance.dogAnimator.calls);
+        Run("wait 1");
+        Assert.Equal(stopped, line.localPosition);
+        Run("wait 1.5");
+        Assert.False(TalkSlowModeManager.Instance.IsSlowModeNow());
+        Input.ReleaseKey(KeyCode.E);
+
+        Stage(1, PlayerStatusManager.STATUS_TYPE.SLOW);
+        Input.PressKey(KeyCode.E);
+        Run("wait 0.2");
+        Assert.True(TalkSlowModeManager.Instance.IsSlowModeNow());
+        Run(Mouse(55, 210), "wait 0.1", "key Return", "wait 1");
+        Assert.False(TalkSlowModeManager.Instance.IsSlowModeNow());
+        Input.ReleaseKey(KeyCode.E);
+        Run("key Return");
+    }
+
+    [Fact]
+    public void FastForwardRunsTheStageFiveTimesFaster()
+    {
+        Stage(1, PlayerStatusManager.STATUS_TYPE.FAST_FORWARD);
+        Run("hold R 0.8");
+        Assert.Contains("みかんもぶどうもあるよ", Screen);
+    }
+
+    [Fact]
+    public void ADamageShotTouchingTheCursorStunsItAndCostsScoreAndLeavesTheScreen()
+    {
+        Stage(4, 0.5f);
+        Run(Mouse(240, 0), "wait 4");
+        Assert.True(TalkCursorObj.Instance.IsInvincible());
+        Run("wait 3");
+        Assert.Null(Object.FindObjectOfType<TalkDamageObj>());
+        var result = Result();
+        Assert.Contains("damageNumText: 1", result);
+        Assert.Contains("damageScoreText: -10", result);
+    }
+
+    [Fact]
+    public void ACoinDropsOnAHitWithTheForceDropFlagAndTouchingItCounts()
+    {
+        Boot("TitleScene");
+        PlayerStatusManager.ExecPlayerStatusUp(PlayerStatusUpMasterManager.Instance.GetAll().Single(m => m.status_type == "COIN_S"));
+        Stage(1);
+        Run(Mouse(55, 210), "wait 0.1", "key Return", "wait 1.5", "key Return");
+        var coin = Object.FindObjectOfType<TalkCoinObj>();
+        Assert.NotNull(coin);
+        for (int i = 0; i < 30 && coin != null; i++)
+        {
+            Input.mousePosition = TalkCursorObj.Instance.canvas.worldCamera.WorldToScreenPoint(coin.transform.position);
+            Player.Step();
+        }
+        Assert.Equal(1, TalkCoinObjManager.Instance.GetEarnCoinSum());
+        Assert.False(SaveDataAccessor.GetCoinForceDropFlag(PlayerStatusManager.STATUS_TYPE.COIN_S));
+    }
+
+    [Fact]
+    public void AShotOnTheKeyClearsTheStageAndStageSelectSavesTheKeyLockClear()
+    {
+        Stage(5, PlayerStatusManager.STATUS_TYPE.KEY_LOCK);
+        Run("wait 0.5", "key Return", "wait 6");
+        Assert.Equal("StageSelectScene", Scene);
+        Run("wait 2");
+        Assert.True(SaveDataAccessor.GetTalkStageKeyLockState(5));
+    }
+}
