@@ -12,14 +12,18 @@ namespace Example
 {
     public static class Game
     {
+        /// <summary>The local stand-in for Imgur's API, started with the first game.</summary>
+        public static ImgurServer Imgur;
+
         /// <summary>Fresh engine, save folder and table, then the boot and the first scene.</summary>
         public static void Start(string dataDir, string scene = "InitScene")
         {
             if (Player.GameAssemblies.Count == 0) Player.GameAssemblies.Add(typeof(StartupInitializer).Assembly);
             Player.Reset(dataDir);
             Scenes.Install();
+            // image uploads go to the local Imgur stand-in unless a setting names another server
             var imgur = Environment.GetEnvironmentVariable("IMGUR_API_URL");
-            if (!string.IsNullOrEmpty(imgur)) ImgurUploader.apiUrl = imgur;
+            ImgurUploader.apiUrl = string.IsNullOrEmpty(imgur) ? (Imgur ??= new ImgurServer()).UploadUrl : imgur;
             Player.Boot(typeof(StartupInitializer).Assembly, scene);
         }
 

@@ -29,6 +29,7 @@ namespace Example
             roots = new List<GameObject>();
             var main = Root<Camera>("Main Camera");
             main.tag = "MainCamera";
+            main.transform.position = new Vector3(0, 0, -10);
             var ui = Root<Camera>("UICamera");
             ui.tag = "UICamera";
             main.gameObject.AddComponent<UniversalAdditionalCameraData>().cameraStack.Add(ui);
@@ -282,6 +283,36 @@ namespace Example
                 }));
             },
             ["TalkScene"] = TalkScene,
+            ["ChapterResultScene"] = () =>
+            {
+                var m = Root<ChapterResultSceneManager>();
+                m.mosaicFontMaterials.AddRange(Enumerable.Range(0, 3).Select(i => new Material { name = "mosaic" + i }));
+                m.brainTextColors.AddRange(new[] { Color.red, Color.green, Color.blue });
+                foreach (var list in new[] { "brainLeftTexts", "brainRightTexts", "brainOutLineTexts", "brainMiddleLineTexts" })
+                    m.Link(list, Enumerable.Range(0, 2).Select(i => Child<TMPro.TextMeshProUGUI>(m, list)).ToList());
+                m.Link("eightAnswerBodyTexts", Enumerable.Range(0, 8).Select(i => Child<TMPro.TextMeshProUGUI>(m, "eightAnswerBody" + i)).ToList());
+                var before = Child<RectTransform>(m, "beforeContentObj");
+                m.Link("beforeContentObj", before.gameObject);
+                var progress = Mouse(Child<ConfigMenu>(before, "beforeProgressButton"));
+                progress.Link("text", Child<UnityEngine.UI.Text>(progress, "text")).text.text = "CHAPTER_RESULT_SEE_RESULT";
+                m.Link("beforeProgressButtonConfigMenu", progress.Link("selfRect", progress.transform));
+                var buttons = Child<RectTransform>(m, "afterCommonButtonsParentRect");
+                m.Link("afterCommonButtonsParentRect", buttons);
+                m.afterCommonButtonsConfigMenus.AddRange(new[] { "CHAPTER_RESULT_SHARE", "CHAPTER_RESULT_NEXT" }.Select(label =>
+                {
+                    var b = Mouse(Child<ConfigMenu>(buttons, label));
+                    b.Link("text", Child<UnityEngine.UI.Text>(b, "text")).text.text = label;
+                    return b.Link("selfRect", b.transform);
+                }));
+                m.Link("afterEffectPrefab", Prefab("Scene/Effect"));
+                foreach (var text in new[] { "clearChapterPreTitleText", "clearChapterTitleText", "clearText", "clearChapterDescText" })
+                    m.Link(text, Child<UnityEngine.UI.Text>(before, text));
+                foreach (var rect in new[] { "lineImageRect", "loadingDoneObjRect", "seeResultButtonParentRect" })
+                    m.Link(rect, Child<RectTransform>(before, rect));
+                m.Link("loadingObj", Child<RectTransform>(before, "loadingObj").gameObject);
+                var words = Root<ChapterResultSceneBgWordManager>().Link("bgTextObjPrefab", Prefab("Scene/TitleBgTextObj"));
+                words.Link("cameraTransform", roots.Single(r => r.name == "Main Camera").transform);
+            },
             ["StoryScene"] = () =>
             {
                 var m = Root<StoryManager>();

@@ -95,9 +95,9 @@ public class OptionsTests : GameTest
         Assert.False(TalkTempMosaicWordList.IsContain("りんご"));
 
         Run("key UpArrow", "key UpArrow", "key UpArrow", "key Return");
-        Assert.True(new[] { "りんご", "みかん", "ぶどう" }.All(SaveDataAccessor.GetWordMosaic));
+        Assert.True(NgWordMasterManager.Instance.GetUniqueDispWordList("ja").All(SaveDataAccessor.GetWordMosaic));
         Run("key DownArrow", "key Return");
-        Assert.False(new[] { "りんご", "みかん", "ぶどう" }.Any(SaveDataAccessor.GetWordMosaic));
+        Assert.DoesNotContain(NgWordMasterManager.Instance.GetUniqueDispWordList("ja"), SaveDataAccessor.GetWordMosaic);
         Run("key DownArrow", "key Return", "wait 0.2");
         Assert.Null(Object.FindObjectOfType<ConfigMosaicCanvas>());
     }

@@ -89,7 +89,8 @@ namespace StubEngine
         {
             var f = SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == field)
                 ?? throw new ArgumentException(c.GetType().Name + " has no serialized field " + field);
-            if (value is IEnumerable e && !(value is string) && f.FieldType != value.GetType())
+            bool listField = f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+            if (listField && value is IEnumerable e && f.FieldType != value.GetType())
             {
                 var list = (IList)Activator.CreateInstance(f.FieldType.IsArray ? typeof(List<>).MakeGenericType(f.FieldType.GetElementType()) : f.FieldType);
                 foreach (var x in e) list.Add(x);
