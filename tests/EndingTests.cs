@@ -1,0 +1,51 @@
+using System.Linq;
+using StubEngine;
+using UnityEngine;
+using Xunit;
+
+public class EndingTests : GameTest
+{
+    void Ending(int no)
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetReadyNormalEndFlag(true);
+        EndingSceneManager.endingNo = no;
+        Load("EndingScene");
+        Run("wait 2.5");
+    }
+
+    [Fact]
+    public void TheEndingIsSavedShowsItsResultAndListAndItsButtonsOpenPagesOrExitToTheTitle()
+    {
+        Ending(3);
+        Assert.True(SaveDataAccessor.GetEndingDoneFlag(3));
+        Assert.Contains("ENDING_PRE_TITLE 3", Screen);
+        Run("key Return", "wait 0.3");
+        Assert.Contains("ENDING_RESULT_ENDING_NO 3", Screen);
+        Run("key Return", "wait 0.3");
+        Assert.Equal(5, Object.FindObjectsOfType<EndingListContainer>().Length);
+
+        Run("key Return", "wait 0.3", "key Return", "key Return", "wait 0.3");
+        Assert.Equal(Define.URL_TWITTER, Player.OpenedUrls.Last());
+        Run("key DownArrow", "key Return", "wait 0.3", "key RightArrow", "key Return", "wait 0.3");
+        Assert.Single(Player.OpenedUrls);
+        Run("key Return", "wait 0.3", "key Return", "key Return", "wait 0.3");
+        Assert.Equal(Define.URL_STORE_PAGE, Player.OpenedUrls.Last());
+
+        Run("key DownArrow", "key Return", "wait 0.3", "key Return", "key Return", "wait 0.3", "key Return", "wait 0.3");
+        Assert.Contains("TUTORIAL_STORY_FAST_FORWARD_1", Screen);
+        Run("key Return", "wait 0.3", "key Return", "wait 4");
+        Assert.Equal("TitleScene", Scene);
+        Assert.False(SaveDataAccessor.GetReadyNormalEndFlag());
+        Assert.True(SaveDataAccessor.GetStorySkipTutorialFlag());
+    }
+
+    [Fact]
+    public void TheStayEndingStartsTheAfterStayEndContents()
+    {
+        Ending(5);
+        Assert.True(SaveDataAccessor.GetEndingDoneFlag(5));
+        Assert.True(SaveDataAccessor.GetAfterStayEndContentsStartFlag());
+        Assert.False(SaveDataAccessor.GetAfterStayEndContentsAllDoneFlag());
+    }
+}
