@@ -114,7 +114,7 @@ namespace Example
         {
             var c = Ui<T>();
             var bg = Child<RectTransform>(c, "bgObj");
-            c.Link("bgObj", bg.gameObject);
+            if (Deserializer.SerializedFields(typeof(T)).Any(f => f.Name == "bgObj")) c.Link("bgObj", bg.gameObject);
             c.Link(contentField, Child<RectTransform>(bg, contentField));
             c.Link(cursorField, Child<RectTransform>(bg, cursorField));
             c.Link("menuObjPrefab", Prefab("Scene/ConfigMenu"));
@@ -173,10 +173,11 @@ namespace Example
         }
 
         /// <summary>
-        /// The talk stage: the cursor first (its Start hides it before TalkManager shows it), then
-        /// the managers. Text, cursor and effects share one canvas space at the origin.
+        /// What the talk stage and the inner world share: the cursor first (its Start hides it
+        /// before a manager shows it), then the shot and effect managers. Text, cursor and effects
+        /// share one canvas space at the origin.
         /// </summary>
-        static void TalkScene()
+        static (RectTransform texts, RectTransform effects, RectTransform cursorRect, Camera uiCamera, TalkNormalHitAnimation normalHit) TalkCommon()
         {
             var common = Root<TalkModeCommonManager>();
             common.cutinMosaicFontMaterials.Add(new Material { name = "cutin_mosaic" });
@@ -203,17 +204,22 @@ namespace Example
             doubleShot.doubleShotText.text = "DOUBLE SHOT!";
             Deserializer.Fill(doubleShot, allParent);
             click.Link("talkNormalHitAnimation", normalHit).Link("talkDoubleShotAnimation", doubleShot);
-
-            var talk = Root<TalkManager>();
-            talk.Link("talkTextPrefab", Prefab("Scene/TalkTextObj")).Link("talkKeyLockPrefab", Prefab("Scene/TalkKeyLockObj"));
-            talk.Link("talkTextObjParentRectTransform", texts);
             Root<TalkHitAnimationClickWaitManager>();
-            Root<TalkTutorialManager>();
-            Root<TalkSlowModeManager>();
             Root<TalkDamageObjManager>().Link("damageObjParentRect", effects).Link("cursorObjRect", cursorRect);
             var coins = Root<TalkCoinObjManager>();
             coins.Link("coinObjPrefab", Prefab("Scene/TalkCoinObj")).Link("coinGetTextObjPrefab", Prefab("Scene/TalkCoinGetTextObj"));
             coins.Link("coinGetEffectPrefab", Prefab("Scene/Effect")).Link("coinObjParentRect", effects).Link("cursorObjRect", cursorRect);
+            return (texts, effects, cursorRect, uiCamera, normalHit);
+        }
+
+        static void TalkScene()
+        {
+            var (texts, _, _, _, _) = TalkCommon();
+            var talk = Root<TalkManager>();
+            talk.Link("talkTextPrefab", Prefab("Scene/TalkTextObj")).Link("talkKeyLockPrefab", Prefab("Scene/TalkKeyLockObj"));
+            talk.Link("talkTextObjParentRectTransform", texts);
+            Root<TalkTutorialManager>();
+            Root<TalkSlowModeManager>();
             var score = Root<TalkScoreResultManager>(null, typeof(Canvas));
             score.Link("particlePrefab", Prefab("Scene/Effect")).Link("historyTextObjPrefab", Prefab("Scene/TalkReultHistoryTextContainer"));
             var scoreBase = Child<RectTransform>(score, "scoreBaseObj");
@@ -226,6 +232,47 @@ namespace Example
             score.resultHeartImageObjList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Image>(scoreBase, "resultHeart" + i).gameObject));
             score.resultHeartRequireScoreTextList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Text>(scoreBase, "resultHeartRequireScore" + i)));
             Deserializer.Fill(score, scoreBase);
+        }
+
+        /// <summary>The inner world: the shared talk objects, the special cursor outside the wall, the story and its pieces.</summary>
+        static void InnerWorldScene()
+        {
+            var (texts, effects, _, uiCamera, normalHit) = TalkCommon();
+            var special = Root<InnerWorldTalkCursorObjSpecial>(null, typeof(Canvas));
+            var specialCursor = Child<RectTransform>(special, "cursor");
+            specialCursor.localPosition = new Vector3(-790, 0);
+            special.Link("canvas", special.GetComponent<Canvas>()).Link("canvasRect", special.transform).Link("cursorObjRect", specialCursor);
+            special.Link("selfRotateAnimation", specialCursor.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>());
+            special.canvas.worldCamera = uiCamera;
+            Root<InnerWorldTalkManager>().Link("talkTextPrefab", Prefab("Scene/TalkTextObj")).Link("talkTextObjParentRectTransform", texts);
+            var npc = Root<InnerWorldNpcTalkAnimationManager>();
+            npc.Link("cursorObj", Self(Child<InnerWorldNpcTalkCursorObj>(effects))).Link("normalHitAnimation", normalHit);
+            npc.Link("textObjPrefab", Prefab("Scene/InnerWorldNpcTalkTextObj")).Link("textObjParentRect", texts);
+            npc.Link("talkArrowObjPrefab", Prefab("Scene/InnerWorldNpcTalkArrowObj")).Link("uiEffectCanvasRect", effects);
+            npc.cursorObj.Link("cursorObjRect", npc.cursorObj.transform);
+            Root<InnerWorldCharacterTextObjManager>().Link("textObjPrefab", Prefab("Scene/InnerWorldCharacterTextObj")).Link("textObjParentRect", texts);
+            Root<InnerWorldCodeTextObjAnimationManager>().Link("codeTextObjPrefab", Prefab("Scene/InnerWorldCodeTextObj")).Link("textObjParentRect", texts);
+            var prompt = Self(Root<InnerWorldPromptWindowObj>(null, typeof(Canvas)));
+            var content = Child<RectTransform>(prompt, "contentNode");
+            prompt.Link("contentNode", content.gameObject).Link("promptTextObjPrefab", Prefab("Scene/InnerWorldPromptTextObj"));
+            prompt.Link("scrollRect", Scroll(content, 600)).Link("textObjParentRect", prompt.scrollRect.content);
+            var bg = Root<InnerWorldTalkBgTextManager>().Link("bgTextObjPrefab", Prefab("Scene/InnerWorldTalkBgTextObj"));
+            bg.Link("cameraTransform", roots.Single(r => r.name == "Main Camera").transform);
+            var select = Root<InnerWorldSpecialStorySelectManager>();
+            select.Link("storySelectPanelPrefab", Prefab("Scene/StorySelectPanel")).Link("uiCanvasRect", texts).Link("uiEffectCanvasRect", effects);
+            select.Link("talkArrowObjPrefab", Prefab("Scene/TalkArrowObj")).Link("innerWorldTalkCursorObjSpecial", special);
+            select.Link("uiCamera", uiCamera).Link("talkNormalHitAnimation", normalHit);
+            Root<StoryManager>();
+        }
+
+        /// <summary>A moving text prefab: the object, a child that turns, the text in the child.</summary>
+        static GameObject TextObj<T>() where T : Component
+        {
+            var t = Self(Root<T>());
+            var child = Child<RectTransform>(t, "child");
+            t.Link("childRectTransform", child).Link("text", Child<TMPro.TextMeshProUGUI>(child, "text"));
+            ((TMPro.TMP_Text)Deserializer.SerializedFields(typeof(T)).Single(f => f.Name == "text").GetValue(t)).rectTransform.sizeDelta = new Vector2(1200, 60);
+            return t.gameObject;
         }
 
         static ConfigMenu CloseMenu(Component parent)
@@ -283,6 +330,7 @@ namespace Example
                 }));
             },
             ["TalkScene"] = TalkScene,
+            ["InnerWorldScene"] = InnerWorldScene,
             ["ChapterResultScene"] = () =>
             {
                 var m = Root<ChapterResultSceneManager>();
@@ -348,18 +396,37 @@ namespace Example
             ["Scene/Effect"] = () => Root<ParticleSystem>("Effect", typeof(ParticleAutoDestroyer)).gameObject,
             ["Scene/TalkArrowObj"] = () => Self(Root<TalkArrowObj>()).gameObject,
             ["Scene/TalkHeadShotEffect"] = () => Root<TalkHeadShotEffect>().gameObject,
-            ["Scene/TalkTextObj"] = () =>
-            {
-                var t = Self(Root<TalkTextObj>());
-                var child = Child<RectTransform>(t, "child");
-                t.Link("childRectTransform", child).Link("text", Child<TMPro.TextMeshProUGUI>(child, "text"));
-                t.text.rectTransform.sizeDelta = new Vector2(1200, 60);
-                return t.gameObject;
-            },
+            ["Scene/TalkTextObj"] = () => TextObj<TalkTextObj>(),
             ["Prefab/talk_damage_obj/damage_ball"] = () =>
             {
                 var d = Self(Root<TalkDamageObj>(null, typeof(UnityEngine.UI.Image)));
                 return d.Link("selfImage", d.GetComponent<UnityEngine.UI.Image>()).gameObject;
+            },
+            ["Scene/InnerWorldNpcTalkTextObj"] = () => TextObj<InnerWorldNpcTalkTextObj>(),
+            ["Scene/InnerWorldCharacterTextObj"] = () => TextObj<InnerWorldCharacterTextObj>(),
+            ["Scene/InnerWorldCodeTextObj"] = () =>
+            {
+                var t = Self(Root<InnerWorldCodeTextObj>());
+                var child = Child<RectTransform>(t, "child");
+                return t.Link("childRectTransform", child).Link("text", Child<UnityEngine.UI.Text>(child, "text")).gameObject;
+            },
+            ["Scene/InnerWorldNpcTalkArrowObj"] = () => Self(Root<InnerWorldNpcTalkArrowObj>()).gameObject,
+            ["Scene/InnerWorldPromptTextObj"] = () => Root<InnerWorldPromptTextObj>().gameObject,
+            ["Scene/InnerWorldTalkBgTextObj"] = () => Root<InnerWorldTalkBgTextObj>().gameObject,
+            ["Scene/StorySelectPanel"] = () =>
+            {
+                var p = Root<StorySelectPanel>();
+                var baseObj = Child<RectTransform>(p, "baseObj");
+                p.Link("baseObj", baseObj.gameObject).Link("buttonContainerRect", Child<RectTransform>(baseObj, "buttonContainer", typeof(UnityEngine.UI.VerticalLayoutGroup)));
+                p.buttonContainerRect.GetComponent<UnityEngine.UI.VerticalLayoutGroup>().spacing = 20;
+                return p.Link("buttonPrefab", Prefab("Scene/StorySelectPanelButton")).gameObject;
+            },
+            ["Scene/StorySelectPanelButton"] = () =>
+            {
+                var b = Self(Mouse(Root<StorySelectPanelButton>()));
+                b.selfRectTransform.sizeDelta = new Vector2(400, 80);
+                b.Link("text", Child<TMPro.TextMeshProUGUI>(b, "text")).text.rectTransform.sizeDelta = new Vector2(400, 60);
+                return b.gameObject;
             },
             ["Scene/TalkKeyLockObj"] = () =>
             {

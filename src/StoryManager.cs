@@ -16,7 +16,11 @@ using UnityEngine.UI;
 ///    pc before|ready 前回の最大ステージ数 最大ステージ数 / pc exec / pc min|max|wait 進捗% / pc warning / pc hide,
 ///    letter show|hide, mail show|hide, think init|show キャラ番号|hide, cutin 単語|hide,
 ///    input name|ngword, flag ready_normal_end|ready_together_end|inner_world|sp 名前|after_stay_end_progress|after_stay_end_done,
-///    battle ステージID, ending エンディング番号
+///    battle ステージID, ending エンディング番号,
+///    (異世界) inner_talk ステージID, npc_shot ステージID, chara_text ステージID 文言|hide, code_rain ステージID|hide,
+///    prompt 文言|hide|reset|warning on/off, bg special|exit|exit_center|exit_together,
+///    select ボタン文言,表示語@単語,飛び先ラベル,ボタン文言,表示語@単語,飛び先ラベル,破壊時の飛び先ラベル
+///    (飛び先は label 列にその名前を持つ行)
 /// 最後の行まで進むと、ステージセレクトに再生したストーリーとして戻る(異世界フラグが立っていれば異世界へ)
 /// </summary>
 public class StoryManager : MonoBehaviour
@@ -297,11 +301,109 @@ public class StoryManager : MonoBehaviour
                 });
                 break;
 
+            case "inner_talk":
+                InnerWorldTalkManager.Instance.StartStage(int.Parse(arg0));
+                break;
+
+            case "npc_shot":
+                InnerWorldNpcTalkAnimationManager.Instance.PlayAnimation(int.Parse(arg0), next);
+                break;
+
+            case "chara_text":
+                if (arg0 == "hide")
+                {
+                    InnerWorldCharacterTextObjManager.Instance.HideCurrentTextObj();
+                }
+                else
+                {
+                    InnerWorldCharacterTextObjManager.Instance.AddText(int.Parse(arg0), string.Join(" ", args.Skip(1)));
+                }
+                next();
+                break;
+
+            case "code_rain":
+                if (arg0 == "hide")
+                {
+                    InnerWorldCodeTextObjAnimationManager.Instance.HideAllObj();
+                }
+                else
+                {
+                    InnerWorldCodeTextObjAnimationManager.Instance.PlayAnimation(int.Parse(arg0));
+                }
+                next();
+                break;
+
+            case "prompt":
+                ExecPromptCommand(args, next);
+                break;
+
+            case "bg":
+                switch (arg0)
+                {
+                    case "special":
+                        InnerWorldTalkBgTextManager.Instance.PlaySpecialAnimation(next);
+                        break;
+                    case "exit_center":
+                        // この演出は終わりを通知しないので、始めたらすぐ次へ進む
+                        InnerWorldTalkBgTextManager.Instance.PlayCenterCharaExitAnimation();
+                        next();
+                        break;
+                    case "exit_together":
+                        InnerWorldTalkBgTextManager.Instance.PlayExitAnimationTogether(next);
+                        break;
+                    default:
+                        InnerWorldTalkBgTextManager.Instance.PlayExitAnimation(next);
+                        break;
+                }
+                break;
+
+            case "select":
+                InnerWorldSpecialStorySelectManager.Instance.ShowSpecialStorySelectWindow(string.Join(" ", args), JumpToLabel);
+                break;
+
             default:
                 Debug.LogError(string.Format("story_id:{0} 不明な命令 {1}", _storyId, command));
                 next();
                 break;
         }
+    }
+
+    private void ExecPromptCommand(string[] args, Action next)
+    {
+        var window = InnerWorldPromptWindowObj.Instance;
+        switch (args.Length > 0 ? args[0] : "")
+        {
+            case "hide":
+                window.Hide();
+                next();
+                break;
+            case "reset":
+                window.Reset();
+                next();
+                break;
+            case "warning":
+                window.SetWarningCover(args[1] == "on");
+                next();
+                break;
+            default:
+                window.AddText(string.Join(" ", args), next);
+                break;
+        }
+    }
+
+    // label 列が一致する行から再生を続ける
+    private void JumpToLabel(string label)
+    {
+        int index = _rows.FindIndex(x => x.label == label);
+        if (index < 0)
+        {
+            Debug.LogError(string.Format("story_id:{0} ラベル {1} がありません", _storyId, label));
+            PlayNextRow();
+            return;
+        }
+
+        _rowIndex = index - 1;
+        PlayNextRow();
     }
 
     private void ExecPcCommand(string[] args, Action next)

@@ -1,0 +1,117 @@
+using System.Linq;
+using StubEngine;
+using UnityEngine;
+using Xunit;
+
+public class InnerWorldTests : GameTest
+{
+    /// <summary>The inner world at the given story progress (story 1001 + progress), entered from the title's Continue.</summary>
+    void Enter(int progress)
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetStoryDoneFlag(1);
+        SaveDataAccessor.SetInnerSystemWorld(true);
+        SaveDataAccessor.SetInnerWorldStoryProgress(progress);
+        Load("TitleScene");
+        Run("wait 1", "key Return", "wait 3");
+    }
+
+    /// <summary>The screen without the drifting background words.</summary>
+    string Story => string.Join("\n", Screen.Split('\n').Where(l => !l.StartsWith("InnerWorldTalkBgTextObj")));
+
+    static string Mouse(float x, float y) => "mouse " + (960 + 1.2f * x) + " " + (540 + 1.2f * y);
+
+    [Fact]
+    public void ContinueInTheInnerWorldPlaysTheStoryAtTheSavedProgressWithItsLinesCodeAndPrompt()
+    {
+        Enter(0);
+        Assert.Equal("InnerWorldScene", Scene);
+        Assert.Contains("bodyText: ここはどこ？", Story);
+        Run("key Return", "wait 0.8");
+        Assert.Contains("text: だれかいる", Story);
+        Assert.Contains("text: 0101", Story);
+        Assert.DoesNotContain("system start", Story);
+        Run("hold R 0.05");
+        Assert.Contains("InnerWorldPromptTextObj(Clone)/text: system start", Story);
+        Run("wait 3");
+        Assert.DoesNotContain("だれかいる", Story);
+        Assert.Equal(1, SaveDataAccessor.GetInnerWorldStoryProgress());
+    }
+
+    [Fact]
+    public void TheInnerWorldTalkStageEndsWhenEveryLineIsBrokenAndTheStoryGoesOn()
+    {
+        Enter(1);
+        Run("wait 2");
+        Assert.Contains("りんごがおちる", Story);
+        Run(Mouse(-140, 110), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1");
+        Assert.DoesNotContain("りんごがおちる", Story);
+        Run(Mouse(-140, -90), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 2");
+        Assert.Contains("bodyText: ぜんぶおちた。", Story);
+        Assert.Equal(1, SaveDataAccessor.GetTalkWordHitCountListOrderByCount().Single(k => k.Key == "みかん").Value);
+    }
+
+    [Fact]
+    public void TheNpcShootsThePlayersNgWordMatchedByItsPinyin()
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetPlayerInputNgWord("葡萄");
+        Enter(2);
+        Run("wait 7");
+        Assert.Contains("text: 葡萄", Story);
+        Assert.Contains("TalkNormalHitAnimation/text: ぶどう", Story);
+        Run("key Return", "wait 2");
+        Assert.Contains("bodyText: うたれた。", Story);
+    }
+
+    [Fact]
+    public void TheBackgroundWordsSpecialAndExitAnimationsCallBack()
+    {
+        Enter(3);
+        Assert.Equal(14, Object.FindObjectOfType<InnerWorldTalkBgTextManager>().additionalObjParent.childCount);
+        Run("wait 52");
+        Assert.Equal(0, Object.FindObjectOfType<InnerWorldTalkBgTextManager>().additionalObjParent.childCount);
+        Run("wait 52");
+        Assert.Equal(4, SaveDataAccessor.GetInnerWorldStoryProgress());
+    }
+
+    [Fact]
+    public void TheSpecialChoiceContinuesAtTheChosenLabelOrAtTheBreakLabelAfterBothWordsAreShot()
+    {
+        Enter(4);
+        Run("wait 0.5", "key DownArrow", "key Return", "wait 0.5");
+        Assert.Contains("bodyText: のこる。", Story);
+
+        Enter(4);
+        Run("wait 0.5", "hold RightArrow 4");
+        Assert.True(Object.FindObjectOfType<InnerWorldTalkCursorObjSpecial>().cursorObjRect.localPosition.x > -760);
+        Run(Mouse(-146, 62), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1.5");
+        Run(Mouse(-146, -38), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1.5");
+        Assert.Contains("bodyText: かべをこわした。", Story);
+    }
+
+    [Fact]
+    public void TheSpecialBattleWonLeadsToStory1016AndGivenUpTo1017InTheInnerWorld()
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetInnerSystemWorld(true);
+        foreach (SaveDataAccessor.TUTORIAL_TYPE t in System.Enum.GetValues(typeof(SaveDataAccessor.TUTORIAL_TYPE)))
+            SaveDataAccessor.SetTutorialDoneFlag(t, true);
+        StoryManager.playStoryId = 105;
+        Load("StoryScene");
+        Run("wait 2");
+        Assert.Equal("TalkScene", Scene);
+        Assert.True(TalkModeCommonManager._isInnerWorldSpecialTalkBattle);
+        Run("wait 2.5", Mouse(-140, 210), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 12", "key Return", "wait 0.5", "key Return", "wait 3");
+        Assert.Equal("InnerWorldScene", Scene);
+        Assert.Equal(1016, StoryManager.playStoryId);
+        Assert.Contains("bodyText: かった。", Story);
+
+        StoryManager.playStoryId = 105;
+        Load("StoryScene");
+        Run("wait 4.5", "wait 12", "key Return", "wait 0.5", "key Return", "wait 1");
+        Run("key DownArrow", "key Return", "wait 0.5", "key Return", "key Return", "wait 3");
+        Assert.Equal(1017, StoryManager.playStoryId);
+        Assert.Contains("bodyText: まけた。", Story);
+    }
+}
