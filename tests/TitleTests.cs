@@ -65,4 +65,30 @@ public class TitleTests : GameTest
         Assert.Equal(3, SaveDataAccessor.GetConfigValue(ConfigCanvas.CONFIG_TYPE.SE));
         Assert.NotNull(Object.FindObjectOfType<ConfigDifficultyCanvas>());
     }
+
+    [Fact]
+    public void ContinueRoutesFollowTheSaveAndAPendingEndingAsksThenStartsItsStory()
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetStoryDoneFlag(1);
+        Load("TitleScene");
+        Run("wait 0.5", "key Return", "wait 3");
+        Assert.Equal("StageSelectScene", Scene);
+
+        SaveDataAccessor.SetInnerSystemWorld(true);
+        Load("TitleScene");
+        Run("wait 0.5", "key Return", "wait 3");
+        Assert.Equal("InnerWorldScene", Scene);
+
+        SaveDataAccessor.SetInnerSystemWorld(false);
+        SaveDataAccessor.SetReadyTogetherEndFlag(true);
+        Load("TitleScene");
+        Run("wait 0.5");
+        Assert.Contains("ゲーム終了？", Screen);
+        Assert.Contains("title_voice_bug", Se);
+        Assert.True(Object.FindObjectsOfType<TitleSelectPanelButton>().Single(b => b.name == "TitleSelectPanelButton1").IsDisabled());
+        Run("wait 1", "key Return", "wait 3");
+        Assert.Equal("StoryScene", Scene);
+        Assert.Equal(10002, StoryManager.playStoryId);
+    }
 }
