@@ -55,6 +55,7 @@ namespace Example
                         break;
                     }
                 case "click": Click(arg, output); break;
+                case "type": Input.TypeText(arg); Player.Step(); break;
                 case "wait": Player.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "gui": Player.PendingGuiLabel = arg; Player.Step(); break;
                 case "screen": foreach (var s in ScreenLines()) output.WriteLine(s); break;

@@ -457,6 +457,28 @@ namespace Example
                 var think = Root<StoryCharacterThinkObj>();
                 return think.Link("charaImages", Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Image>(think, "chara" + i))).gameObject;
             },
+            ["Prefab/ui/LetterInputDialog"] = () =>
+            {
+                var d = Ui<LetterInputDialog>();
+                var nameBase = Child<RectTransform>(d, "nameBase");
+                d.Link("nameBaseRect", nameBase).Link("nameText", Child<UnityEngine.UI.Text>(nameBase, "nameText"));
+                d.Link("spButtonTextList", Enumerable.Range(0, 2).Select(i => Child<UnityEngine.UI.Text>(d, "spButtonText" + i)).ToList());
+                d.Link("spButtonRectList", d.spButtonTextList.Select(t => t.rectTransform).ToList());
+                foreach (var button in new[] { "decideButton", "deleteButton" })
+                {
+                    var detection = Child<MouseEventDetection>(d, button, typeof(UnityEngine.UI.Image));
+                    d.Link(button + "Rect", detection.transform).Link(button + "MouseEventDetection", detection);
+                }
+                d.Link("bgImageMouseEventDetection", Child<MouseEventDetection>(d, "bgImage", typeof(UnityEngine.UI.Image)));
+                var overlay = Child<LetterInputOverlayDialog>(d);
+                var buttonParent = Child<RectTransform>(overlay, "buttonParent");
+                overlay.Link("buttonParent", buttonParent.gameObject).Link("dialogButtons", new[] { DialogButton(buttonParent, "Yes"), DialogButton(buttonParent, "No") });
+                var bg = Child<UnityEngine.UI.Image>(overlay, "bgImage");
+                overlay.Link("bgImage", bg).Link("bodyText", Child<UnityEngine.UI.Text>(bg, "bodyText"));
+                buttonParent.SetParent(bg.transform, false);
+                d.Link("letterInputOverlayDialog", overlay).Link("letterInputSpecialAnimation", Child<LetterInputSpecialAnimation>(d));
+                return d.gameObject;
+            },
             ["Prefab/ui/DefaultDialog"] = () => Ui<DefaultDialog>().gameObject,
             ["Prefab/ui/TitleBodyDialog"] = () => Ui<TitleBodyDialog>().gameObject,
             ["Prefab/ui/PopUpDialog"] = () => Ui<PopUpDialog>().gameObject,

@@ -492,23 +492,42 @@ public class StoryManager : MonoBehaviour
         }
     }
 
-    // 名前(name)またはNGワード(ngword)を入力させて保存する
+    // 名前(name)またはNGワード(ngword)を入力させ、確認してから保存する
     private void ShowLetterInput(string target, Action next)
     {
         var dialog = LetterInputDialog.CreateInstance();
         dialog.Show(LetterInputDialog.LETTER_TYPE.JA_HIRAGANA, (inputText) =>
         {
-            if (target == "ngword")
+            // NGワードは単語リストにある読みのものだけ受け付ける
+            if (target == "ngword" && NgWordMasterManager.Instance.GetFromWord(inputText) == null)
             {
-                SaveDataAccessor.SetPlayerInputNgWord(inputText);
-            }
-            else
-            {
-                SaveDataAccessor.SetPlayerName(inputText);
+                dialog.ShowAlertDialog(StringMasterManager.Instance.Get("STORY_INPUT_NG_WORD_NOT_FOUND"), () =>
+                {
+                    dialog.SetState(LetterInputDialog.STATE.LETTER_SELECT);
+                });
+                return;
             }
 
-            dialog.Hide();
-            next();
+            dialog.ShowConfirmDialog(StringMasterManager.Instance.Get("STORY_INPUT_CONFIRM", inputText), (isYes) =>
+            {
+                if (!isYes)
+                {
+                    dialog.SetState(LetterInputDialog.STATE.LETTER_SELECT);
+                    return;
+                }
+
+                if (target == "ngword")
+                {
+                    SaveDataAccessor.SetPlayerInputNgWord(inputText);
+                }
+                else
+                {
+                    SaveDataAccessor.SetPlayerName(inputText);
+                }
+
+                dialog.Hide();
+                next();
+            });
         });
     }
 

@@ -90,6 +90,10 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
         public static Vector3 mousePosition { get; set; }
+        /// <summary>The characters typed this frame.</summary>
+        public static string inputString { get; private set; } = "";
+        /// <summary>Driver: characters typed in the next frame.</summary>
+        public static void TypeText(string text) => inputString = text;
         public static Vector2 mouseScrollDelta { get; set; }
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
@@ -112,6 +116,7 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             down.Clear(); up.Clear();
+            inputString = "";
             for (int i = 0; i < 3; i++) { mouseDown[i] = false; mouseUp[i] = false; }
             mouseScrollDelta = Vector2.zero;
         }
