@@ -60,7 +60,7 @@ namespace Example
                 case "gui": Player.PendingGuiLabel = arg; Player.Step(); break;
                 case "screen": foreach (var s in ScreenLines()) output.WriteLine(s); break;
                 case "log": foreach (var l in Player.Logs) output.WriteLine("[" + l.type + "] " + l.message); break;
-                case "quit": return false;
+                case "quit": Player.Quit(); return false;
                 default: output.WriteLine("unknown command: " + parts[0]); break;
             }
             }
@@ -147,7 +147,7 @@ namespace Example
             while ((line = Console.ReadLine()) != null)
             {
                 if (!Execute(line, Console.Out)) break;
-                if (Player.QuitRequested) break;
+                if (Player.QuitRequested) { Player.Quit(); break; }
             }
         }
     }

@@ -34,6 +34,7 @@ namespace Example
             ui.tag = "UICamera";
             main.gameObject.AddComponent<UniversalAdditionalCameraData>().cameraStack.Add(ui);
             Root<EventSystem>("EventSystem");
+            Root<DebugManager>();
             build();
             Deserializer.FillAll(roots);
             ScaleCanvases(roots);
@@ -330,6 +331,27 @@ namespace Example
                 }));
             },
             ["TalkScene"] = TalkScene,
+            // test scenes
+            ["TestSceneManager"] = () => Root<TestSceneManager>(),
+            ["TestSceneManager2"] = () =>
+            {
+                var m = Root<TestSceneManager2>();
+                m.Link("particleObjList", new[] { Child<ParticleSystem>(m, "particle").gameObject });
+            },
+            ["TestSceneManager3"] = () => Root<TestSceneManager3>(),
+            ["TestCoin"] = () => Root<TestCoin>().Link("target", Root<RectTransform>("Coin", typeof(Canvas))),
+            ["TestShake"] = () => Root<TestShake>().Link("cameraTransform", roots.Single(r => r.name == "Main Camera").transform),
+            ["TestShare"] = () => Root<TestShare>(),
+            ["TestTMP"] = () =>
+            {
+                var t = Root<TestTMP>(null, typeof(TMPro.TextMeshProUGUI));
+                t.GetComponent<TMPro.TextMeshProUGUI>().rectTransform.sizeDelta = new Vector2(400, 60);
+                t.GetComponent<TMPro.TextMeshProUGUI>().text = "あいうえおかきくけこ";
+                t.Link("canvas", t.gameObject.AddComponent<Canvas>()).canvas.worldCamera = roots.Single(r => r.name == "UICamera").GetComponent<Camera>();
+            },
+            ["Test3DMotion"] = () => Root<Test3DMotion>(),
+            ["TestInput"] = () => Root<TestInput>(),
+            ["TestChapterResult"] = () => Root<TestChapterResult>().Link("effectPrefab1", Prefab("Scene/Effect")),
             ["InnerWorldScene"] = InnerWorldScene,
             ["ChapterResultScene"] = () =>
             {

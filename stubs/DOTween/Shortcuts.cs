@@ -87,7 +87,7 @@ namespace DG.Tweening
         {
             Vector3 origin = default;
             return Make<Vector3, Vector3, VectorOptions>(() => origin = t.localPosition, v => t.localPosition = v, Vector3.zero, d, t, s => s,
-                (a, b, u) => u >= 1 ? origin : origin + Vector3.Scale(strength, new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0)) * (fadeOut ? 1 - u : 1));
+                (a, b, u) => u >= 1 ? origin : origin + Vector3.Scale(strength, new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))) * (fadeOut ? 1 - u : 1));
         }
         public static Tweener DOPunchPosition(this Transform t, Vector3 punch, float d, int vibrato = 10, float elasticity = 1, bool snapping = false)
         {

@@ -54,6 +54,9 @@ namespace StubEngine
             Input.Reset();
             DG.Tweening.DOTween.ResetAll();
             Application.persistentDataPathValue = dataPath;
+            SceneManager.ClearSceneLoaded();
+            Steamworks.SteamUserStats.Achievements.Clear();
+            SteamManager.Initialized = false;
             PlayerPrefs.Reload();
             ResetStatics();
         }
@@ -505,6 +508,12 @@ namespace StubEngine
         {
             int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
             for (int i = 0; i < frames; i++) Step();
+        }
+
+        /// <summary>The player quits: every active behaviour gets OnApplicationQuit.</summary>
+        public static void Quit()
+        {
+            foreach (var c in AllComponents().Where(c => c is MonoBehaviour && Alive(c)).ToList()) Send(c, "OnApplicationQuit");
         }
 
         public static bool HasError => Logs.Any(l => l.type == LogType.Error || l.type == LogType.Exception || l.type == LogType.Assert);

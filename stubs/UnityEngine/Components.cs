@@ -328,6 +328,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        internal static void ClearSceneLoaded() => sceneLoaded = null;
         internal static void RaiseSceneLoaded(string name)
         {
             var h = sceneLoaded;

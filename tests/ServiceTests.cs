@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Steamworks;
+using StubEngine;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+public class ServiceTests : GameTest
+{
+    [Fact]
+    public void AnAchievementIsSavedOnceReachesSteamOnlyOnSteamAndSavedOnesAreReplayed()
+    {
+        Boot("TitleScene");
+        AchievementManager.SetAchievement(AchievementManager.ACHIEVEMENT.FIRST_SHOT);
+        Assert.True(SaveDataAccessor.GetAchievementDoneFlag(AchievementManager.ACHIEVEMENT.FIRST_SHOT));
+        Assert.Empty(SteamUserStats.Achievements);
+
+        Boot("InitScene");
+        Define.platform = Define.PLATFORM.Steam;
+        SteamManager.Initialized = true;
+        AchievementManager.SetAllEarnedAchievement();
+        AchievementManager.SetAchievement(AchievementManager.ACHIEVEMENT.FIRST_SHOT);
+        Assert.Equal(new[] { "FIRST_SHOT" }, SteamUserStats.Achievements);
+        Assert.True(SteamUserStats.StoreCount > 0);
+    }
+
+    [Fact]
+    public void PlayTimeCountsOnFromTheSavedTimeAndIsSavedOnSceneLoads()
+    {
+        Boot("InitScene");
+        SaveDataAccessor.SetPlayTimeSec(100);
+        Load("TitleScene");
+        Run("wait 2");
+        Load("TitleScene");
+        Assert.InRange(SaveDataAccessor.GetPlayTimeSec(), 101, 103);
+        Assert.True(PlayTimeTracker.Instance.IsAlreadyStartCount());
+    }
+
+    [Serializable]
+    public class Settings { public string name; public int level; }
+
+    [Fact]
+    public void PlayerPrefsWrapperKeepsEachKindOfValueThroughTheSaveFile()
+    {
+        Boot("TitleScene");
+        PlayerPrefsWrapper.SetInt("i", 3);
+        PlayerPrefsWrapper.IncrementInt("i");
+        PlayerPrefsWrapper.SetFloat("f", 1.5f);
+        PlayerPrefsWrapper.SetString("s", "りんご");
+        PlayerPrefsWrapper.SetBool("b", true);
+        PlayerPrefsWrapper.SetDateNow("d");
+        PlayerPrefsWrapper.SetList("l", new List<int> { 1, 2 });
+        PlayerPrefsWrapper.SetDict("m", new Dictionary<string, int> { ["a"] = 1 });
+        PlayerPrefsWrapper.SetClass("c", new Settings { name = "x", level = 2 });
+        PlayerPrefsWrapper.Save();
+
+        Boot("TitleScene");
+        Assert.Equal(4, PlayerPrefsWrapper.GetInt("i"));
+        Assert.Equal(1.5f, PlayerPrefsWrapper.GetFloat("f"));
+        Assert.Equal("りんご", PlayerPrefsWrapper.GetString("s"));
+        Assert.True(PlayerPrefsWrapper.GetBool("b"));
+        Assert.InRange(PlayerPrefsWrapper.GetPassedSec("d"), 0, 60);
+        Assert.Equal(new List<int> { 1, 2 }, PlayerPrefsWrapper.GetList<int>("l"));
+        Assert.Equal(1, PlayerPrefsWrapper.GetDict<string, int>("m")["a"]);
+        Assert.Equal(2, PlayerPrefsWrapper.GetClass<Settings>("c").level);
+        PlayerPrefsWrapper.DeleteAll();
+        Assert.False(PlayerPrefsWrapper.HasKey("i"));
+    }
+
+    [Fact]
+    public void TheDebugMenuButtonsDoWhatTheySay()
+    {
+        Boot("TitleScene");
+        Define.DEBUG_MODE = true;
+        Define.SHOW_DEBUG_GUI = true;
+        Run("gui Swap Ready Normal End", "wait 0.5");
+        Assert.True(SaveDataAccessor.GetReadyNormalEndFlag());
+        Run("gui Debug Player Name", "wait 0.5");
+        Assert.Equal("アメリカザリガニ", SaveDataAccessor.GetPlayerName());
+        Run("gui Story Condition Force Clear: OFF");
+        Assert.True(StoryManager.debugClearAllConditions);
+
+        StoryManager.playStoryId = 1;
+        Load("StoryScene");
+        Run("wait 1", "gui SKIP", "wait 1");
+        Assert.Equal("StageSelectScene", Scene);
+
+        Define.SHOW_DEBUG_GUI = false;
+        Define.SHOW_DEBUG_TITLE_SPECIAL_GUI = true;
+        Load("TitleScene");
+        Run("wait 0.5", "gui デバッグ用　セーブデータ変更", "wait 0.3", "key Return", "key Return", "wait 0.3", "key Return", "wait 0.5");
+        Assert.True(SaveDataAccessor.GetStoryDoneFlag(1));
+        Assert.True(SaveDataAccessor.GetReadyNormalEndFlag());
+        Assert.Equal("ななし", SaveDataAccessor.GetPlayerName());
+    }
+
+    [Fact]
+    public void TheTestScenesLoadAndReactToDecideOrClick()
+    {
+        Boot("TestSceneManager");
+        Run("key Return", "wait 1");
+        Boot("TestSceneManager2");
+        Run("key Return", "wait 1");
+        Boot("TestSceneManager3");
+        Run("wait 0.5", "type 太郎", "key Return", "wait 10");
+        Assert.NotNull(Object.FindObjectOfType<LetterInputDialog>());
+        Boot("TestCoin");
+        Run("wait 1");
+        Assert.True(GameObject.Find("Coin").transform.localPosition.y > -450);
+        Boot("TestShake");
+        Run("key Return", "wait 0.1");
+        Assert.NotEqual(-10f, Camera.main.transform.position.z);
+        Boot("TestShare");
+        Run("key Return", "wait 1");
+        Assert.StartsWith("http://twitter.com/intent/tweet?text=", Player.OpenedUrls.Single());
+        Boot("TestTMP");
+        Run("mouse " + (960 + 1.2f * (-200 + 36 * 6.5f)) + " " + (540 + 1.2f * 12f), "click TestTMP");
+        Assert.Contains(Player.Logs, l => l.message == "かきくにヒット");
+        Boot("Test3DMotion");
+        Run("key UpArrow");
+        Assert.Contains("trigger:walk", Object.FindObjectOfType<Test3DMotion>().animator.calls);
+        Boot("TestInput");
+        Boot("TestChapterResult");
+        Run("click TestChapterResult", "wait 3");
+        Assert.Contains("CHAPTER_RESULT_TITLE_PREDICT_COLOR あなた…", Screen);
+        Player.Logs.Clear();
+    }
+}
