@@ -61,12 +61,13 @@ public class ResultTests : GameTest
     public void ShareUploadsTheScreenAndOpensTheTweetWithTheImageLinkAndAFailedUploadShowsTheError()
     {
         ChapterResult(1);
+        var uploads = Game.Imgur.Images.Count;
         Run("wait 15", "key Return", "wait 0.5", "key Return", "wait 0.3", "key Return", "key Return", "wait 0.5");
         var url = Player.OpenedUrls.Single();
         Assert.StartsWith("http://twitter.com/intent/tweet?text=", url);
         Assert.Contains(System.Uri.EscapeDataString("ななしさんの結果は"), url);
         Assert.Contains(System.Uri.EscapeDataString(Game.Imgur.BaseUrl + "i/"), url);
-        Assert.Single(Game.Imgur.Images);
+        Assert.Equal(uploads + 1, Game.Imgur.Images.Count);
 
         Game.Imgur.FailWithStatus = 500;
         try
