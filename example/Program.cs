@@ -81,7 +81,7 @@ namespace Example
             var cam = canvas != null ? canvas.worldCamera ?? GameObject.FindWithTag("UICamera")?.GetComponent<Camera>() : Camera.main;
             Input.mousePosition = cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
             Player.Step();
-            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, button = PointerEventData.InputButton.Left, pointerEnter = go, pointerPress = go };
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
             Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
             Input.PressMouse(0);
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));

@@ -19,8 +19,6 @@ namespace StubEngine
             [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image),
             [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image),
             [typeof(Renderer)] = typeof(MeshRenderer),
-            [typeof(Behaviour)] = typeof(MonoBehaviour),
-            [typeof(Collider2D)] = typeof(BoxCollider2D),
         };
 
         public static IEnumerable<FieldInfo> SerializedFields(Type type)

@@ -19,11 +19,7 @@ namespace UnityEngine
     {
         public int width { get; protected set; } = 1;
         public int height { get; protected set; } = 1;
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public class Texture2D : Texture
     {
@@ -31,10 +27,6 @@ namespace UnityEngine
         public Texture2D() : this(1, 1) { }
         public Texture2D(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
         public Texture2D(int w, int h, TextureFormat f, bool mipChain) : this(w, h) { }
-        public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public void SetPixels(Color[] c) => pixels = (Color[])c.Clone();
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
         /// <summary>An uncompressed image: width, height (4 bytes each) and RGBA bytes.</summary>
@@ -57,29 +49,13 @@ namespace UnityEngine
         public Rect rect => new Rect(0, 0, 100, 100);
         public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) => new Sprite { name = t?.name ?? "" };
     }
-    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
     public class Material : Object
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public Material() { }
-        public Material(Shader s) { shader = s; }
-        public Material(Material m) { name = m.name; shader = m.shader; foreach (var kv in m.props) props[kv.Key] = kv.Value; }
-        public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public void SetFloat(string n, float v) => props[n] = v;
-        public float GetFloat(string n) => props.TryGetValue(n, out var v) ? (float)v : 0;
-        public void SetColor(string n, Color v) => props[n] = v;
-        public Color GetColor(string n) => props.TryGetValue(n, out var v) ? (Color)v : Color.white;
         public void SetTextureOffset(string n, Vector2 v) => props[n + "_ST"] = v;
-        public Vector2 GetTextureOffset(string n) => props.TryGetValue(n + "_ST", out var v) ? (Vector2)v : Vector2.zero;
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public void SetInt(string n, int v) => props[n] = v;
-        public void EnableKeyword(string k) { }
-        public void DisableKeyword(string k) { }
     }
     public class Font : Object { }
     public class AudioClip : Object { public float length { get; set; } = 1f; }
-    public class Mesh : Object { }
 
     public class AudioSource : Behaviour
     {
@@ -94,7 +70,6 @@ namespace UnityEngine
         /// <summary>Every clip asked for, with its volume (PlayOneShot and Play), in order.</summary>
         public readonly List<(string clip, float volume)> played = new List<(string, float)>();
         public void Play() { isPlaying = clip != null; if (clip != null) played.Add((clip.name, volume)); }
-        public void PlayDelayed(float d) => Play();
         public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float v) { if (c != null) played.Add((c.name, v * volume)); }
         public void Stop() => isPlaying = false;
@@ -121,107 +96,40 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
     }
-    public class LineRenderer : Renderer { }
 
-    /// <summary>Plays on creation; a non-looping system is alive for its duration (1 s) after Play.</summary>
+    /// <summary>Plays on creation and is alive for its duration (1 s) after Play.</summary>
     public class ParticleSystem : Component
     {
         float playTime = Time.time;
         bool playing = true;
-        public bool isPlaying => playing && (mainLoop || Time.time - playTime < 1f);
-        internal bool mainLoop;
-        public bool isStopped => !isPlaying;
-        public int playCount { get; private set; }
-        public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule();
-        public void Play() => Play(true);
-        public void Play(bool withChildren) { playing = true; playTime = Time.time; playCount++; }
+        public void Play() { playing = true; playTime = Time.time; }
         public void Stop() => playing = false;
-        public void Stop(bool withChildren) => playing = false;
-        public void Stop(bool withChildren, ParticleSystemStopBehavior b) => playing = false;
-        public void Pause() => playing = false;
-        public void Clear() { }
-        public void Emit(int count) => playCount++;
-        public bool IsAlive() => isPlaying;
-        public float simulationSpeedValue = 1f;
-        public struct MainModule
-        {
-            readonly ParticleSystem ps;
-            internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float simulationSpeed { get => ps.simulationSpeedValue; set => ps.simulationSpeedValue = value; }
-            public MinMaxGradient startColor { get; set; }
-            public float duration => 1f;
-            public bool loop { get => ps.mainLoop; set => ps.mainLoop = value; }
-        }
-        public struct EmissionModule { public bool enabled { get; set; } }
-        public struct MinMaxGradient
-        {
-            public Color color;
-            public MinMaxGradient(Color c) { color = c; }
-            public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c);
-        }
+        public bool IsAlive() => playing && Time.time - playTime < 1f;
     }
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
-    public class RuntimeAnimatorController : Object { }
     public class Animator : Behaviour
     {
-        /// <summary>Every trigger, bool and state asked for, in order.</summary>
+        /// <summary>Every trigger set, in order.</summary>
         public readonly List<string> calls = new List<string>();
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
-        public void SetTrigger(string n) { calls.Add("trigger:" + n); }
-        public void ResetTrigger(string n) { }
-        public void SetBool(string n, bool v) { parameters[n] = v; calls.Add("bool:" + n + "=" + v); }
-        public bool GetBool(string n) => parameters.TryGetValue(n, out var v) && (bool)v;
-        public void SetInteger(string n, int v) { parameters[n] = v; calls.Add("int:" + n + "=" + v); }
-        public int GetInteger(string n) => parameters.TryGetValue(n, out var v) ? (int)v : 0;
-        public void SetFloat(string n, float v) { parameters[n] = v; }
-        public float GetFloat(string n) => parameters.TryGetValue(n, out var v) ? (float)v : 0;
-        public void Play(string state) { calls.Add("play:" + state); }
-        public void Play(string state, int layer, float t) { calls.Add("play:" + state); }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { normalizedTime = 1f };
-    }
-    public struct AnimatorStateInfo
-    {
-        public float normalizedTime;
-        public bool IsName(string n) => false;
+        public void SetTrigger(string n) => calls.Add("trigger:" + n);
     }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-    public enum ForceMode2D { Force, Impulse }
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public float gravityScale { get; set; } = 1f;
-        public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public bool simulated { get; set; } = true;
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public RigidbodyType2D bodyType { get; set; }
-        public Vector2 position { get => transform.position; set => transform.position = value; }
-        public void AddForce(Vector2 f) => AddForce(f, ForceMode2D.Force);
-        public void AddForce(Vector2 f, ForceMode2D mode) => velocity += mode == ForceMode2D.Impulse ? f / mass : f / mass * Time.deltaTime;
-        public void AddTorque(float t) => angularVelocity += t / mass;
-        public void MovePosition(Vector2 p) => position = p;
         /// <summary>Velocity is in world units a second; gravity is 9.81 units a second squared.</summary>
         internal void Simulate(float dt)
         {
-            if (!simulated || bodyType != RigidbodyType2D.Dynamic) return;
             velocity += new Vector2(0, -9.81f * gravityScale * dt);
             transform.position += (Vector3)(velocity * dt);
             transform.Rotate(0, 0, angularVelocity * dt);
         }
-        void FixedUpdate() { }
     }
-    public class Collider2D : Behaviour { public bool isTrigger { get; set; } }
-    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } }
-    public class CircleCollider2D : Collider2D { public float radius { get; set; } }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public class Canvas : Behaviour
@@ -229,11 +137,7 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceCamera;
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public float planeDistance { get; set; } = 100;
-        public float scaleFactor { get; set; } = 1;
-        public static void ForceUpdateCanvases() { }
     }
     public class CanvasGroup : Behaviour
     {
@@ -242,7 +146,6 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     /// <summary>
     /// One plain rule for the whole game: the screen is 1920x1080 pixels and the view is 16x9 world
     /// units (120 pixels a unit) centred on the camera's x and y. Canvases are scaled 0.01, so a
@@ -252,15 +155,7 @@ namespace UnityEngine
     {
         public const float PixelsPerUnit = 120f;
         public static Camera main => Player.AllComponents().OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
-        public float orthographicSize { get; set; } = 4.5f;
-        public bool orthographic { get; set; } = true;
-        public float fieldOfView { get; set; } = 60;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; } = Color.black;
-        public CameraClearFlags clearFlags { get; set; }
-        public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         Vector3 Origin => new Vector3(transform.position.x, transform.position.y, 0);
@@ -270,9 +165,6 @@ namespace UnityEngine
             var d = p - Origin;
             return new Vector3(d.x * PixelsPerUnit + Screen.width / 2f, d.y * PixelsPerUnit + Screen.height / 2f, p.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
-        public Vector3 WorldToViewportPoint(Vector3 p) => ScreenToViewportPoint(WorldToScreenPoint(p));
         public void Render() { }
     }
 
@@ -280,10 +172,8 @@ namespace UnityEngine
     {
         /// <summary>A blank screen-sized image: rendering is not stood in for.</summary>
         public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width / 8, Screen.height / 8) { name = "screenshot" };
-        public static void CaptureScreenshot(string path) { }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
     [Serializable]
     public struct Keyframe
     {
@@ -297,7 +187,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public int length => keys.Length;
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
         public float Evaluate(float t)
         {
             if (keys == null || keys.Length == 0) return 0;
@@ -311,8 +200,6 @@ namespace UnityEngine
             return keys[keys.Length - 1].value;
         }
     }
-    [Serializable]
-    public class Gradient { public Color Evaluate(float t) => Color.white; }
 }
 
 namespace UnityEngine.SceneManagement
@@ -320,9 +207,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => true;
-        public int buildIndex => 0;
-        public bool IsValid() => true;
     }
     public enum LoadSceneMode { Single, Additive }
     public static class SceneManager
@@ -355,16 +239,12 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction a) => calls.Add(a);
-        public void RemoveListener(UnityAction a) => calls.Remove(a);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToList()) c(); }
     }
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) => calls.Add(a);
-        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 v) { foreach (var c in calls.ToList()) c(v); }
     }
 }

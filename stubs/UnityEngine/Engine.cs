@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's services: attributes, Debug, Time, Input, Application, Resources,
-// PlayerPrefs, Screen, Cursor, GUI, JsonUtility, coroutine yield types. Frame-driven parts are run by
+// PlayerPrefs, Screen, GUI, JsonUtility, coroutine yield types. Frame-driven parts are run by
 // StubEngine.Player.
 using System;
 using System.Collections;
@@ -13,15 +13,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
     public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-    public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
     public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    public class HideInInspector : Attribute { }
-    public class ContextMenu : Attribute { public ContextMenu(string name) { } }
-    public class ExecuteInEditMode : Attribute { }
-    public class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
@@ -53,17 +46,11 @@ namespace UnityEngine
             else if (Player.EchoLog && unityLogger.logEnabled && t <= unityLogger.filterLogType) Console.WriteLine("[" + t + "] " + s);
         }
         public static void Log(object m) => Write(LogType.Log, m);
-        public static void Log(object m, Object context) => Write(LogType.Log, m);
-        public static void LogFormat(string f, params object[] a) => Write(LogType.Log, string.Format(f, a));
         public static void LogWarning(object m) => Write(LogType.Warning, m);
-        public static void LogWarning(object m, Object context) => Write(LogType.Warning, m);
         public static void LogError(object m) => Write(LogType.Error, m);
-        public static void LogError(object m, Object context) => Write(LogType.Error, m);
-        public static void LogErrorFormat(string f, params object[] a) => Write(LogType.Error, string.Format(f, a));
         public static void LogException(Exception e) => Write(LogType.Exception, e.ToString());
         public static void Assert(bool c) { if (!c) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool c, object m) { if (!c) Write(LogType.Assert, m); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 
     public static class Time
@@ -71,13 +58,10 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => Player.FrameTime * timeScale;
         public static float unscaledDeltaTime => Player.FrameTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         internal static float timeSinceLevelLoadValue;
         public static float timeSinceLevelLoad => timeSinceLevelLoadValue;
-        public static int frameCount => Player.Frame;
         internal static void Advance()
         {
             time += deltaTime; unscaledTime += unscaledDeltaTime; timeSinceLevelLoadValue += deltaTime;
@@ -87,44 +71,39 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+        static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3];
         public static Vector3 mousePosition { get; set; }
         /// <summary>The characters typed this frame.</summary>
         public static string inputString { get; private set; } = "";
         /// <summary>Driver: characters typed in the next frame.</summary>
         public static void TypeText(string text) => inputString = text;
-        public static Vector2 mouseScrollDelta { get; set; }
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => up.Contains(k);
         public static bool GetMouseButton(int b) => mouseHeld[b];
         public static bool GetMouseButtonDown(int b) => mouseDown[b];
-        public static bool GetMouseButtonUp(int b) => mouseUp[b];
-        public static bool anyKey => held.Count > 0 || mouseHeld.Any(x => x);
-        public static bool anyKeyDown => down.Count > 0 || mouseDown.Any(x => x);
-        public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? mouseScrollDelta.y : axis == "Horizontal"
-            ? (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1 : 0)
-            : axis == "Vertical" ? (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1 : 0) : 0;
-        public static float GetAxisRaw(string axis) => GetAxis(axis);
+        static Vector3 lastMousePosition;
+        /// <summary>"Mouse X" / "Mouse Y": how far the mouse moved this frame (a tenth of a pixel a unit).</summary>
+        public static float GetAxis(string axis) => axis == "Mouse X" ? (mousePosition.x - lastMousePosition.x) * 0.1f
+            : axis == "Mouse Y" ? (mousePosition.y - lastMousePosition.y) * 0.1f : 0;
 
         /// <summary>Driver: the key goes down in the next frame and stays held until released.</summary>
         public static void PressKey(KeyCode k) { if (held.Add(k)) down.Add(k); }
-        public static void ReleaseKey(KeyCode k) { if (held.Remove(k)) up.Add(k); }
+        public static void ReleaseKey(KeyCode k) => held.Remove(k);
         public static void PressMouse(int b) { if (!mouseHeld[b]) mouseDown[b] = true; mouseHeld[b] = true; }
-        public static void ReleaseMouse(int b) { if (mouseHeld[b]) mouseUp[b] = true; mouseHeld[b] = false; }
+        public static void ReleaseMouse(int b) => mouseHeld[b] = false;
         internal static void EndFrame()
         {
-            down.Clear(); up.Clear();
+            down.Clear();
             inputString = "";
-            for (int i = 0; i < 3; i++) { mouseDown[i] = false; mouseUp[i] = false; }
-            mouseScrollDelta = Vector2.zero;
+            for (int i = 0; i < 3; i++) mouseDown[i] = false;
+            lastMousePosition = mousePosition;
         }
         internal static void Reset()
         {
             held.Clear(); EndFrame();
             for (int i = 0; i < 3; i++) mouseHeld[i] = false;
-            mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+            mousePosition = lastMousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
         }
     }
 
@@ -140,20 +119,14 @@ namespace UnityEngine
     }
 
     public enum SystemLanguage { Chinese = 6, English = 10, Japanese = 22, Korean = 23, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
-    public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, OSXPlayer = 1, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8, Switch = 32 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         internal static string persistentDataPathValue = Path.Combine(Path.GetTempPath(), "ProgramData");
         public static string persistentDataPath => persistentDataPathValue;
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string version => "1.0.0";
         public static int targetFrameRate { get; set; } = 60;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) { Player.OpenedUrls.Add(url); Console.WriteLine("[OpenURL] " + url); }
@@ -189,7 +162,6 @@ namespace UnityEngine
             return a;
         }
         public static T[] LoadAll<T>(string path) where T : Object => new[] { Load<T>(path) }.Where(x => x != null).ToArray();
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
     }
 
     public static class PlayerPrefs
@@ -222,28 +194,13 @@ namespace UnityEngine
         public static void DeleteAll() => values.Clear();
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public struct Resolution { public int width, height; public int refreshRate; }
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; }
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
     }
 
-    public static class Cursor
-    {
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
-        public static void SetCursor(Texture2D t, Vector2 hotspot, CursorMode mode) { }
-    }
-    public enum CursorLockMode { None, Locked, Confined }
-    public enum CursorMode { Auto, ForceSoftware }
 
     public static class JsonUtility
     {
@@ -270,7 +227,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction { internal bool done; }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -302,7 +258,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1 : 0.9f;
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }
@@ -310,20 +265,11 @@ namespace UnityEngine
     // ---------- GUI (debug menus) ----------
     public static class GUI
     {
-        public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static GUISkin skin { get; } = new GUISkin();
         public static bool Button(Rect r, string label)
         {
             if (Player.PendingGuiLabel != label) return false;
             Player.PendingGuiLabel = null;
             return true;
         }
-        public static void Label(Rect r, string text) { }
-        public static void Box(Rect r, string text) { }
-        public static bool Toggle(Rect r, bool value, string text) => value;
-        public static string TextField(Rect r, string text) => text;
     }
-    public class GUISkin { public GUIStyle button = new GUIStyle(); public GUIStyle label = new GUIStyle(); public GUIStyle box = new GUIStyle(); }
-    public class GUIStyle { public int fontSize; }
 }
