@@ -38,8 +38,6 @@ namespace DG.Tweening
         }
         public void DOPlay() => tween?.Play();
         public void DOPause() => tween?.Pause();
-        public void DORestart() => tween?.Restart();
-        public void DOKill() => tween?.Kill();
     }
 
     /// <summary>Per-character offset, rotation, scale and colour of a TMP text, applied by tweens.</summary>
@@ -52,20 +50,18 @@ namespace DG.Tweening
         public DOTweenTMPAnimator(TMP_Text target) { this.target = target; }
 
         (Vector3 offset, Vector3 rotation, Vector3 scale) Get(int i) => chars.TryGetValue(i, out var c) ? c : (Vector3.zero, Vector3.zero, Vector3.one);
-        public Vector3 GetCharOffset(int i) => Get(i).offset;
-        public Vector3 GetCharRotation(int i) => Get(i).rotation;
-        public Vector3 GetCharScale(int i) => Get(i).scale;
-        public void SetCharOffset(int i, Vector3 v) { var c = Get(i); chars[i] = (v, c.rotation, c.scale); }
-        public void SetCharRotation(int i, Vector3 v) { var c = Get(i); chars[i] = (c.offset, v, c.scale); }
-        public void SetCharScale(int i, Vector3 v) { var c = Get(i); chars[i] = (c.offset, c.rotation, v); }
-        public Color32 GetCharColor(int i) => i < target.textInfo.meshInfo[0].colors32.Length / 4 ? target.textInfo.meshInfo[0].colors32[4 * i] : (Color32)target.color;
-        public void SetCharColor(int i, Color32 c)
+        Vector3 GetCharOffset(int i) => Get(i).offset;
+        Vector3 GetCharRotation(int i) => Get(i).rotation;
+        Vector3 GetCharScale(int i) => Get(i).scale;
+        void SetCharOffset(int i, Vector3 v) { var c = Get(i); chars[i] = (v, c.rotation, c.scale); }
+        void SetCharRotation(int i, Vector3 v) { var c = Get(i); chars[i] = (c.offset, v, c.scale); }
+        void SetCharScale(int i, Vector3 v) { var c = Get(i); chars[i] = (c.offset, c.rotation, v); }
+        Color32 GetCharColor(int i) => i < target.textInfo.meshInfo[0].colors32.Length / 4 ? target.textInfo.meshInfo[0].colors32[4 * i] : (Color32)target.color;
+        void SetCharColor(int i, Color32 c)
         {
             var colors = target.textInfo.meshInfo[0].colors32;
             for (int k = 4 * i; k < 4 * i + 4 && k < colors.Length; k++) colors[k] = c;
         }
-        public void ResetAllCharacters() => chars.Clear();
-        public void Refresh() { }
 
         public Tweener DOFadeChar(int i, float end, float d)
             => ShortcutExtensions.Make<Color, Color, ColorOptions>(() => GetCharColor(i), v => SetCharColor(i, v), default, d, target, s => { s.a = end; return s; });
@@ -77,13 +73,6 @@ namespace DG.Tweening
             => ShortcutExtensions.Make<Vector3, Vector3, VectorOptions>(() => GetCharRotation(i), v => SetCharRotation(i, v), end, d, target);
         public Tweener DOScaleChar(int i, float end, float d)
             => ShortcutExtensions.Make<Vector3, Vector3, VectorOptions>(() => GetCharScale(i), v => SetCharScale(i, v), new Vector3(end, end, end), d, target);
-        public Tweener DOScaleChar(int i, Vector3 end, float d)
-            => ShortcutExtensions.Make<Vector3, Vector3, VectorOptions>(() => GetCharScale(i), v => SetCharScale(i, v), end, d, target);
     }
 
-    public static class ShortcutExtensionsTMPText
-    {
-        public static TweenerCore<int, int, NoOptions> DOCounter(this TMP_Text t, int from, int end, float d, bool addThousandsSeparator = true)
-            => ShortcutExtensions.Make<int, int, NoOptions>(() => from, v => t.text = v.ToString(), end, d, t);
-    }
 }

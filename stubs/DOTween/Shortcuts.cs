@@ -105,41 +105,24 @@ namespace DG.Tweening
         // Graphics
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic g, float end, float d)
             => Make<Color, Color, ColorOptions>(() => g.color, v => g.color = v, default, d, g, s => WithAlpha(s, end));
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Graphic g, Color end, float d)
-            => Make<Color, Color, ColorOptions>(() => g.color, v => g.color = v, end, d, g);
         public static TweenerCore<float, float, FloatOptions> DOFillAmount(this Image i, float end, float d)
             => Make<float, float, FloatOptions>(() => i.fillAmount, v => i.fillAmount = v, end, d, i);
         public static TweenerCore<int, int, NoOptions> DOCounter(this Text t, int from, int end, float d, bool addThousandsSeparator = true)
             => Make<int, int, NoOptions>(() => from, v => t.text = v.ToString(), end, d, t);
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this SpriteRenderer g, float end, float d)
             => Make<Color, Color, ColorOptions>(() => g.color, v => g.color = v, default, d, g, s => WithAlpha(s, end));
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this SpriteRenderer g, Color end, float d)
-            => Make<Color, Color, ColorOptions>(() => g.color, v => g.color = v, end, d, g);
-        public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup g, float end, float d)
-            => Make<float, float, FloatOptions>(() => g.alpha, v => g.alpha = v, end, d, g);
 
         // settings
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween { t.ease = ease; t.easeAmplitude = overshoot; return t; }
         public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween { t.ease = ease; t.easeAmplitude = amplitude; t.easePeriod = period; return t; }
-        public static T SetEase<T>(this T t, AnimationCurve curve) where T : Tween { t.ease = Ease.Linear; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType type) where T : Tween { t.loops = loops == 0 ? 1 : loops; t.loopType = type; return t; }
         public static T SetRelative<T>(this T t, bool relative = true) where T : Tween { t.relative = relative; return t; }
         public static T SetSpeedBased<T>(this T t, bool speedBased = true) where T : Tween { t.speedBased = speedBased; return t; }
-        public static T SetUpdate<T>(this T t, bool ignoreTimeScale) where T : Tween { t.ignoreTimeScale = ignoreTimeScale; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
-        public static T SetLink<T>(this T t, GameObject go) where T : Tween { t.target = go; return t; }
         public static T OnComplete<T>(this T t, TweenCallback cb) where T : Tween { t.onComplete = cb; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback cb) where T : Tween { t.onUpdate = cb; return t; }
-        public static T OnKill<T>(this T t, TweenCallback cb) where T : Tween { t.onKill = cb; return t; }
-        public static T OnStart<T>(this T t, TweenCallback cb) where T : Tween { t.onStart = cb; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback cb) where T : Tween { t.onPlay = cb; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback cb) where T : Tween { t.onStepComplete = cb; return t; }
         public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
-        public static T Play<T>(this T t) where T : Tween { if (!t.playing) DOTween.Safe(t.onPlay); t.playing = true; return t; }
+        public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
     }
 }

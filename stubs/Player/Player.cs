@@ -268,7 +268,6 @@ namespace StubEngine
             public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public object waiting;
             public float waitLeft;
-            public bool isInvoke;
         }
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -279,15 +278,6 @@ namespace StubEngine
             Advance(cs);
             return cs.handle;
         }
-        internal static IEnumerator InvokeLater(MonoBehaviour owner, string name, float time, float repeat)
-        {
-            yield return new WaitForSeconds(time);
-            do
-            {
-                Invoke(owner, name, null);
-                if (repeat >= 0) yield return new WaitForSeconds(repeat);
-            } while (repeat >= 0);
-        }
         internal static void StopCoroutine(MonoBehaviour owner, Coroutine c)
         {
             foreach (var cs in coroutines.Where(x => x.handle == c && x.handle != null).ToList()) Finish(cs);
@@ -296,10 +286,9 @@ namespace StubEngine
         {
             foreach (var cs in coroutines.Where(x => x.owner == (object)owner && x.root == e).ToList()) Finish(cs);
         }
-        internal static void StopAllCoroutines(MonoBehaviour owner, bool onlyInvokes = false)
+        internal static void StopAllCoroutines(MonoBehaviour owner)
         {
-            foreach (var cs in coroutines.Where(x => ReferenceEquals(x.owner, owner)).ToList())
-                if (!onlyInvokes || cs.root.GetType().Name.Contains(nameof(InvokeLater))) Finish(cs);
+            foreach (var cs in coroutines.Where(x => ReferenceEquals(x.owner, owner)).ToList()) Finish(cs);
         }
         static void Finish(CoroutineState cs)
         {
@@ -404,7 +393,7 @@ namespace StubEngine
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
             var go = new GameObject(src.name);
-            go.tag = src.tag; go.layer = src.layer;
+            go.tag = src.tag;
             if (!src.activeSelf) go.SetActive(false);
             map[src] = go;
             map[src.transform] = go.transform;

@@ -8,37 +8,25 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomCenter = 1026, Midline = 4610, Capline = 8706
-    }
-    [Flags] public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
-    public class TMP_FontAsset : Font { }
+    public enum TextAlignmentOptions { TopLeft = 257, BottomLeft = 1025, BottomCenter = 1026, BottomRight = 1028 }
+    public enum TMP_VertexDataUpdateFlags { Colors32 = 16 }
 
     public struct TMP_CharacterInfo
     {
-        public char character;
-        public int index;
-        public int lineNumber;
         public int vertexIndex;
         public int materialReferenceIndex;
         public bool isVisible;
         public Vector3 topLeft, topRight, bottomLeft, bottomRight;
-        public Color32 color;
     }
     public struct TMP_MeshInfo
     {
         public Color32[] colors32;
-        public Vector3[] vertices;
     }
     public class TMP_TextInfo
     {
         public int characterCount;
-        public int lineCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
-        public TMP_MeshInfo[] meshInfo = { new TMP_MeshInfo { colors32 = new Color32[0], vertices = new Vector3[0] } };
-        public TMP_Text textComponent;
+        public TMP_MeshInfo[] meshInfo = { new TMP_MeshInfo { colors32 = new Color32[0] } };
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -49,29 +37,20 @@ namespace TMPro
         public TMP_TextInfo textInfo { get; private set; } = new TMP_TextInfo();
         public virtual string text { get => textValue; set { textValue = value ?? ""; Rebuild(); } }
         public float fontSize { get => fontSizeValue; set { fontSizeValue = value; Rebuild(); } }
-        public TMP_FontAsset font { get; set; }
         public Material fontSharedMaterial { get; set; }
-        public Material fontMaterial { get => fontSharedMaterial; set => fontSharedMaterial = value; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public int maxVisibleCharacters { get; set; } = 99999;
-        public bool richText { get; set; } = true;
-        public bool enableWordWrapping { get; set; } = true;
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
         public override Color color { get => base.color; set { base.color = value; Color32 c = value; for (int i = 0; i < textInfo.meshInfo[0].colors32.Length; i++) textInfo.meshInfo[0].colors32[i] = c; } }
-        public string GetParsedText() => richText ? Tag.Replace(textValue, "") : textValue;
-        public float preferredWidth => fontSize * GetParsedText().Length;
-        public float preferredHeight => fontSize * (textInfo.lineCount == 0 ? 1 : textInfo.lineCount);
+        /// <summary>The text without its rich text tags.</summary>
+        public string GetParsedText() => Tag.Replace(textValue, "");
 
-        public void SetText(string text) => this.text = text;
-        public void SetText(string format, float a) => text = format.Replace("{0}", a.ToString());
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) => Rebuild();
         public void UpdateVertexData(TMP_VertexDataUpdateFlags flags) { }
-        public void UpdateVertexData() { }
 
         void Rebuild()
         {
             var parsed = GetParsedText();
-            var info = new TMP_TextInfo { textComponent = this, characterCount = parsed.Length, characterInfo = new TMP_CharacterInfo[parsed.Length] };
+            var info = new TMP_TextInfo { characterCount = parsed.Length, characterInfo = new TMP_CharacterInfo[parsed.Length] };
             var r = rectTransform.rect;
             float w = fontSize, h = fontSize;
             int line = 0, col = 0;
@@ -82,21 +61,19 @@ namespace TMPro
                 float x = r.xMin + col * w, top = r.yMax - line * h;
                 info.characterInfo[i] = new TMP_CharacterInfo
                 {
-                    character = ch, index = i, lineNumber = line, vertexIndex = 4 * i, isVisible = !char.IsWhiteSpace(ch), color = c,
+                    vertexIndex = 4 * i, isVisible = !char.IsWhiteSpace(ch),
                     topLeft = new Vector3(x, top), topRight = new Vector3(x + w, top),
                     bottomLeft = new Vector3(x, top - h), bottomRight = new Vector3(x + w, top - h),
                 };
                 if (ch == '\n') { line++; col = 0; } else col++;
             }
-            info.lineCount = parsed.Length == 0 ? 0 : line + 1;
             var colors = new Color32[4 * parsed.Length];
             for (int i = 0; i < colors.Length; i++) colors[i] = c;
-            info.meshInfo[0] = new TMP_MeshInfo { colors32 = colors, vertices = new Vector3[4 * parsed.Length] };
+            info.meshInfo[0] = new TMP_MeshInfo { colors32 = colors };
             textInfo = info;
         }
     }
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public static class TMP_TextUtilities
     {
