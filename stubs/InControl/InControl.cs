@@ -8,21 +8,10 @@ namespace InControl
         public float LastValue { get; internal set; }
         public bool IsPressed => Value > 0.5f;
         public bool WasPressed => IsPressed && LastValue <= 0.5f;
-        public bool WasReleased => !IsPressed && LastValue > 0.5f;
-        public static implicit operator bool(OneAxisInputControl c) => c.IsPressed;
         public static implicit operator float(OneAxisInputControl c) => c.Value;
     }
     public class InputControl : OneAxisInputControl { }
-    public class TwoAxisInputControl
-    {
-        public float X => 0;
-        public float Y => 0;
-        public OneAxisInputControl Up { get; } = new OneAxisInputControl();
-        public OneAxisInputControl Down { get; } = new OneAxisInputControl();
-        public OneAxisInputControl Left { get; } = new OneAxisInputControl();
-        public OneAxisInputControl Right { get; } = new OneAxisInputControl();
-    }
-    public enum InputControlType { None, Action1, Action2, Action3, Action4, Start, Back, Select, Menu, Options, Command, LeftBumper, RightBumper, LeftTrigger, RightTrigger }
+    public enum InputControlType { Action1, Action2, Action3, Action4, Options, Command, LeftBumper, RightBumper, LeftTrigger, RightTrigger }
     public class InputDevice
     {
         readonly System.Collections.Generic.Dictionary<InputControlType, InputControl> controls = new System.Collections.Generic.Dictionary<InputControlType, InputControl>();

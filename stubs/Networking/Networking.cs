@@ -12,7 +12,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] bytes = new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
-        public byte[] data => bytes;
         public void Dispose() { }
     }
     public class DownloadHandlerBuffer : DownloadHandler { }
@@ -29,8 +28,6 @@ namespace UnityEngine.Networking
         public int timeout { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isDone => result != Result.InProgress;
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Post(string url, WWWForm form)
@@ -55,10 +52,9 @@ namespace UnityEngine.Networking
                 }
                 using var cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(timeout > 0 ? timeout : 30));
                 var res = client.SendAsync(req, cts.Token).GetAwaiter().GetResult();
-                responseCode = (long)res.StatusCode;
                 if (downloadHandler != null) downloadHandler.bytes = res.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 if (res.IsSuccessStatusCode) result = Result.Success;
-                else { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + res.ReasonPhrase; }
+                else { result = Result.ProtocolError; error = "HTTP/1.1 " + (int)res.StatusCode + " " + res.ReasonPhrase; }
             }
             catch (Exception e)
             {
@@ -77,10 +73,8 @@ namespace UnityEngine
     public class WWWForm
     {
         readonly List<(string k, string v)> fields = new List<(string, string)>();
-        readonly List<(string k, byte[] v, string file, string mime)> files = new List<(string, byte[], string, string)>();
         readonly string boundary = "----stubboundary" + Guid.NewGuid().ToString("N");
         public void AddField(string key, string value) => fields.Add((key, value));
-        public void AddBinaryData(string key, byte[] data, string fileName = "file.dat", string mimeType = "application/octet-stream") => files.Add((key, data, fileName, mimeType));
         public string contentType => "multipart/form-data; boundary=" + boundary;
         public byte[] data
         {
@@ -89,11 +83,6 @@ namespace UnityEngine
                 var ms = new System.IO.MemoryStream();
                 void W(string s) { var b = System.Text.Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
                 foreach (var f in fields) W("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.k + "\"\r\n\r\n" + f.v + "\r\n");
-                foreach (var f in files)
-                {
-                    W("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.k + "\"; filename=\"" + f.file + "\"\r\nContent-Type: " + f.mime + "\r\n\r\n");
-                    ms.Write(f.v, 0, f.v.Length); W("\r\n");
-                }
                 W("--" + boundary + "--\r\n");
                 return ms.ToArray();
             }

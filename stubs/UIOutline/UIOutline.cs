@@ -1,6 +1,4 @@
-// Stand-in for the UIOutline effect component: a data holder.
+// Stand-in for the UIOutline effect component: a graphic whose colour can be faded.
 public class UIOutline : UnityEngine.UI.MaskableGraphic
 {
-    public UnityEngine.Color OutlineColor = UnityEngine.Color.white;
-    public float OutlineWidth = 1f;
 }

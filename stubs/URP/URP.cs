@@ -8,18 +8,14 @@ namespace UnityEngine.Rendering
     {
         public float weight = 1f;
         public VolumeProfile profile;
-        public VolumeProfile sharedProfile { get => profile; set => profile = value; }
-        public bool isGlobal = true;
     }
 }
 
 namespace UnityEngine.Rendering.Universal
 {
-    public enum CameraRenderType { Base, Overlay }
     public class UniversalAdditionalCameraData : MonoBehaviour
     {
         public List<Camera> cameraStack { get; } = new List<Camera>();
-        public CameraRenderType renderType { get; set; }
     }
     public static class CameraExtensions
     {
@@ -31,9 +27,10 @@ namespace UnityEngine.Rendering.Universal
     }
 }
 
-namespace UnityEngine.U2D { public class SpriteAtlas : Object { public Sprite GetSprite(string name) => new Sprite { name = name }; } }
+// only the namespace is imported by the game
+namespace UnityEngine.U2D { internal static class Namespace { } }
 namespace UnityEngine.Serialization
 {
-    [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
-    public class FormerlySerializedAsAttribute : System.Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+    // only the namespace is imported by the game
+    internal static class Namespace { }
 }

@@ -46,7 +46,6 @@ namespace UnityEngine
             else if (Player.EchoLog && unityLogger.logEnabled && t <= unityLogger.filterLogType) Console.WriteLine("[" + t + "] " + s);
         }
         public static void Log(object m) => Write(LogType.Log, m);
-        public static void LogWarning(object m) => Write(LogType.Warning, m);
         public static void LogError(object m) => Write(LogType.Error, m);
         public static void LogException(Exception e) => Write(LogType.Exception, e.ToString());
         public static void Assert(bool c) { if (!c) Write(LogType.Assert, "Assertion failed"); }
@@ -253,9 +252,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0.9f;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() => isDone = true;
     }
 
     // ---------- GUI (debug menus) ----------
