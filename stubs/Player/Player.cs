@@ -505,6 +505,5 @@ namespace StubEngine
             foreach (var c in AllComponents().Where(c => c is MonoBehaviour && Alive(c)).ToList()) Send(c, "OnApplicationQuit");
         }
 
-        public static bool HasError => Logs.Any(l => l.type == LogType.Error || l.type == LogType.Exception || l.type == LogType.Assert);
     }
 }

@@ -139,13 +139,6 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
     }
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-    }
-
     /// <summary>
     /// One plain rule for the whole game: the screen is 1920x1080 pixels and the view is 16x9 world
     /// units (120 pixels a unit) centred on the camera's x and y. Canvases are scaled 0.01, so a
