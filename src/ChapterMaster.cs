@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One row per chapter. start_unit and end_unit name a stage unit as "chapter_unit".
+/// チャプター1行分。start_unit, end_unitはステージユニットを"チャプター_ユニット"の形で指す
 /// </summary>
 public class ChapterMaster : MasterBase
 {

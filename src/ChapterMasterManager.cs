@@ -34,8 +34,7 @@ public class ChapterMasterManager : MasterManager
     }
 
     /// <summary>
-    /// The first row with the chapter wins. A missing chapter logs an error and returns a blank
-    /// row, never null.
+    /// チャプター番号が一致する最初の行を返す。無ければエラーを出して空の行を返す(nullは返さない)
     /// </summary>
     public ChapterMaster Get(int chapter)
     {

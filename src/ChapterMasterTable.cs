@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Loaded in ChapterMasterManager.Awake. Get looks a chapter up by its number.
+/// ChapterMasterのCSVを読み込むテーブル。ChapterMasterManager.Awakeで読み込む
 /// </summary>
 public class ChapterMasterTable : MasterTableBase<ChapterMaster>
 {

@@ -8,8 +8,7 @@ public class ChapterResultSceneBgWordManager : MonoBehaviour
 {
     private static ChapterResultSceneBgWordManager _instance;
     /// <summary>
-    /// Falls back to looking the object up by name when accessed before Awake has run; needs a
-    /// scene object named exactly "ChapterResultSceneBgWordManager".
+    /// Awakeより前に呼ばれたときはシーン内の"ChapterResultSceneBgWordManager"オブジェクトから探す
     /// </summary>
     public static ChapterResultSceneBgWordManager Instance
     {

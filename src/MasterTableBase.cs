@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Resources下のCSV(1行目が列名)を読み込み、1行ごとにTを作るテーブルの基底クラス。
-/// Cells follow RFC 4180 quoting. An empty cell gives "" for strings and 0 or false otherwise.
+/// セルはRFC 4180の引用符に従う。空のセルは文字列なら""、それ以外は0かfalseになる
 /// </summary>
 public class MasterTableBase<T> where T : MasterBase, new()
 {

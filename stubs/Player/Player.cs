@@ -232,7 +232,6 @@ namespace StubEngine
             messageCache[(type, name)] = m;
             return m;
         }
-        internal static bool HasMessage(Component c, string name) => FindMessage(c.GetType(), name) != null;
         static void Send(Component c, string name)
         {
             var m = FindMessage(c.GetType(), name);
@@ -242,14 +241,6 @@ namespace StubEngine
                 var r = m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[m.GetParameters().Length]);
                 if (r is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e);
             });
-        }
-        internal static object Invoke(Component c, string name, object arg)
-        {
-            var m = FindMessage(c.GetType(), name);
-            if (m == null) return null;
-            object r = null;
-            Call(() => r = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }));
-            return r;
         }
         /// <summary>Runs engine-called code as Unity does: an exception is logged and the frame goes on.</summary>
         public static void Call(Action a)
@@ -473,7 +464,7 @@ namespace StubEngine
             foreach (var c in list)
                 if (Alive(c) && started.Contains(c)) Send(c, "LateUpdate");
             foreach (var c in list)
-                if (Alive(c) && started.Contains(c) && HasMessage(c, "OnGUI")) Send(c, "OnGUI");
+                if (Alive(c) && started.Contains(c)) Send(c, "OnGUI");
             PendingGuiLabel = null;
             DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (var d in destroyQueue.Where(d => d.time <= Time.time).ToList())
