@@ -295,24 +295,66 @@ namespace Example
                 m.Link("ownPlayerStatusObjPrefab", Prefab("Scene/StageSelectOwnPlayerStatusObj"));
                 var parent = Child<RectTransform>(m, "stageUnitsParent");
                 m.Link("stageUnitsParent", parent.gameObject);
-                var chapters = Enumerable.Range(1, 2).Select(i => Child<RectTransform>(Child<RectTransform>(parent, "Chapter" + i), "units")).ToList();
+                var chapters = Enumerable.Range(1, 5).Select(i => Child<RectTransform>(Child<RectTransform>(parent, "Chapter" + i), "units")).ToList();
                 m.Link("stageUnitsChapterParentList", chapters.Select(c => c.parent.gameObject));
-                const StageUnit.STAGE_UNIT_TYPE TALK = StageUnit.STAGE_UNIT_TYPE.TALK, STORY = StageUnit.STAGE_UNIT_TYPE.STORY;
+                const StageUnit.STAGE_UNIT_TYPE TALK = StageUnit.STAGE_UNIT_TYPE.TALK, STORY = StageUnit.STAGE_UNIT_TYPE.STORY, STATUS_UP = StageUnit.STAGE_UNIT_TYPE.STATUS_UP;
+                const StageUnit.STAGE_UNIT_TYPE TREASURE = StageUnit.STAGE_UNIT_TYPE.TREASURE, CHANGER = StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER;
                 // chapter 1: story 1 opens talk 1, which opens story 2 and the rest around it
                 var story1 = Unit(chapters[0], STORY, 1, 0, 0);
                 var talk1 = Unit(chapters[0], TALK, 1, 200, 0, story1);
                 var tutorial = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.TUTORIAL, 1, 0, 200);
-                var statusUp = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.STATUS_UP, 1, 200, 200, story1);
-                var treasure = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.TREASURE, 1, 200, -200, story1);
+                var statusUp = Unit(chapters[0], STATUS_UP, 1, 200, 200, story1);
+                var treasure = Unit(chapters[0], TREASURE, 1, 200, -200, story1);
                 var story2 = Unit(chapters[0], STORY, 2, 400, 0, talk1);
                 var talk2 = Unit(chapters[0], TALK, 2, 600, 0, story2);
-                var changer2 = Unit(chapters[0], StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER, 2, 400, -200, story2);
+                var changer2 = Unit(chapters[0], CHANGER, 2, 400, -200, story2);
                 Connect(story1, "right", talk1); Connect(story1, "up", tutorial); Connect(talk1, "up", statusUp);
                 Connect(talk1, "down", treasure); Connect(talk1, "right", story2); Connect(story2, "right", talk2);
                 Connect(story2, "down", changer2);
-                // chapter 2: story 3, and the way back to chapter 1
+                Connect(talk2, "up", Unit(chapters[0], STATUS_UP, 2, 600, 200, story2));
+                // chapter 2: story 3, and the way back to chapter 1; talk 3 leads on to chapter 3
                 var story3 = Unit(chapters[1], STORY, 3, 0, 0);
-                Connect(story3, "left", Unit(chapters[1], StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER, 1, -200, 0));
+                Connect(story3, "left", Unit(chapters[1], CHANGER, 1, -200, 0));
+                var talk3 = Unit(chapters[1], TALK, 3, 200, 0, story3);
+                Connect(story3, "right", talk3);
+                Connect(story3, "up", Unit(chapters[1], STATUS_UP, 3, 0, 200, story3));
+                Connect(talk3, "up", Unit(chapters[1], STATUS_UP, 4, 200, 200, story3));
+                Connect(story3, "down", Unit(chapters[1], STATUS_UP, 5, 0, -200, story3));
+                Connect(talk3, "down", Unit(chapters[1], TREASURE, 2, 200, -200, story3));
+                Connect(talk3, "right", Unit(chapters[1], CHANGER, 3, 400, 0, talk3));
+                // chapter 3: story 4 (the name), talk 4 (a damage object)
+                var story4 = Unit(chapters[2], STORY, 4, 0, 0);
+                Connect(story4, "left", Unit(chapters[2], CHANGER, 2, -200, 0));
+                var talk4 = Unit(chapters[2], TALK, 4, 200, 0, story4);
+                Connect(story4, "right", talk4);
+                Connect(story4, "up", Unit(chapters[2], STATUS_UP, 6, 0, 200, story4));
+                Connect(talk4, "up", Unit(chapters[2], STATUS_UP, 7, 200, 200, story4));
+                Connect(story4, "down", Unit(chapters[2], STATUS_UP, 8, 0, -200, story4));
+                Connect(talk4, "down", Unit(chapters[2], TREASURE, 3, 200, -200, story4));
+                Connect(talk4, "right", Unit(chapters[2], CHANGER, 4, 400, 0, talk4));
+                // chapter 4: story 5 (the NG word), talk 5 whose key opens treasure 4
+                var story5 = Unit(chapters[3], STORY, 5, 0, 0);
+                Connect(story5, "left", Unit(chapters[3], CHANGER, 3, -200, 0));
+                var talk5 = Unit(chapters[3], TALK, 5, 200, 0, story5);
+                Connect(story5, "right", talk5);
+                Connect(story5, "up", Unit(chapters[3], STATUS_UP, 9, 0, 200, story5));
+                Connect(talk5, "up", Unit(chapters[3], STATUS_UP, 11, 200, 200, story5));
+                Connect(story5, "down", Unit(chapters[3], STATUS_UP, 10, 0, -200, story5));
+                var keyTreasure = Unit(chapters[3], TREASURE, 4, 200, -200, talk5);
+                keyTreasure.isOpenRequireKeyLockClear = true;
+                Connect(talk5, "down", keyTreasure);
+                Connect(talk5, "right", Unit(chapters[3], CHANGER, 5, 400, 0, talk5));
+                // chapter 5: story 6, the world reset (26), the story after it (101), then the together end (102),
+                // the special battle (105) and the way into the inner world (103)
+                var story6 = Unit(chapters[4], STORY, 6, 0, 0);
+                Connect(story6, "left", Unit(chapters[4], CHANGER, 4, -200, 0));
+                Connect(story6, "up", Unit(chapters[4], STATUS_UP, 12, 0, 200, story6));
+                var story26 = Unit(chapters[4], STORY, 26, 200, 0, story6);
+                var story101 = Unit(chapters[4], STORY, 101, 400, 0, story26);
+                var story102 = Unit(chapters[4], STORY, 102, 600, 0, story101);
+                Connect(story6, "right", story26); Connect(story26, "right", story101); Connect(story101, "right", story102);
+                Connect(story102, "up", Unit(chapters[4], STORY, 105, 600, 200, story102));
+                Connect(story102, "right", Unit(chapters[4], STORY, 103, 800, 0, story102));
             },
             ["EndingScene"] = () =>
             {

@@ -23,6 +23,21 @@ public abstract class GameTest : IDisposable
     /// <summary>Runs example commands, one a line.</summary>
     protected void Run(params string[] lines) { foreach (var l in lines) Game.Execute(l, TextWriter.Null); }
 
+    protected static StageUnit Unit(string name) => UnityEngine.GameObject.Find(name).GetComponent<StageUnit>();
+    protected static bool At(string name) => StageSelectManager.Instance.playerObjRect.localPosition == Unit(name).transform.localPosition;
+
+    /// <summary>Stage select with story 1 done and the player on it (or on the unit given), as the title's Continue leaves it.</summary>
+    protected void Map(StageUnit.STAGE_UNIT_TYPE type = StageUnit.STAGE_UNIT_TYPE.STORY, int id = 1, Action setup = null)
+    {
+        Boot("TitleScene");
+        setup?.Invoke();
+        SaveDataAccessor.SetStoryDoneFlag(1);
+        SaveDataAccessor.SetLastPlayerStageType(type);
+        SaveDataAccessor.SetLastPlayerStageTypeId(id);
+        Load("StageSelectScene");
+        Run("wait 1");
+    }
+
     protected string Screen => string.Join("\n", Game.ScreenLines());
     /// <summary>The sound effects played so far, in order.</summary>
     protected System.Collections.Generic.List<string> Se => AudioManager.Instance.SeAudioSource.played.Select(p => p.clip).ToList();

@@ -22,6 +22,22 @@ public class InnerWorldTests : GameTest
     static string Mouse(float x, float y) => "mouse " + (960 + 1.2f * x) + " " + (540 + 1.2f * y);
 
     [Fact]
+    public void Story103AfterTheTogetherStoryLeadsIntoTheInnerWorldWhereContinueThenReturns()
+    {
+        Map(StageUnit.STAGE_UNIT_TYPE.STORY, 102, () => { SaveDataAccessor.SetStoryDoneFlag(101); SaveDataAccessor.SetStoryDoneFlag(102); });
+        Run("key RightArrow", "wait 0.3", "key Return", "wait 3");
+        Assert.Contains("bodyText: なかへはいる。", Screen);
+        Run("key Return", "wait 3");
+        Assert.Equal("InnerWorldScene", Scene);
+        Assert.True(SaveDataAccessor.IsInnerSystemWorld() && SaveDataAccessor.GetStoryDoneFlag(103));
+        Assert.Contains("bodyText: ここはどこ？", Story);
+
+        Load("TitleScene");
+        Run("wait 1", "key Return", "wait 3");
+        Assert.Equal("InnerWorldScene", Scene);
+    }
+
+    [Fact]
     public void ContinueInTheInnerWorldPlaysTheStoryAtTheSavedProgressWithItsLinesCodeAndPrompt()
     {
         Enter(0);
@@ -93,13 +109,14 @@ public class InnerWorldTests : GameTest
     [Fact]
     public void TheSpecialBattleWonLeadsToStory1016AndGivenUpTo1017InTheInnerWorld()
     {
-        Boot("TitleScene");
-        SaveDataAccessor.SetInnerSystemWorld(true);
-        foreach (SaveDataAccessor.TUTORIAL_TYPE t in System.Enum.GetValues(typeof(SaveDataAccessor.TUTORIAL_TYPE)))
-            SaveDataAccessor.SetTutorialDoneFlag(t, true);
-        StoryManager.playStoryId = 105;
-        Load("StoryScene");
-        Run("wait 2");
+        Map(StageUnit.STAGE_UNIT_TYPE.STORY, 102, () =>
+        {
+            SaveDataAccessor.SetStoryDoneFlag(101);
+            SaveDataAccessor.SetStoryDoneFlag(102);
+            foreach (SaveDataAccessor.TUTORIAL_TYPE t in System.Enum.GetValues(typeof(SaveDataAccessor.TUTORIAL_TYPE)))
+                SaveDataAccessor.SetTutorialDoneFlag(t, true);
+        });
+        Run("key UpArrow", "wait 0.3", "key Return", "wait 3.5");
         Assert.Equal("TalkScene", Scene);
         Assert.True(TalkModeCommonManager._isInnerWorldSpecialTalkBattle);
         Run("wait 2.5", Mouse(-140, 210), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 12", "key Return", "wait 0.5", "key Return", "wait 3");

@@ -10,6 +10,21 @@ public class NameEntryTests : GameTest
     static Vector3 NameBase => Object.FindObjectOfType<LetterInputDialog>().nameBaseRect.localPosition;
 
     [Fact]
+    public void ChapterThreeStartsWithTheNameEntryAfterTheChapterTwoResult()
+    {
+        Map(StageUnit.STAGE_UNIT_TYPE.TALK, 3, () => { SaveDataAccessor.SetStoryDoneFlag(3); SaveDataAccessor.UpdateTalkStageMaxScoreIfNeeded(3, 20); });
+        Run("key RightArrow", "wait 1");
+        Assert.Equal((2, 3, 4), (ChapterResultSceneManager.dispChapter, ChapterSceneManager.dispChapter, ChapterSceneManager.playStoryId));
+        Run("wait 15", "key Return", "wait 0.5", "key DownArrow", "key Return", "wait 0.3", "key Return", "key Return", "wait 5.5");
+        Assert.Contains("第3章", Screen);
+        Run("key Return", "wait 4");
+        Assert.NotNull(Object.FindObjectOfType<LetterInputDialog>());
+        Run("type 太郎", "key Return", "wait 0.3", "key Return", "key Return", "wait 0.5", "key Return", "wait 3");
+        Assert.Equal("太郎", SaveDataAccessor.GetPlayerName());
+        Assert.True(At("STORY_4"));
+    }
+
+    [Fact]
     public void ANameOfOneToEightHanziIsConfirmedAndSavedAndAnythingElseIsRefused()
     {
         Play(4);

@@ -5,21 +5,6 @@ using Xunit;
 
 public class StageSelectTests : GameTest
 {
-    static StageUnit Unit(string name) => GameObject.Find(name).GetComponent<StageUnit>();
-    static bool At(string name) => StageSelectManager.Instance.playerObjRect.localPosition == Unit(name).transform.localPosition;
-
-    /// <summary>Stage select with story 1 done and the player on it (or on the unit given).</summary>
-    void Map(StageUnit.STAGE_UNIT_TYPE type = StageUnit.STAGE_UNIT_TYPE.STORY, int id = 1, System.Action setup = null)
-    {
-        Boot("TitleScene");
-        setup?.Invoke();
-        SaveDataAccessor.SetStoryDoneFlag(1);
-        SaveDataAccessor.SetLastPlayerStageType(type);
-        SaveDataAccessor.SetLastPlayerStageTypeId(id);
-        Load("StageSelectScene");
-        Run("wait 1");
-    }
-
     [Fact]
     public void ArrivingAfterAStoryOpensItsUnitsAndAfterATalkSavesScoreHeartsCoinsAndKeyLock()
     {
@@ -73,11 +58,19 @@ public class StageSelectTests : GameTest
     [Fact]
     public void ATalkUnitWithEnoughHeartsLoadsItsStage()
     {
-        Map(StageUnit.STAGE_UNIT_TYPE.TALK, 1);
+        Map(StageUnit.STAGE_UNIT_TYPE.TALK, 2, () =>
+        {
+            SaveDataAccessor.SetStoryDoneFlag(2);
+            SaveDataAccessor.UpdateTalkStageMaxScoreIfNeeded(1, 40);
+            SaveDataAccessor.AddTotalHeartNum(2);
+            SaveDataAccessor.SetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_INITIAL_TUTORIAL, true);
+        });
         Run("key Return", "wait 1.5");
         Assert.Equal("TalkScene", Scene);
-        Assert.Equal(1, TalkManager.playStageId);
+        Assert.Equal(2, TalkManager.playStageId);
         Assert.Equal(StageUnit.STAGE_UNIT_TYPE.TALK, SaveDataAccessor.GetLastPlayerStageType());
+        Run("wait 4");
+        Assert.Contains("ももとなしをかってきた", Screen);
     }
 
     [Fact]
@@ -162,6 +155,24 @@ public class StageSelectTests : GameTest
         Input.PressMouse(1); Player.Step(); Input.ReleaseMouse(1); Player.Step();
         Run("wait 0.3");
         Assert.NotNull(Object.FindObjectOfType<ConfigCanvas>());
+    }
+
+    [Fact]
+    public void TheLastChapterChangerLeadsThroughTheResultAndTheCardToChapterFiveAndBackToChapterFour()
+    {
+        Map(StageUnit.STAGE_UNIT_TYPE.TALK, 5, () => { SaveDataAccessor.SetStoryDoneFlag(5); SaveDataAccessor.UpdateTalkStageMaxScoreIfNeeded(5, 20); });
+        Assert.Contains("第4章", Screen);
+        Run("key RightArrow", "wait 1");
+        Assert.Equal("ChapterResultScene", Scene);
+        Assert.Equal((4, 5, 6), (ChapterResultSceneManager.dispChapter, ChapterSceneManager.dispChapter, ChapterSceneManager.playStoryId));
+        Run("wait 15", "key Return", "wait 0.5", "key DownArrow", "key Return", "wait 0.3", "key Return", "key Return", "wait 5.5");
+        Assert.Contains("第5章", Screen);
+        Run("key Return", "wait 4", "key Return", "wait 3");
+        Assert.True(At("STORY_6"));
+        Assert.True(SaveDataAccessor.GetStoryDoneFlag(6));
+        Run("key LeftArrow", "wait 1");
+        Assert.True(At("TALK_5"));
+        Assert.Contains("第4章", Screen);
     }
 
     [Fact]

@@ -94,6 +94,28 @@ public class TalkStatusTests : GameTest
     }
 
     [Fact]
+    public void TheDamageUpgradeBoughtOnTheMapCancelsTheDamagePenaltyInTalkFour()
+    {
+        Map(StageUnit.STAGE_UNIT_TYPE.STORY, 4, () =>
+        {
+            foreach (SaveDataAccessor.TUTORIAL_TYPE t in System.Enum.GetValues(typeof(SaveDataAccessor.TUTORIAL_TYPE)))
+                SaveDataAccessor.SetTutorialDoneFlag(t, true);
+            SaveDataAccessor.SetStoryDoneFlag(4);
+            SaveDataAccessor.UpdateTalkStageMaxScoreIfNeeded(1, 60);
+            SaveDataAccessor.UpdateTalkStageMaxScoreIfNeeded(2, 60);
+            SaveDataAccessor.AddTotalHeartNum(6);
+            SaveDataAccessor.AddCoinNum(10);
+        });
+        Run("key RightArrow", "wait 0.3", "key UpArrow", "wait 0.3", "key Return", "wait 0.5", "key Return", "key Return", "wait 1", "key Return", "wait 1");
+        Assert.Equal(1, SaveDataAccessor.GetStatusLv(PlayerStatusManager.STATUS_TYPE.DAMAGE));
+        Assert.Equal(0, SaveDataAccessor.GetCoinNum());
+        Run("key DownArrow", "wait 0.3", "key Return", "wait 1.5", Mouse(240, 0));
+        var result = Result();
+        Assert.Contains("damageNumText: 1", result);
+        Assert.Contains("damageScoreText: 0", result);
+    }
+
+    [Fact]
     public void ACoinDropsOnAHitWithTheForceDropFlagAndTouchingItCounts()
     {
         Boot("TitleScene");
@@ -115,9 +137,16 @@ public class TalkStatusTests : GameTest
     public void AShotOnTheKeyClearsTheStageAndStageSelectSavesTheKeyLockClear()
     {
         Stage(5, PlayerStatusManager.STATUS_TYPE.KEY_LOCK);
-        Run("wait 0.5", "key Return", "wait 6");
+        Run("wait 4", "key Return", "wait 6");
         Assert.Equal("StageSelectScene", Scene);
         Run("wait 2");
         Assert.True(SaveDataAccessor.GetTalkStageKeyLockState(5));
+
+        // with the key opened its row is passed over and the stage plays on to the result
+        TalkManager.playStageId = 5;
+        Load("TalkScene");
+        Run("wait 12");
+        Assert.Null(Object.FindObjectOfType<TalkKeyLockObj>());
+        Assert.Equal(TalkManager.STATE.RESULT, TalkManager.Instance.GetSate());
     }
 }

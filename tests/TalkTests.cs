@@ -95,6 +95,26 @@ public class TalkTests : GameTest
     }
 
     [Fact]
+    public void TheSlowTutorialStopsTimeOnItsFirstLoopThenWaitsForAHitOnItsSecondAndReloads()
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_INITIAL_TUTORIAL, true);
+        SaveDataAccessor.AddStatusLv(PlayerStatusManager.STATUS_TYPE.SLOW);
+        TalkManager.playStageId = 1;
+        Load("TalkScene");
+        Run("wait 1.5", "key Return", "key Return", "key Return", "wait 0.5");
+        Assert.Contains("じかんをとめてみよう", Screen);
+        Run("hold E 2.5", "wait 0.5", "key Return", "key Return", "key Return", "key Return", "wait 0.5");
+        Assert.Contains("すいかをうってみて", Screen);
+        Run("mouse 744 792", "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1");
+        Assert.Contains("TUTORIAL_TALK_SLOW_3_1", Screen);
+        Run("key Return", "key Return", "key Return", "key Return", "wait 2");
+        Assert.True(SaveDataAccessor.GetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_SLOW));
+        Run("wait 5");
+        Assert.Contains("こんにちは、りんごを食べた？", Screen);
+    }
+
+    [Fact]
     public void AStatusTutorialShowsOnceWhenItsStatusFirstApplies()
     {
         Boot("TitleScene");
