@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// チャプター1行分。start_unit, end_unitはステージユニットを"チャプター_ユニット"の形で指す
+/// One chapter. start_unit and end_unit name a stage unit as TYPE_id, e.g. STORY_1.
 /// </summary>
 public class ChapterMaster : MasterBase
 {

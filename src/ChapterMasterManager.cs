@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 public class ChapterMasterManager : MasterManager
@@ -28,13 +27,8 @@ public class ChapterMasterManager : MasterManager
         table.Load();
     }
 
-    public List<ChapterMaster> GetAll()
-    {
-        return table.All;
-    }
-
     /// <summary>
-    /// チャプター番号が一致する最初の行を返す。無ければエラーを出して空の行を返す(nullは返さない)
+    /// The first row of the chapter; a missing chapter logs an error and returns a blank row, never null.
     /// </summary>
     public ChapterMaster Get(int chapter)
     {

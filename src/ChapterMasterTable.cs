@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// ChapterMasterのCSVを読み込むテーブル。ChapterMasterManager.Awakeで読み込む
+/// The ChapterMaster CSV, loaded by ChapterMasterManager.Awake.
 /// </summary>
 public class ChapterMasterTable : MasterTableBase<ChapterMaster>
 {

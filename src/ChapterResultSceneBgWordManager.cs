@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// チャプターリザルトの背景で、当てたNGワードを奥から手前へ流す
+/// Floats the hit NG words from the back to the front behind the chapter result
 /// </summary>
 public class ChapterResultSceneBgWordManager : MonoBehaviour
 {
     private static ChapterResultSceneBgWordManager _instance;
     /// <summary>
-    /// Awakeより前に呼ばれたときはシーン内の"ChapterResultSceneBgWordManager"オブジェクトから探す
+    /// Read before Awake, it looks up the scene object named "ChapterResultSceneBgWordManager"
     /// </summary>
     public static ChapterResultSceneBgWordManager Instance
     {
@@ -23,13 +23,13 @@ public class ChapterResultSceneBgWordManager : MonoBehaviour
         }
     }
 
-    // 個別の文字列オブジェクト
+    // One word object
     public GameObject bgTextObjPrefab;
 
-    // 親
+    // Their parent
     public Transform objParent;
 
-    // カメラのTransform
+    // The camera's transform
     public Transform cameraTransform;
 
     private List<TitleBgTextObj> _textObjList = new List<TitleBgTextObj>();
@@ -43,7 +43,7 @@ public class ChapterResultSceneBgWordManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 単語を1つずつ奥にずらして生成する。最初と最後の単語は中央を通る
+    /// Spawns the words one behind the other; the first and the last fly down the centre
     /// </summary>
     public void SpawnBgTextObj(List<string> wordList)
     {
@@ -62,7 +62,7 @@ public class ChapterResultSceneBgWordManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 流している単語をすべてフェードアウトして消す
+    /// Fades out and removes every floating word
     /// </summary>
     public void HideAllBgTextObj()
     {

@@ -18,14 +18,12 @@ public static class ImgurUploader
     {
         public UploadResponseData data;
         public bool success;
-        public int status;
     }
 
     [Serializable]
     private class UploadResponseData
     {
         public string link;
-        public string error;
     }
 
     /// <summary>

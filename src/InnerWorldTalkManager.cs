@@ -306,7 +306,7 @@ public class InnerWorldTalkManager : MonoBehaviour
         //保留してあった隠し言葉に対する何回正解したかをセーブデータに保存する
         //隠し言葉当たり回数の取得
         Dictionary<string, int> hiddenWordAddHitCountDictionary = new Dictionary<string, int>();
-        // Any result other than MISS counts as a hit. Counts are grouped by word, so a word hit in
+        // Any result other than NO_HIT counts as a hit. Counts are grouped by word, so a word hit in
         // several lines is saved with one call carrying the total.
         foreach (TalkWordResultData oneTalkWordResultData in _talkWordResultDataList)
         {

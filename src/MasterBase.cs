@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// マスターデータ1行分の基底クラス。各列はプロパティとして持ち、MasterTableBaseが読み込み時に設定する
+/// One row of master data. Each column is a property that MasterTableBase sets when it loads.
 /// </summary>
 public class MasterBase
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// マスターデータ管理クラスの基底クラス。各マネージャーはAwakeでテーブルを読み込む
+/// Base of the master data managers; each one loads its table in Awake.
 /// </summary>
 public class MasterManager : MonoBehaviour
 {

@@ -6,8 +6,8 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// Resources下のCSV(1行目が列名)を読み込み、1行ごとにTを作るテーブルの基底クラス。
-/// セルはRFC 4180の引用符に従う。空のセルは文字列なら""、それ以外は0かfalseになる
+/// Loads a CSV under Resources (the first row names the columns) into one T per row. Cells follow
+/// RFC 4180 quoting; an empty cell reads as "" for a string and 0 or false otherwise.
 /// </summary>
 public class MasterTableBase<T> where T : MasterBase, new()
 {
@@ -30,7 +30,7 @@ public class MasterTableBase<T> where T : MasterBase, new()
             return;
         }
 
-        // 列名に対応するプロパティを探す(private setも含む)
+        // The property named by each column, private setters included
         var header = rows[0];
         var properties = new PropertyInfo[header.Count];
         for (var i = 0; i < header.Count; i++)
@@ -72,19 +72,14 @@ public class MasterTableBase<T> where T : MasterBase, new()
 
         if (type == typeof(bool))
         {
-            return cell == "1" || cell.Equals("true", StringComparison.OrdinalIgnoreCase);
-        }
-
-        if (type.IsEnum)
-        {
-            return Enum.Parse(type, cell);
+            return cell == "1";
         }
 
         return Convert.ChangeType(cell, type, CultureInfo.InvariantCulture);
     }
 
     /// <summary>
-    /// RFC 4180のCSVを行とセルに分ける。空行は読み飛ばす
+    /// Splits RFC 4180 CSV into rows of cells, skipping empty lines.
     /// </summary>
     private static List<List<string>> ParseCsv(string text)
     {

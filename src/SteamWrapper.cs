@@ -50,7 +50,7 @@ public class SteamWrapper : MonoBehaviour
         // PS4は判定しない
         if(Define.platform != Define.PLATFORM.Steam)
         {  
-            // On non-PC platforms no Steam API is touched and _initialized stays false.
+            // On platforms other than Steam no Steam API is touched and _initialized stays false.
             return false;
         }
 

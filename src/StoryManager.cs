@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -8,20 +9,22 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// ストーリーシーンの進行管理。StoryMasterの行を上から順に再生する。
-/// 行は2種類だけ:
-///  - 会話行: bg, bgm, 各立ち絵を反映し、speaker_name と body を表示して決定キーかクリックを待つ
-///    (Rキー押しっぱなしで送る)
-///  - 命令行: speaker_side が "command" の行。speaker_name が命令名、body が引数(空白区切り)。
-///    pc before|ready 前回の最大ステージ数 最大ステージ数 / pc exec / pc min|max|wait 進捗% / pc warning / pc hide,
-///    letter show|hide, mail show|hide, think init|show キャラ番号|hide, cutin 単語|hide,
-///    input name|ngword, flag ready_normal_end|ready_together_end|inner_world|sp 名前|after_stay_end_progress|after_stay_end_done,
-///    battle ステージID, ending エンディング番号,
-///    (異世界) inner_talk ステージID, npc_shot ステージID, chara_text ステージID 文言|hide, code_rain ステージID|hide,
-///    prompt 文言|hide|reset|warning on/off, bg special|exit|exit_center|exit_together,
-///    select ボタン文言,表示語@単語,飛び先ラベル,ボタン文言,表示語@単語,飛び先ラベル,破壊時の飛び先ラベル
-///    (飛び先は label 列にその名前を持つ行)
-/// 最後の行まで進むと、ステージセレクトに再生したストーリーとして戻る(異世界フラグが立っていれば異世界へ)
+/// Plays a story's StoryMaster rows from top to bottom. A row is one of two kinds:
+///  - a talk row: applies bg, bgm and the character images, shows speaker_name and body, and waits
+///    for decide or a click (holding R skips);
+///  - a command row (speaker_side "command"): speaker_name is the command, body its arguments:
+///    pc before|ready previousMaxStages maxStages / pc exec / pc min|max|wait percent / pc warning / pc hide,
+///    letter show|hide, mail show|hide, think init|show characterIndex|hide, cutin word|hide,
+///    input name|ngword (asks for it) or input special|ending1|smile (the input dialog's animations),
+///    flag ready_normal_end|ready_together_end|inner_world|sp name|after_stay_end_done,
+///    battle stageId, ending endingNo,
+///    (inner world) inner_talk stageId [ready]|hide, npc_shot stageId, chara_text stageId words|hide, code_rain stageId|hide,
+///    prompt words|hide|reset|warning on/off, bg special|exit|exit_center|exit_together,
+///    select button,shown@word,label,button,shown@word,label,labelWhenBroken
+///    (a label is the row whose label column holds that name).
+/// After the last row the story returns to stage select as played (or to the inner world once it is set).
+/// The inner world plays its own stories by saved progress: 1001 + inner-world progress, or, while the
+/// content after the stay ending is started and not all done, 1101 + after-stay-end progress.
 /// </summary>
 public class StoryManager : MonoBehaviour
 {
@@ -38,16 +41,16 @@ public class StoryManager : MonoBehaviour
         }
     }
 
-    // 再生するストーリーID
+    // The story to play
     public static int playStoryId;
 
-    // 特殊会話バトル後のストーリーかどうか
+    // Set by the special talk battle: the next story is its result story, not the inner world's own
     public static bool isAfterSpecialTalkBattleStory;
 
-    // デバッグ用: ストーリーの解放条件をすべて満たしたことにする
+    // Debug: the story conditions count as all met
     public static bool debugClearAllConditions;
 
-    // playStoryIdが0のときに再生するストーリーID(デバッグ用)
+    // Debug: the story played when playStoryId is 0
     public int debugPlayStoryId;
 
     public Image bgImage;
@@ -58,7 +61,7 @@ public class StoryManager : MonoBehaviour
     public Text bodyText;
     public GameObject nextCursorObj;
 
-    // 演出用のオブジェクト
+    // The story pieces
     public RectTransform pieceParentRect;
     public GameObject storyPcObjPrefab;
     public GameObject storyLetterObjPrefab;
@@ -72,11 +75,14 @@ public class StoryManager : MonoBehaviour
     private int _rowIndex = -1;
     private bool _isWaitingKey;
     private bool _isEnd;
+    private bool _isAfterSpecialTalkBattleStory;
+    private bool _isAfterStayEndContents;
 
     private StoryPcObj _pcObj;
     private StoryLetterObj _letterObj;
     private StoryMailObj _mailObj;
     private StoryCharacterThinkObj _thinkObj;
+    private LetterInputDialog _letterInputAnimationDialog;
 
     private void Awake()
     {
@@ -88,10 +94,15 @@ public class StoryManager : MonoBehaviour
     {
         _storyId = playStoryId != 0 ? playStoryId : debugPlayStoryId;
 
-        // 異世界では保存された進行度のストーリーを再生する(特殊会話バトル後は指定のストーリー)
-        if (IsInnerWorldScene() && !isAfterSpecialTalkBattleStory)
+        // The battle's flag is used up by the story it leads to, so no later story takes it for its own
+        _isAfterSpecialTalkBattleStory = isAfterSpecialTalkBattleStory;
+        isAfterSpecialTalkBattleStory = false;
+
+        // The inner world plays the story of its saved progress (after the special battle, the one given)
+        if (IsInnerWorldScene() && !_isAfterSpecialTalkBattleStory)
         {
-            _storyId = 1001 + SaveDataAccessor.GetInnerWorldStoryProgress();
+            _isAfterStayEndContents = SaveDataAccessor.GetAfterStayEndContentsStartFlag() && !SaveDataAccessor.GetAfterStayEndContentsAllDoneFlag();
+            _storyId = _isAfterStayEndContents ? 1101 + SaveDataAccessor.GetAfterStayEndStoryProgress() : 1001 + SaveDataAccessor.GetInnerWorldStoryProgress();
         }
         _rows = StoryMasterManager.Instance.GetDataList(_storyId);
 
@@ -112,7 +123,7 @@ public class StoryManager : MonoBehaviour
             return;
         }
 
-        // 送りキーを押している間は1フレームに1行ずつ進める
+        // While the skip key is held, one row a frame
         if (InputWrapper.Instance.GetDecideKeyDownOrMouseLeftClick() || InputWrapper.Instance.GetStorySkipKeyPressing())
         {
             _isWaitingKey = false;
@@ -122,7 +133,7 @@ public class StoryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// デバッグ用: ストーリーをすぐに終える
+    /// Debug: ends the story at once
     /// </summary>
     public void DebugSkipStory()
     {
@@ -131,7 +142,7 @@ public class StoryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 異世界の会話ステージが終わったときに呼ばれる
+    /// Called when an inner-world talk stage ends
     /// </summary>
     public void OnInnerWorldTalkStageEnd()
     {
@@ -185,7 +196,7 @@ public class StoryManager : MonoBehaviour
         _isWaitingKey = true;
     }
 
-    // 立ち絵は空なら隠す。話している側は明るく、それ以外は暗くする
+    // An empty image is hidden; the speaker is lit, the others dimmed
     private void SetCharacterImage(Image image, string imageName, bool isSpeaker)
     {
         image.gameObject.SetActive(imageName != "");
@@ -274,7 +285,14 @@ public class StoryManager : MonoBehaviour
                 break;
 
             case "input":
-                ShowLetterInput(arg0, next);
+                if (arg0 == "name" || arg0 == "ngword")
+                {
+                    ShowLetterInput(arg0, next);
+                }
+                else
+                {
+                    StartCoroutine(PlayLetterInputAnimation(arg0, next));
+                }
                 break;
 
             case "flag":
@@ -302,7 +320,21 @@ public class StoryManager : MonoBehaviour
                 break;
 
             case "inner_talk":
-                InnerWorldTalkManager.Instance.StartStage(int.Parse(arg0));
+                // "ready" only readies the lines (no cursor) and goes on; the stage's next start shows the cursor
+                if (arg0 == "hide")
+                {
+                    InnerWorldTalkManager.Instance.HideAllActiveTextObj();
+                    next();
+                }
+                else if (args.Length > 1 && args[1] == "ready")
+                {
+                    InnerWorldTalkManager.Instance.StartStage(int.Parse(arg0), true);
+                    next();
+                }
+                else
+                {
+                    InnerWorldTalkManager.Instance.StartStage(int.Parse(arg0));
+                }
                 break;
 
             case "npc_shot":
@@ -344,7 +376,7 @@ public class StoryManager : MonoBehaviour
                         InnerWorldTalkBgTextManager.Instance.PlaySpecialAnimation(next);
                         break;
                     case "exit_center":
-                        // この演出は終わりを通知しないので、始めたらすぐ次へ進む
+                        // This animation never calls back, so the story goes on at once
                         InnerWorldTalkBgTextManager.Instance.PlayCenterCharaExitAnimation();
                         next();
                         break;
@@ -362,7 +394,7 @@ public class StoryManager : MonoBehaviour
                 break;
 
             default:
-                Debug.LogError(string.Format("story_id:{0} 不明な命令 {1}", _storyId, command));
+                Debug.LogError(string.Format("story_id:{0} unknown command {1}", _storyId, command));
                 next();
                 break;
         }
@@ -391,13 +423,13 @@ public class StoryManager : MonoBehaviour
         }
     }
 
-    // label 列が一致する行から再生を続ける
+    // Goes on from the row whose label column matches
     private void JumpToLabel(string label)
     {
         int index = _rows.FindIndex(x => x.label == label);
         if (index < 0)
         {
-            Debug.LogError(string.Format("story_id:{0} ラベル {1} がありません", _storyId, label));
+            Debug.LogError(string.Format("story_id:{0} no label {1}", _storyId, label));
             PlayNextRow();
             return;
         }
@@ -419,7 +451,7 @@ public class StoryManager : MonoBehaviour
             case "ready":
                 int preMaxStages = int.Parse(args[1]);
                 int maxStages = int.Parse(args[2]);
-                _pcObj.Show(args[0], preMaxStages, maxStages, GetClearedTalkStageNum(maxStages));
+                _pcObj.Show(args[0], preMaxStages, maxStages, debugClearAllConditions ? maxStages : SaveDataAccessor.GetClearedStageNum());
                 nextCursorObj.SetActive(true);
                 _isWaitingKey = true;
                 break;
@@ -448,17 +480,6 @@ public class StoryManager : MonoBehaviour
         }
     }
 
-    // 会話ステージのうち一度でもスコアを残したものの数
-    private int GetClearedTalkStageNum(int maxStages)
-    {
-        if (debugClearAllConditions)
-        {
-            return maxStages;
-        }
-
-        return TalkStageMasterManager.Instance.GetAll().Count(x => SaveDataAccessor.GetTalkStageMaxScore(x.stage_id) > 0);
-    }
-
     private static float ParseFloat(string value)
     {
         return float.Parse(value, CultureInfo.InvariantCulture);
@@ -480,25 +501,22 @@ public class StoryManager : MonoBehaviour
             case "sp":
                 SaveDataAccessor.SetStorySpFlag(args[1]);
                 break;
-            case "after_stay_end_progress":
-                SaveDataAccessor.IncrementAfterStayEndStoryProgress();
-                break;
             case "after_stay_end_done":
                 SaveDataAccessor.SetAfterStayEndContentsAllDoneFlag(true);
                 break;
             default:
-                Debug.LogError(string.Format("story_id:{0} 不明なフラグ {1}", _storyId, args[0]));
+                Debug.LogError(string.Format("story_id:{0} unknown flag {1}", _storyId, args[0]));
                 break;
         }
     }
 
-    // 名前(name)またはNGワード(ngword)を入力させ、確認してから保存する
+    // Asks for the name (name) or an NG word (ngword), confirms it, then saves it
     private void ShowLetterInput(string target, Action next)
     {
         var dialog = LetterInputDialog.CreateInstance();
         dialog.Show(LetterInputDialog.LETTER_TYPE.JA_HIRAGANA, (inputText) =>
         {
-            // NGワードは単語リストにある読みのものだけ受け付ける
+            // An NG word is taken only when the word list has its reading
             if (target == "ngword" && NgWordMasterManager.Instance.GetFromWord(inputText) == null)
             {
                 dialog.ShowAlertDialog(StringMasterManager.Instance.Get("STORY_INPUT_NG_WORD_NOT_FOUND"), () =>
@@ -531,6 +549,37 @@ public class StoryManager : MonoBehaviour
         });
     }
 
+    // The input dialog's animations: special (with the glitch volume; the dialog closes after it),
+    // ending1 and smile (for ending 1, one after the other on the same dialog)
+    private IEnumerator PlayLetterInputAnimation(string type, Action next)
+    {
+        if (_letterInputAnimationDialog == null)
+        {
+            // The animation readies its texts in Start, so a new dialog plays from the next frame
+            _letterInputAnimationDialog = LetterInputDialog.CreateInstance();
+            yield return null;
+        }
+        var dialog = _letterInputAnimationDialog;
+
+        switch (type)
+        {
+            case "special":
+                dialog.ShowSpecialAnimation(glitchVolume, () =>
+                {
+                    _letterInputAnimationDialog = null;
+                    dialog.Hide();
+                    next();
+                });
+                break;
+            case "ending1":
+                dialog.ShowSpecialAnimationForEnding1(next);
+                break;
+            default:
+                dialog.ShowSmileAnimationForEnding1(next);
+                break;
+        }
+    }
+
     private static bool IsInnerWorldScene()
     {
         return SceneManager.GetActiveScene().name == "InnerWorldScene";
@@ -546,14 +595,14 @@ public class StoryManager : MonoBehaviour
 
         FadeCover.ShowFadeCover(FadeCover.FADE_TYPE.FADE_OUT, () =>
         {
-            // 異世界のストーリーは進行度を進めて次のストーリーへ
+            // An inner-world story moves its progress on to the next story
             if (IsInnerWorldScene())
             {
-                if (isAfterSpecialTalkBattleStory)
+                if (_isAfterStayEndContents)
                 {
-                    isAfterSpecialTalkBattleStory = false;
+                    SaveDataAccessor.IncrementAfterStayEndStoryProgress();
                 }
-                else
+                else if (!_isAfterSpecialTalkBattleStory)
                 {
                     SaveDataAccessor.IncrementInnerWorldStoryProgress();
                 }
@@ -561,7 +610,7 @@ public class StoryManager : MonoBehaviour
                 return;
             }
 
-            // 異世界に切り替わったストーリーは読んだことにして異世界へ
+            // The story that switched to the inner world counts as read, and the inner world follows
             if (SaveDataAccessor.IsInnerSystemWorld())
             {
                 SaveDataAccessor.SetStoryDoneFlag(_storyId);

@@ -3,12 +3,12 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// 文字列操作の共通処理
+/// Shared string helpers
 /// </summary>
 public static class StringUtility
 {
     /// <summary>
-    /// 改行文字(\r, \n)をすべて取り除く
+    /// Removes every line break character (\r, \n)
     /// </summary>
     public static string RemoveNewLines(string str)
     {
@@ -16,7 +16,7 @@ public static class StringUtility
     }
 
     /// <summary>
-    /// 改行(\r\n, \n, \r)をそれぞれ指定した文字列に置き換える
+    /// Replaces each line break (\r\n, \n, \r) with the given string
     /// </summary>
     public static string ReplaceNewLines(string str, string replacement)
     {
@@ -29,7 +29,7 @@ public static class StringUtility
     }
 
     /// <summary>
-    /// 指定した文字が含まれる行の開始インデックスと終了インデックス(行末の次、改行は含まない)を返す
+    /// The start index and the end index (just past the row, the line break left out) of the row holding the character
     /// </summary>
     public static Tuple<int, int> GetRowStartEndIndexFromCharacterIndex(string text, int characterIndex)
     {
@@ -49,14 +49,14 @@ public static class StringUtility
     }
 
     /// <summary>
-    /// カタカナをひらがなに変換する。文字数は変わらない
+    /// Turns katakana into hiragana; the length stays the same
     /// </summary>
     public static string ToHiragana(string str)
     {
         var sb = new StringBuilder(str.Length);
         foreach (var c in str)
         {
-            // ァ(U+30A1)〜ヶ(U+30F6)はひらがなの0x60前にある
+            // ァ (U+30A1) to ヶ (U+30F6) sit 0x60 after their hiragana
             if (c >= '\u30A1' && c <= '\u30F6')
             {
                 sb.Append((char)(c - 0x60));

@@ -104,6 +104,47 @@ public class InnerWorldTests : GameTest
         Run(Mouse(-146, 62), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1.5");
         Run(Mouse(-146, -38), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1.5");
         Assert.Contains("bodyText: かべをこわした。", Story);
+
+        // the input dialog's two animations for ending 1 run from their rows, one after the other, then the ending
+        Run("key Return", "wait 0.5");
+        var animation = Object.FindObjectOfType<LetterInputSpecialAnimation>();
+        Assert.True(animation.bgImage.gameObject.activeSelf);
+        Run("wait 15");
+        Assert.Equal("EndingScene", Scene);
+        Assert.Equal(1, EndingSceneManager.endingNo);
+    }
+
+    [Fact]
+    public void AfterTheStayEndingTheInnerWorldPlaysItsOwnStoriesToAllDoneAndTheTitleStartsANewGameAgain()
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetStoryDoneFlag(1);
+        SaveDataAccessor.SetInnerSystemWorld(true);
+        SaveDataAccessor.SetInnerWorldStoryProgress(4);
+        SaveDataAccessor.SetAfterStayEndContentsStartFlag(true);
+        Load("TitleScene");
+        Run("wait 1");
+        Assert.True(Object.FindObjectsOfType<TitleSelectPanelButton>().Single(b => b.name == "TitleSelectPanelButton0").IsDisabled());
+        Run("key Return", "wait 3");
+        Assert.Contains("bodyText: まだここにいる。", Story);
+        Run("key Return", "wait 6");
+        Assert.Contains("InnerWorldPromptTextObj(Clone)/text: system error", Story);
+        Assert.DoesNotContain("system restart", Story);
+        Run("key Return", "wait 2.5", Mouse(-140, 110), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1");
+        Run(Mouse(-140, -90), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 2");
+        Assert.NotNull(Object.FindObjectOfType<LetterInputDialog>());
+        Run("wait 16");
+        Assert.Equal(1, SaveDataAccessor.GetAfterStayEndStoryProgress());
+        Assert.Contains("bodyText: もうおわりにしよう。", Story);
+        Run("key Return", "wait 55");
+        Assert.True(SaveDataAccessor.GetAfterStayEndContentsAllDoneFlag());
+        Assert.Contains("りんごといる", Story);
+
+        Load("TitleScene");
+        Run("wait 1");
+        Assert.False(Object.FindObjectsOfType<TitleSelectPanelButton>().Single(b => b.name == "TitleSelectPanelButton0").IsDisabled());
+        Run("key UpArrow", "key Return", "wait 0.5");
+        Assert.Contains("DIALOG_CONFIRM_DATA_RESET_1", Screen);
     }
 
     [Fact]
@@ -123,6 +164,14 @@ public class InnerWorldTests : GameTest
         Assert.Equal("InnerWorldScene", Scene);
         Assert.Equal(1016, StoryManager.playStoryId);
         Assert.Contains("bodyText: かった。", Story);
+        Run("key Return", "wait 3");
+        Assert.Equal(5, EndingSceneManager.endingNo);
+
+        // the battle's result story is not played again: the inner world goes on with its own (after the stay ending)
+        SaveDataAccessor.SetInnerSystemWorld(true);
+        Load("TitleScene");
+        Run("wait 1", "key Return", "wait 3");
+        Assert.Contains("bodyText: まだここにいる。", Story);
 
         StoryManager.playStoryId = 105;
         Load("StoryScene");

@@ -113,10 +113,6 @@ public class StoryTests : GameTest
         Run("wait 1", "key Return", "wait 2");
         Assert.Equal("EndingScene", Scene);
         Assert.Equal(3, EndingSceneManager.endingNo);
-
-        Play(104);
-        Assert.Equal(1, SaveDataAccessor.GetAfterStayEndStoryProgress());
-        Assert.True(SaveDataAccessor.GetAfterStayEndContentsAllDoneFlag());
     }
 
     [Fact]

@@ -259,6 +259,7 @@ namespace StubEngine
             public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public object waiting;
             public float waitLeft;
+            public int yieldedFrame;
         }
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -312,6 +313,7 @@ namespace StubEngine
                 var y = top.Current;
                 if (y is IEnumerator nested) { cs.stack.Push(nested); continue; }
                 cs.waiting = y;
+                cs.yieldedFrame = Frame;
                 if (y is WaitForSeconds w) cs.waitLeft = w.seconds;
                 if (y is WaitForSecondsRealtime wr) cs.waitLeft = wr.waitTime;
                 return;
@@ -323,7 +325,8 @@ namespace StubEngine
             {
                 if (!coroutines.Contains(cs)) continue;
                 if (cs.owner == null || !cs.owner.gameObject.activeInHierarchy) { Finish(cs); continue; }
-                if (Ready(cs)) Advance(cs);
+                // what yielded during this frame's updates waits for the next frame, as in Unity
+                if (cs.yieldedFrame < Frame && Ready(cs)) Advance(cs);
             }
         }
 
