@@ -15,11 +15,12 @@ namespace Example
         /// <summary>The local stand-in for Imgur's API, started with the first game.</summary>
         public static ImgurServer Imgur;
 
-        /// <summary>Fresh engine, save folder and table, then the boot and the first scene.</summary>
-        public static void Start(string dataDir, string scene = "InitScene")
+        /// <summary>Fresh engine, save folder and table, then the boot and the first scene; debug: a developer build.</summary>
+        public static void Start(string dataDir, string scene = "InitScene", bool debug = false)
         {
             if (Player.GameAssemblies.Count == 0) Player.GameAssemblies.Add(typeof(StartupInitializer).Assembly);
             Player.Reset(dataDir);
+            Define.DEBUG_MODE = Define.SHOW_DEBUG_GUI = debug;
             Scenes.Install();
             // image uploads go to the local Imgur stand-in unless a setting names another server
             var imgur = Environment.GetEnvironmentVariable("IMGUR_API_URL");
@@ -28,6 +29,19 @@ namespace Example
         }
 
         static KeyCode Key(string name) => Enum.TryParse(name, true, out KeyCode k) ? k : throw new ArgumentException("unknown key: " + name);
+
+        /// <summary>Presses or releases a key, or the mouse button Mouse0 / Mouse1, until the opposite command.</summary>
+        static void Hold(string name, bool down)
+        {
+            if (name.Equals("Mouse0", StringComparison.OrdinalIgnoreCase) || name.Equals("Mouse1", StringComparison.OrdinalIgnoreCase))
+            {
+                int button = name[5] - '0';
+                if (down) Input.PressMouse(button); else Input.ReleaseMouse(button);
+            }
+            else if (down) Input.PressKey(Key(name));
+            else Input.ReleaseKey(Key(name));
+            Player.Step();
+        }
 
         /// <summary>Runs one command line; returns false on quit.</summary>
         public static bool Execute(string line, TextWriter output)
@@ -48,6 +62,8 @@ namespace Example
                         Input.PressKey(Key(a[0])); Player.Run(float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture)); Input.ReleaseKey(Key(a[0])); Player.Step();
                         break;
                     }
+                case "press": Hold(arg, true); break;
+                case "release": Hold(arg, false); break;
                 case "mouse":
                     {
                         var a = arg.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
@@ -115,10 +131,12 @@ namespace Example
             }
         }
 
-        /// <summary>The scene name, then every visible text in hierarchy order.</summary>
+        /// <summary>The scene name, the BGM playing and its volume, then every visible text in hierarchy order.</summary>
         public static List<string> ScreenLines()
         {
             var lines = new List<string> { "scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name };
+            var bgm = UnityEngine.Object.FindObjectOfType<AudioManager>()?.CurrentAudioSource;
+            lines.Add(bgm != null && bgm.isPlaying ? "bgm: " + bgm.clip.name + " volume " + bgm.volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) : "bgm: none");
             foreach (var root in Player.AllGameObjects().Where(g => g.transform.parent == null && g.activeInHierarchy))
                 foreach (var c in root.GetComponentsInChildren<UnityEngine.UI.Graphic>())
                 {
@@ -135,20 +153,20 @@ namespace Example
         public static void Main(string[] args)
         {
             string scene = "InitScene", data = Path.Combine(Path.GetTempPath(), "ProgramSave");
-            for (int i = 0; i + 1 < args.Length; i++)
+            bool debug = false;
+            for (int i = 0; i < args.Length; i++)
             {
-                if (args[i] == "--scene") scene = args[++i];
-                else if (args[i] == "--data") data = args[++i];
+                if (args[i] == "--debug") debug = true;
+                else if (i + 1 < args.Length && args[i] == "--scene") scene = args[++i];
+                else if (i + 1 < args.Length && args[i] == "--data") data = args[++i];
             }
             Directory.CreateDirectory(data);
-            Start(data, scene);
+            Start(data, scene, debug);
             Player.Run(0.1f);
             string line;
-            while ((line = Console.ReadLine()) != null)
-            {
-                if (!Execute(line, Console.Out)) break;
-                if (Player.QuitRequested) { Player.Quit(); break; }
-            }
+            // the end of input quits as quit does
+            while ((line = Console.ReadLine()) != null && Execute(line, Console.Out) && !Player.QuitRequested) { }
+            if (line == null || Player.QuitRequested) Player.Quit();
         }
     }
 }

@@ -87,6 +87,19 @@ namespace Example
             return c;
         }
 
+        /// <summary>A DOTweenAnimation on the component's object that turns it round and round, linked to selfRotateAnimation.</summary>
+        static T Spin<T>(T c, Component on = null) where T : Component
+        {
+            var a = (on ?? c).gameObject.AddComponent<DG.Tweening.DOTweenAnimation>();
+            a.animationType = DG.Tweening.DOTweenAnimation.AnimationType.LocalRotate;
+            a.endValueV3 = new Vector3(0, 0, 360);
+            a.loops = -1;
+            a.loopType = DG.Tweening.LoopType.Incremental;
+            a.easeType = DG.Tweening.Ease.Linear;
+            a.isRelative = true;
+            return c.Link("selfRotateAnimation", a);
+        }
+
         /// <summary>A UI prefab's root: a Canvas with the component.</summary>
         static T Ui<T>() where T : Component => Root<T>(null, typeof(Canvas));
 
@@ -186,7 +199,7 @@ namespace Example
             var cursorRect = Child<RectTransform>(cursor, "cursor");
             cursor.Link("canvas", cursor.GetComponent<Canvas>()).Link("canvasRect", cursor.transform).Link("cursorObjRect", cursorRect);
             cursor.Link("selfImage", cursorRect.gameObject.AddComponent<UnityEngine.UI.Image>());
-            cursor.Link("selfRotateAnimation", cursorRect.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>());
+            Spin(cursor, cursorRect);
             var uiCamera = roots.Single(r => r.name == "UICamera").GetComponent<Camera>();
             cursor.canvas.worldCamera = uiCamera;
             var effects = Root<RectTransform>("UiEffectCanvas", typeof(Canvas));
@@ -243,7 +256,7 @@ namespace Example
             var specialCursor = Child<RectTransform>(special, "cursor");
             specialCursor.localPosition = new Vector3(-790, 0);
             special.Link("canvas", special.GetComponent<Canvas>()).Link("canvasRect", special.transform).Link("cursorObjRect", specialCursor);
-            special.Link("selfRotateAnimation", specialCursor.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>());
+            Spin(special, specialCursor);
             special.canvas.worldCamera = uiCamera;
             Root<InnerWorldTalkManager>().Link("talkTextPrefab", Prefab("Scene/TalkTextObj")).Link("talkTextObjParentRectTransform", texts);
             var npc = Root<InnerWorldNpcTalkAnimationManager>();
@@ -463,7 +476,7 @@ namespace Example
             ["Scene/TalkTextObj"] = () => TextObj<TalkTextObj>(),
             ["Prefab/talk_damage_obj/damage_ball"] = () =>
             {
-                var d = Self(Root<TalkDamageObj>(null, typeof(UnityEngine.UI.Image)));
+                var d = Spin(Self(Root<TalkDamageObj>(null, typeof(UnityEngine.UI.Image))));
                 return d.Link("selfImage", d.GetComponent<UnityEngine.UI.Image>()).gameObject;
             },
             ["Scene/InnerWorldNpcTalkTextObj"] = () => TextObj<InnerWorldNpcTalkTextObj>(),
@@ -496,7 +509,7 @@ namespace Example
             {
                 return Self(Root<TalkKeyLockObj>()).gameObject;
             },
-            ["Scene/TalkCoinObj"] = () => Self(Root<TalkCoinObj>(null, typeof(Rigidbody2D))).gameObject,
+            ["Scene/TalkCoinObj"] = () => Spin(Self(Root<TalkCoinObj>(null, typeof(Rigidbody2D)))).gameObject,
             ["Scene/TalkCoinGetTextObj"] = () => Self(Root<TalkCoinGetTextObj>()).gameObject,
             ["Scene/TalkReultHistoryTextContainer"] = () => Root<TalkReultHistoryTextContainer>().gameObject,
             ["Prefab/ui/TalkPauseCanvas"] = () => MenuCanvas<TalkPauseCanvas>().gameObject,

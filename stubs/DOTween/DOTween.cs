@@ -225,7 +225,6 @@ namespace DG.Tweening
         }
         public Sequence Append(Tween t) => Add(duration, t);
         public Sequence Join(Tween t) => Add(items.LastOrDefault(i => i.tween != null)?.at ?? 0, t);
-        public Sequence Insert(float at, Tween t) => Add(at, t);
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
         public Sequence AppendCallback(TweenCallback cb) { items.Add(new Item { at = duration, callback = cb }); return this; }
     }

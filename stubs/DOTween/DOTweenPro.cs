@@ -11,14 +11,15 @@ namespace DG.Tweening
     public class DOTweenAnimation : MonoBehaviour
     {
         public enum AnimationType { None, Move, LocalMove, Rotate, LocalRotate, Scale, Fade }
-        public AnimationType animationType = AnimationType.LocalRotate;
-        public Vector3 endValueV3 = new Vector3(0, 0, 360);
+        // the inspector's defaults; what it plays comes from the fields the scene sets
+        public AnimationType animationType;
+        public Vector3 endValueV3;
         public float duration = 1f;
         public float delay;
-        public int loops = -1;
-        public LoopType loopType = LoopType.Incremental;
-        public Ease easeType = Ease.Linear;
-        public bool isRelative = true;
+        public int loops = 1;
+        public LoopType loopType;
+        public Ease easeType = Ease.OutQuad;
+        public bool isRelative;
         public bool autoPlay = true;
         public Tween tween;
 

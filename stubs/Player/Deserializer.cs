@@ -68,7 +68,6 @@ namespace StubEngine
                     v = asset;
                 }
                 else if (ft == typeof(string)) v = "";
-                else if (ft == typeof(AnimationCurve)) v = AnimationCurve.Linear(0, 0, 1, 1);
                 if (v != null) f.SetValue(c, v);
             }
         }

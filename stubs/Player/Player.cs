@@ -37,7 +37,6 @@ namespace StubEngine
         static int building;
         static readonly List<Component> pendingWake = new List<Component>();
         internal static string pendingScene;
-        internal static AsyncOperation pendingSceneOperation;
         internal static string activeScene = "";
         public static int Frame { get; private set; }
 
@@ -48,10 +47,11 @@ namespace StubEngine
             foreach (var c in allComponents) c.destroyed = true;
             gameObjects.Clear(); allComponents.Clear(); awoken.Clear(); started.Clear(); createdFrame.Clear();
             destroyQueue.Clear(); coroutines.Clear(); prefabCache.Clear(); pendingWake.Clear();
-            building = 0; pendingScene = null; pendingSceneOperation = null; activeScene = ""; Frame = 0;
+            building = 0; pendingScene = null; activeScene = ""; Frame = 0;
             Logs.Clear(); OpenedUrls.Clear(); QuitRequested = false; PendingGuiLabel = null;
             Time.Reset();
             Input.Reset();
+            UnityEngine.Random.Reset();
             DG.Tweening.DOTween.ResetAll();
             Application.persistentDataPathValue = dataPath;
             SceneManager.ClearSceneLoaded();
@@ -293,8 +293,6 @@ namespace StubEngine
             {
                 case null: return true;
                 case WaitForSeconds w: cs.waitLeft -= Time.deltaTime; return cs.waitLeft <= 0;
-                case WaitForSecondsRealtime w: cs.waitLeft -= Time.unscaledDeltaTime; return cs.waitLeft <= 0;
-                case CustomYieldInstruction y: return !y.keepWaiting;
                 case Coroutine c: return c.done;
                 case AsyncOperation op: return op.isDone;
                 default: return true;
@@ -315,7 +313,6 @@ namespace StubEngine
                 cs.waiting = y;
                 cs.yieldedFrame = Frame;
                 if (y is WaitForSeconds w) cs.waitLeft = w.seconds;
-                if (y is WaitForSecondsRealtime wr) cs.waitLeft = wr.waitTime;
                 return;
             }
         }
@@ -480,9 +477,7 @@ namespace StubEngine
             if (pendingScene != null)
             {
                 var s = pendingScene; pendingScene = null;
-                var op = pendingSceneOperation; pendingSceneOperation = null;
                 LoadSceneNow(s);
-                if (op != null) op.isDone = true;
             }
         }
         static bool Alive(Component c) => !c.destroyed && c.gameObject.activeInHierarchy && ((Behaviour)c).enabled;
@@ -493,10 +488,11 @@ namespace StubEngine
             for (int i = 0; i < frames; i++) Step();
         }
 
-        /// <summary>The player quits: every active behaviour gets OnApplicationQuit.</summary>
+        /// <summary>The player quits: every active behaviour gets OnApplicationQuit, then PlayerPrefs are saved, as Unity does.</summary>
         public static void Quit()
         {
             foreach (var c in AllComponents().Where(c => c is MonoBehaviour && Alive(c)).ToList()) Send(c, "OnApplicationQuit");
+            PlayerPrefs.Save();
         }
 
     }

@@ -6,10 +6,11 @@ namespace Steamworks
 {
     public struct CSteamID { public ulong m_SteamID; public override string ToString() => m_SteamID.ToString(); }
     public struct AppId_t { public uint m_AppId; public override string ToString() => m_AppId.ToString(); }
-    public static class SteamUtils { public static AppId_t GetAppID() => new AppId_t { m_AppId = 480 }; }
-    public static class SteamFriends { public static string GetPersonaName() => "player"; }
-    public static class SteamUser { public static CSteamID GetSteamID() => new CSteamID { m_SteamID = 1 }; }
-    public static class SteamApps { public static CSteamID GetAppOwner() => new CSteamID { m_SteamID = 1 }; }
+    // no Steam client: no app, user or owner (zero ids, an empty name)
+    public static class SteamUtils { public static AppId_t GetAppID() => default; }
+    public static class SteamFriends { public static string GetPersonaName() => ""; }
+    public static class SteamUser { public static CSteamID GetSteamID() => default; }
+    public static class SteamApps { public static CSteamID GetAppOwner() => default; }
     public static class SteamUserStats
     {
         /// <summary>Achievements set, in order; StoreStats counts the sends.</summary>

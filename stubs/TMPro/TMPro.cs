@@ -95,22 +95,5 @@ namespace TMPro
             }
             return -1;
         }
-        /// <summary>The character whose box is closest to the screen point, else -1.</summary>
-        public static int FindNearestCharacter(TMP_Text text, Vector3 position, Camera camera, bool visibleOnly)
-        {
-            var p = Local(text, position, camera);
-            var info = text.textInfo;
-            int best = -1; float bestD = float.MaxValue;
-            for (int i = 0; i < info.characterCount; i++)
-            {
-                var c = info.characterInfo[i];
-                if (visibleOnly && !c.isVisible) continue;
-                float dx = Math.Max(Math.Max(c.bottomLeft.x - p.x, 0), p.x - c.topRight.x);
-                float dy = Math.Max(Math.Max(c.bottomLeft.y - p.y, 0), p.y - c.topRight.y);
-                var d = dx * dx + dy * dy;
-                if (d < bestD) { bestD = d; best = i; }
-            }
-            return best;
-        }
     }
 }

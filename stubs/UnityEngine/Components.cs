@@ -11,7 +11,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
     }
@@ -45,9 +44,6 @@ namespace UnityEngine
     }
     public class Sprite : Object
     {
-        public Texture2D texture { get; } = new Texture2D();
-        public Rect rect => new Rect(0, 0, 100, 100);
-        public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) => new Sprite { name = t?.name ?? "" };
     }
     public class Material : Object
     {
@@ -63,14 +59,12 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
         public bool isPlaying { get; private set; }
         /// <summary>Every clip asked for, with its volume (PlayOneShot and Play), in order.</summary>
         public readonly List<(string clip, float volume)> played = new List<(string, float)>();
         public void Play() { isPlaying = clip != null; if (clip != null) played.Add((clip.name, volume)); }
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float v) { if (c != null) played.Add((c.name, v * volume)); }
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
@@ -82,13 +76,9 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material materialValue = new Material();
-        public bool enabled { get; set; } = true;
-        public Material material { get => materialValue; set => materialValue = value; }
         public Material sharedMaterial { get => materialValue; set => materialValue = value; }
-        public Material[] materials { get => new[] { materialValue }; set => materialValue = value.FirstOrDefault(); }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
     public class MeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer
@@ -96,7 +86,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public Vector2 size { get; set; } = Vector2.one;
     }
 
     /// <summary>Plays on creation and is alive for its duration (1 s) after Play.</summary>
@@ -163,36 +152,12 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        /// <summary>A blank screen-sized image: rendering is not stood in for.</summary>
+        /// <summary>A blank image an eighth of the screen's width and height (240x135): rendering is not stood in for.</summary>
         public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width / 8, Screen.height / 8) { name = "screenshot" };
     }
 
     [Serializable]
-    public struct Keyframe
-    {
-        public float time, value;
-        public Keyframe(float t, float v) { time = t; value = v; }
-    }
-    [Serializable]
-    public class AnimationCurve
-    {
-        public Keyframe[] keys;
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public int length => keys.Length;
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public float Evaluate(float t)
-        {
-            if (keys == null || keys.Length == 0) return 0;
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (t <= keys[i].time)
-                {
-                    var a = keys[i - 1]; var b = keys[i];
-                    return Mathf.Lerp(a.value, b.value, (t - a.time) / (b.time - a.time));
-                }
-            return keys[keys.Length - 1].value;
-        }
-    }
+    public class AnimationCurve { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -213,13 +178,6 @@ namespace UnityEngine.SceneManagement
         }
         public static Scene GetActiveScene() => new Scene { name = Player.activeScene };
         public static void LoadScene(string name) => Player.pendingScene = name;
-        public static void LoadScene(string name, LoadSceneMode mode) => Player.pendingScene = name;
-        public static AsyncOperation LoadSceneAsync(string name)
-        {
-            Player.pendingScene = name;
-            return Player.pendingSceneOperation = new AsyncOperation();
-        }
-        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => LoadSceneAsync(name);
     }
 }
 
@@ -228,12 +186,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 a);
     public delegate void UnityAction<T0, T1>(T0 a, T1 b);
-    public class UnityEvent
-    {
-        readonly List<UnityAction> calls = new List<UnityAction>();
-        public void AddListener(UnityAction a) => calls.Add(a);
-        public void Invoke() { foreach (var c in calls.ToList()) c(); }
-    }
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();

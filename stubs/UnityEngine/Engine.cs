@@ -58,14 +58,13 @@ namespace UnityEngine
         public static float deltaTime => Player.FrameTime * timeScale;
         public static float unscaledDeltaTime => Player.FrameTime;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         internal static float timeSinceLevelLoadValue;
         public static float timeSinceLevelLoad => timeSinceLevelLoadValue;
         internal static void Advance()
         {
-            time += deltaTime; unscaledTime += unscaledDeltaTime; timeSinceLevelLoadValue += deltaTime;
+            time += deltaTime; timeSinceLevelLoadValue += deltaTime;
         }
-        internal static void Reset() { timeScale = 1; time = 0; unscaledTime = 0; timeSinceLevelLoadValue = 0; }
+        internal static void Reset() { timeScale = 1; time = 0; timeSinceLevelLoadValue = 0; }
     }
 
     public static class Input
@@ -222,33 +221,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction { internal bool done; }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime;
-        float end = -1;
-        public WaitForSecondsRealtime(float t) { waitTime = t; }
-        public override bool keepWaiting
-        {
-            get { if (end < 0) end = Time.unscaledTime + waitTime; return Time.unscaledTime < end; }
-        }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> p; public WaitUntil(Func<bool> p) { this.p = p; }
-        public override bool keepWaiting => !p();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> p; public WaitWhile(Func<bool> p) { this.p = p; }
-        public override bool keepWaiting => p();
-    }
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }

@@ -1,7 +1,8 @@
 // Stand-in for the rest of the vendored hyjiacan.py4n library: a text's pinyin, one reading a
-// character (its first), joined by spaces; other characters are kept as they are.
+// character (its first), joined by spaces; other characters are kept as they are. Readings are
+// stored lower case with a tone number (zhong1, lv4), the one format the game asks for
+// (WITH_TONE_NUMBER).
 using System.Collections.Generic;
-using System.Linq;
 using hyjiacan.py4n.data;
 
 namespace hyjiacan.py4n
@@ -14,18 +15,9 @@ namespace hyjiacan.py4n
             foreach (var ch in text)
             {
                 var readings = PinyinUtil.IsHanzi(ch) ? PinyinDB.Instance.GetPinyin(ch) : new string[0];
-                parts.Add(readings.Length > 0 ? Format(readings[0], format) : ch.ToString());
+                parts.Add(readings.Length > 0 ? readings[0] : ch.ToString());
             }
             return string.Join(" ", parts);
-        }
-
-        /// <summary>Readings are stored lower case with a tone number (zhong1, lv4).</summary>
-        static string Format(string py, PinyinFormat format)
-        {
-            if ((format & PinyinFormat.WITHOUT_TONE) != 0) py = new string(py.Where(c => !char.IsDigit(c)).ToArray());
-            if ((format & PinyinFormat.UPPERCASE) != 0) py = py.ToUpperInvariant();
-            if ((format & PinyinFormat.CAPITALIZE_FIRST_LETTER) != 0 && py.Length > 0) py = char.ToUpperInvariant(py[0]) + py.Substring(1);
-            return py;
         }
     }
 }
