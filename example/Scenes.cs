@@ -100,6 +100,28 @@ namespace Example
             return c.Link("selfRotateAnimation", a);
         }
 
+        /// <summary>Fresh objects for the named fields under the parent (a GameObject, a transform or a component of the field's type).</summary>
+        static void Under(Component c, Transform parent, params string[] fields)
+        {
+            foreach (var name in fields)
+            {
+                var f = Deserializer.SerializedFields(c.GetType()).Single(x => x.Name == name);
+                var t = new GameObject(name).transform;
+                t.SetParent(parent, false);
+                f.SetValue(c, f.FieldType == typeof(GameObject) ? t.gameObject : f.FieldType.IsAssignableFrom(typeof(RectTransform)) ? t
+                    : t.gameObject.AddComponent(f.FieldType == typeof(TMPro.TMP_Text) ? typeof(TMPro.TextMeshProUGUI) : f.FieldType));
+            }
+        }
+
+        /// <summary>A container object linked to its field, with the named fields under it.</summary>
+        static RectTransform Group(Component c, Transform parent, string container, params string[] fields)
+        {
+            var g = Child<RectTransform>(parent, container);
+            c.Link(container, g.gameObject);
+            Under(c, g, fields);
+            return g;
+        }
+
         /// <summary>A UI prefab's root: a Canvas with the component.</summary>
         static T Ui<T>() where T : Component => Root<T>(null, typeof(Canvas));
 
@@ -132,6 +154,7 @@ namespace Example
             c.Link(contentField, Child<RectTransform>(bg, contentField));
             c.Link(cursorField, Child<RectTransform>(bg, cursorField));
             c.Link("menuObjPrefab", Prefab("Scene/ConfigMenu"));
+            Deserializer.Fill(c, bg);
             return c;
         }
 
@@ -243,6 +266,16 @@ namespace Example
             score.Link("historyScrollRect", Scroll(history, 2000));
             score.Link("historyTextObjParentRect", score.historyScrollRect.content);
             score.Link("historyMenuProgressDialogButton", DialogButton(progress, "Next"));
+            var details = Child<RectTransform>(scoreBase, "scoreDetailListParentRect");
+            score.Link("scoreDetailListParentRect", details);
+            Group(score, details, "findNumContainer", "findNumText", "findMaxNumText", "findNumScoreText", "findNumLineObj");
+            Group(score, details, "hShotNumContainer", "hShotNumText", "hShotScoreText", "hShotLineObj");
+            Group(score, details, "missShotNumContainer", "missShotNumText", "missShotScoreText", "missShotLineObj", "missShotFixLineObj", "missShotFixNumText");
+            Group(score, details, "damageNumContainer", "damageNumText", "damageScoreText", "damageLineObj", "damageFixLineObj", "damageFixNumText");
+            Group(score, details, "doubleShotNumContainer", "doubleShotNumText", "doubleShotScoreText", "doubleShotLineObj");
+            Group(score, scoreBase, "finalJudgeContainer", "finalScoreText", "finalMaxScoreText");
+            Under(score, history, "findNumText2", "findMaxNumText2");
+            Group(score, history, "remainWordListContainer", "remainWordListText", "remainWordListContainerRect");
             score.resultHeartImageObjList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Image>(scoreBase, "resultHeart" + i).gameObject));
             score.resultHeartRequireScoreTextList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Text>(scoreBase, "resultHeartRequireScore" + i)));
             Deserializer.Fill(score, scoreBase);
@@ -373,9 +406,11 @@ namespace Example
             {
                 var m = Root<EndingSceneManager>();
                 m.Link("endingListContainerPrefab", Prefab("Scene/EndingListContainer"));
-                m.shotWordRankText.AddRange(Enumerable.Range(0, 3).Select(i => Child<TMPro.TextMeshProUGUI>(m, "shotWordRank" + i)));
-                m.shotWordRankCountText.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Text>(m, "shotWordRankCount" + i)));
-                m.shotWordRankLayoutGroup.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.HorizontalLayoutGroup>(m, "shotWordRankLayout" + i)));
+                Group(m, m.transform, "endingTitleParent", "endingNoText", "endingTitleText", "cursorObj");
+                var result = Group(m, m.transform, "endingResultDetailParent", "resultEndingNoText", "playTimeText", "heartNumText", "wordNumText", "rankText", "resultDetailRankEffectObj");
+                m.shotWordRankText.AddRange(Enumerable.Range(0, 3).Select(i => Child<TMPro.TextMeshProUGUI>(result, "shotWordRank" + i)));
+                m.shotWordRankCountText.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Text>(result, "shotWordRankCount" + i)));
+                m.shotWordRankLayoutGroup.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.HorizontalLayoutGroup>(result, "shotWordRankLayout" + i)));
                 var list = Child<RectTransform>(m, "endingListParent");
                 m.Link("endingListParent", list.gameObject).Link("endingListParentRect", Child<RectTransform>(list, "endingList"));
                 m.afterCommonButtonsConfigMenus.AddRange(new[] { "ENDING_BUTTON_TWITTER", "ENDING_BUTTON_STORE_PAGE", "ENDING_BUTTON_EXIT" }.Select(label =>
@@ -387,11 +422,21 @@ namespace Example
             },
             ["TalkScene"] = TalkScene,
             // test scenes
-            ["TestSceneManager"] = () => Root<TestSceneManager>(),
+            ["TestSceneManager"] = () =>
+            {
+                var m = Root<TestSceneManager>();
+                Under(m, Child<RectTransform>(m, "textsParentRect").transform, "text1", "text2");
+                m.Link("textsParentRect", m.text1.transform.parent);
+                m.text1.text = "TEST";
+                m.text2.text = "SCENE";
+            },
             ["TestSceneManager2"] = () =>
             {
                 var m = Root<TestSceneManager2>();
                 m.Link("particleObjList", new[] { Child<ParticleSystem>(m, "particle").gameObject });
+                Under(m, m.transform, "centerText", "doubleShotText");
+                m.centerText.text = "CENTER";
+                m.doubleShotText.text = "DOUBLE SHOT!";
             },
             ["TestSceneManager3"] = () => Root<TestSceneManager3>(),
             ["TestCoin"] = () => Root<TestCoin>().Link("target", Root<RectTransform>("Coin", typeof(Canvas))),
@@ -418,7 +463,9 @@ namespace Example
                 m.Link("eightAnswerBodyTexts", Enumerable.Range(0, 8).Select(i => Child<TMPro.TextMeshProUGUI>(m, "eightAnswerBody" + i)).ToList());
                 var before = Child<RectTransform>(m, "beforeContentObj");
                 m.Link("beforeContentObj", before.gameObject);
-                var progress = Mouse(Child<ConfigMenu>(before, "beforeProgressButton"));
+                var seeResult = Child<RectTransform>(before, "seeResultButtonParentRect");
+                m.Link("seeResultButtonParentRect", seeResult);
+                var progress = Mouse(Child<ConfigMenu>(seeResult, "beforeProgressButton"));
                 progress.Link("text", Child<UnityEngine.UI.Text>(progress, "text")).text.text = "CHAPTER_RESULT_SEE_RESULT";
                 m.Link("beforeProgressButtonConfigMenu", progress.Link("selfRect", progress.transform));
                 var buttons = Child<RectTransform>(m, "afterCommonButtonsParentRect");
@@ -432,7 +479,7 @@ namespace Example
                 m.Link("afterEffectPrefab", Prefab("Scene/Effect"));
                 foreach (var text in new[] { "clearChapterPreTitleText", "clearChapterTitleText", "clearText", "clearChapterDescText" })
                     m.Link(text, Child<UnityEngine.UI.Text>(before, text));
-                foreach (var rect in new[] { "lineImageRect", "loadingDoneObjRect", "seeResultButtonParentRect" })
+                foreach (var rect in new[] { "lineImageRect", "loadingDoneObjRect" })
                     m.Link(rect, Child<RectTransform>(before, rect));
                 m.Link("loadingObj", Child<RectTransform>(before, "loadingObj").gameObject);
                 var words = Root<ChapterResultSceneBgWordManager>().Link("bgTextObjPrefab", Prefab("Scene/TitleBgTextObj"));
@@ -451,9 +498,9 @@ namespace Example
                 var buttons = Enumerable.Range(0, 3).Select(i =>
                 {
                     var b = Root<TitleSelectPanelButton>("TitleSelectPanelButton" + i, typeof(MouseEventDetection));
-                    return b.Link("mouseEventDetection", b.GetComponent<MouseEventDetection>());
+                    return b.Link("mouseEventDetection", b.GetComponent<MouseEventDetection>()).Link("text", Child<TMPro.TextMeshProUGUI>(b, "text"));
                 }).ToList();
-                Root<TitleSceneManager>().Link("titleSelectPanelButtonList", buttons);
+                Root<TitleSceneManager>().Link("titleSelectPanelButtonList", buttons).Link("startButtonText", buttons[0].text);
                 Root<TitleBgTextManager>().Link("bgTextObjPrefab", Prefab("Scene/TitleBgTextObj"));
             },
         };
@@ -469,7 +516,13 @@ namespace Example
             ["Prefab/common/InControlManager"] = () => Root<InControl.InControlManager>().gameObject,
             ["Prefab/ui/FadeCanvas"] = () => Child<UnityEngine.UI.Image>(Root<Canvas>(), "Image").transform.parent.gameObject,
             ["Scene/TitleBgTextObj"] = () => Root<TitleBgTextObj>().gameObject,
-            ["Scene/EndingListContainer"] = () => Root<EndingListContainer>().gameObject,
+            ["Scene/EndingListContainer"] = () =>
+            {
+                var c = Root<EndingListContainer>();
+                c.checkedTextColor = Color.white;
+                c.notCheckedTextColor = new Color(0.5f, 0.5f, 0.5f);
+                return c.gameObject;
+            },
             ["Scene/Effect"] = () => Root<ParticleSystem>("Effect", typeof(ParticleAutoDestroyer)).gameObject,
             ["Scene/TalkArrowObj"] = () => Self(Root<TalkArrowObj>()).gameObject,
             ["Scene/TalkHeadShotEffect"] = () => Root<TalkHeadShotEffect>().gameObject,
@@ -516,7 +569,12 @@ namespace Example
             ["Scene/HeartMoveObj"] = () => Self(Root<HeartMoveObj>()).gameObject,
             ["Scene/CoinMoveObj"] = () => Self(Root<CoinMoveObj>()).gameObject,
             ["Scene/StageSelectOwnPlayerStatusObj"] = () => Mouse(Root<StageSelectOwnPlayerStatusObj>()).gameObject,
-            ["Prefab/ui/PlayerStatusPurchaseDialog"] = SelectDialogPrefab<PlayerStatusPurchaseDialog>,
+            ["Prefab/ui/PlayerStatusPurchaseDialog"] = () =>
+            {
+                var d = Ui<PlayerStatusPurchaseDialog>();
+                var buttons = Child<RectTransform>(d, "buttonContainer");
+                return d.Link("buttonContainer", buttons.gameObject).Link("dialogButtons", new[] { DialogButton(buttons, "Yes"), DialogButton(buttons, "No") }).gameObject;
+            },
             ["Scene/StoryPcObj"] = () =>
             {
                 var pc = Root<StoryPcObj>();

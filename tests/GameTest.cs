@@ -23,6 +23,9 @@ public abstract class GameTest : IDisposable
     /// <summary>Runs example commands, one a line.</summary>
     protected void Run(params string[] lines) { foreach (var l in lines) Game.Execute(l, TextWriter.Null); }
 
+    /// <summary>The story played from the title's state, waited until its first row.</summary>
+    protected void Play(int storyId) { Boot("TitleScene"); StoryManager.playStoryId = storyId; Load("StoryScene"); Run("wait 1"); }
+
     protected static StageUnit Unit(string name) => UnityEngine.GameObject.Find(name).GetComponent<StageUnit>();
     protected static bool At(string name) => StageSelectManager.Instance.playerObjRect.localPosition == Unit(name).transform.localPosition;
 

@@ -5,8 +5,6 @@ using Xunit;
 
 public class NameEntryTests : GameTest
 {
-    void Play(int storyId) { Boot("TitleScene"); StoryManager.playStoryId = storyId; Load("StoryScene"); Run("wait 1"); }
-
     static Vector3 NameBase => Object.FindObjectOfType<LetterInputDialog>().nameBaseRect.localPosition;
 
     [Fact]

@@ -118,6 +118,6 @@ public class ResultTests : GameTest
         NetworkHelper.Instance.Post<Answer>(url, new Dictionary<string, string>(), (r, a) => got = (r, a));
         Run("wait 0.1");
         Assert.Equal(NetworkHelper.RESULT.FAIL, got.result);
-        Player.Logs.RemoveAll(l => l.type == LogType.Error);
+        Assert.Equal(1, Player.Logs.RemoveAll(l => l.message == "Cannot connect to destination host"));
     }
 }

@@ -100,9 +100,12 @@ public class ServiceTests : GameTest
     public void TheTestScenesLoadAndReactToDecideOrClick()
     {
         Boot("TestSceneManager");
+        Assert.DoesNotContain("TEST", Screen);
         Run("key Return", "wait 1");
+        Assert.Contains("text1: TEST", Screen);
         Boot("TestSceneManager2");
-        Run("key Return", "wait 1");
+        Run("key Return", "wait 4");
+        Assert.Contains("DOUBLE SHOT!", Screen);
         Boot("TestSceneManager3");
         Run("wait 0.5", "type 太郎", "key Return", "wait 10");
         Assert.NotNull(Object.FindObjectOfType<LetterInputDialog>());
@@ -121,10 +124,8 @@ public class ServiceTests : GameTest
         Boot("Test3DMotion");
         Run("key UpArrow");
         Assert.Contains("trigger:walk", Object.FindObjectOfType<Test3DMotion>().animator.calls);
-        Boot("TestInput");
         Boot("TestChapterResult");
         Run("click TestChapterResult", "wait 3");
         Assert.Contains("CHAPTER_RESULT_TITLE_PREDICT_COLOR あなた…", Screen);
-        Player.Logs.Clear();
     }
 }

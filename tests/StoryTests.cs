@@ -4,8 +4,6 @@ using Xunit;
 
 public class StoryTests : GameTest
 {
-    void Play(int storyId) { Boot("TitleScene"); StoryManager.playStoryId = storyId; Load("StoryScene"); Run("wait 1"); }
-
     [Fact]
     public void ChapterCardGoesToItsStoryOrWithoutOneToStageSelect()
     {
