@@ -595,6 +595,7 @@ namespace Example
             ["Prefab/ui/LetterInputDialog"] = () =>
             {
                 var d = Ui<LetterInputDialog>();
+                Child<RectTransform>(Child<RectTransform>(d, "base_Image"), "name_base");
                 var nameBase = Child<RectTransform>(d, "nameBase");
                 d.Link("nameBaseRect", nameBase).Link("nameText", Child<UnityEngine.UI.Text>(nameBase, "nameText"));
                 d.Link("spButtonTextList", Enumerable.Range(0, 2).Select(i => Child<UnityEngine.UI.Text>(d, "spButtonText" + i)).ToList());
