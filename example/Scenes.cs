@@ -197,6 +197,28 @@ namespace Example
             return u;
         }
 
+        /// <summary>
+        /// Chapter N of 2 to 4, story and talk N + 1: the start story with the way back on its left and upgrades
+        /// above and below it, the talk on its right with an upgrade above, a treasure below (behind the talk's
+        /// key if asked) and the way on to the next chapter.
+        /// </summary>
+        static void MiddleChapter(Transform units, int chapter, int[] statusUps, int treasure, bool treasureBehindKey = false)
+        {
+            int story = chapter + 1;
+            const StageUnit.STAGE_UNIT_TYPE STATUS_UP = StageUnit.STAGE_UNIT_TYPE.STATUS_UP, CHANGER = StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER;
+            var start = Unit(units, StageUnit.STAGE_UNIT_TYPE.STORY, story, 0, 0);
+            Connect(start, "left", Unit(units, CHANGER, chapter - 1, -200, 0));
+            var talk = Unit(units, StageUnit.STAGE_UNIT_TYPE.TALK, story, 200, 0, start);
+            Connect(start, "right", talk);
+            Connect(start, "up", Unit(units, STATUS_UP, statusUps[0], 0, 200, start));
+            Connect(talk, "up", Unit(units, STATUS_UP, statusUps[1], 200, 200, start));
+            Connect(start, "down", Unit(units, STATUS_UP, statusUps[2], 0, -200, start));
+            var box = Unit(units, StageUnit.STAGE_UNIT_TYPE.TREASURE, treasure, 200, -200, treasureBehindKey ? talk : start);
+            box.isOpenRequireKeyLockClear = treasureBehindKey;
+            Connect(talk, "down", box);
+            Connect(talk, "right", Unit(units, CHANGER, chapter + 1, 400, 0, talk));
+        }
+
         /// <summary>Connects two units both ways: b is in direction dir (up, right, down, left) of a.</summary>
         static void Connect(StageUnit a, string dir, StageUnit b)
         {
@@ -358,38 +380,11 @@ namespace Example
                 Connect(talk1, "down", treasure); Connect(talk1, "right", story2); Connect(story2, "right", talk2);
                 Connect(story2, "down", changer2);
                 Connect(talk2, "up", Unit(chapters[0], STATUS_UP, 2, 600, 200, story2));
-                // chapter 2: story 3, and the way back to chapter 1; talk 3 leads on to chapter 3
-                var story3 = Unit(chapters[1], STORY, 3, 0, 0);
-                Connect(story3, "left", Unit(chapters[1], CHANGER, 1, -200, 0));
-                var talk3 = Unit(chapters[1], TALK, 3, 200, 0, story3);
-                Connect(story3, "right", talk3);
-                Connect(story3, "up", Unit(chapters[1], STATUS_UP, 3, 0, 200, story3));
-                Connect(talk3, "up", Unit(chapters[1], STATUS_UP, 4, 200, 200, story3));
-                Connect(story3, "down", Unit(chapters[1], STATUS_UP, 5, 0, -200, story3));
-                Connect(talk3, "down", Unit(chapters[1], TREASURE, 2, 200, -200, story3));
-                Connect(talk3, "right", Unit(chapters[1], CHANGER, 3, 400, 0, talk3));
-                // chapter 3: story 4 (the name), talk 4 (a damage object)
-                var story4 = Unit(chapters[2], STORY, 4, 0, 0);
-                Connect(story4, "left", Unit(chapters[2], CHANGER, 2, -200, 0));
-                var talk4 = Unit(chapters[2], TALK, 4, 200, 0, story4);
-                Connect(story4, "right", talk4);
-                Connect(story4, "up", Unit(chapters[2], STATUS_UP, 6, 0, 200, story4));
-                Connect(talk4, "up", Unit(chapters[2], STATUS_UP, 7, 200, 200, story4));
-                Connect(story4, "down", Unit(chapters[2], STATUS_UP, 8, 0, -200, story4));
-                Connect(talk4, "down", Unit(chapters[2], TREASURE, 3, 200, -200, story4));
-                Connect(talk4, "right", Unit(chapters[2], CHANGER, 4, 400, 0, talk4));
-                // chapter 4: story 5 (the NG word), talk 5 whose key opens treasure 4
-                var story5 = Unit(chapters[3], STORY, 5, 0, 0);
-                Connect(story5, "left", Unit(chapters[3], CHANGER, 3, -200, 0));
-                var talk5 = Unit(chapters[3], TALK, 5, 200, 0, story5);
-                Connect(story5, "right", talk5);
-                Connect(story5, "up", Unit(chapters[3], STATUS_UP, 9, 0, 200, story5));
-                Connect(talk5, "up", Unit(chapters[3], STATUS_UP, 11, 200, 200, story5));
-                Connect(story5, "down", Unit(chapters[3], STATUS_UP, 10, 0, -200, story5));
-                var keyTreasure = Unit(chapters[3], TREASURE, 4, 200, -200, talk5);
-                keyTreasure.isOpenRequireKeyLockClear = true;
-                Connect(talk5, "down", keyTreasure);
-                Connect(talk5, "right", Unit(chapters[3], CHANGER, 5, 400, 0, talk5));
+                // chapters 2 to 4: story 3, 4 (the name) and 5 (the NG word); talk 3 (double shot), 4 (a damage
+                // object) and 5, whose key opens treasure 4
+                MiddleChapter(chapters[1], 2, new[] { 3, 4, 5 }, 2);
+                MiddleChapter(chapters[2], 3, new[] { 6, 7, 8 }, 3);
+                MiddleChapter(chapters[3], 4, new[] { 9, 11, 10 }, 4, true);
                 // chapter 5: story 6, the world reset (26), the story after it (101), then the together end (102),
                 // the special battle (105) and the way into the inner world (103)
                 var story6 = Unit(chapters[4], STORY, 6, 0, 0);
