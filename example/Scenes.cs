@@ -100,25 +100,12 @@ namespace Example
             return c.Link("selfRotateAnimation", a);
         }
 
-        /// <summary>Fresh objects for the named fields under the parent (a GameObject, a transform or a component of the field's type).</summary>
-        static void Under(Component c, Transform parent, params string[] fields)
-        {
-            foreach (var name in fields)
-            {
-                var f = Deserializer.SerializedFields(c.GetType()).Single(x => x.Name == name);
-                var t = new GameObject(name).transform;
-                t.SetParent(parent, false);
-                f.SetValue(c, f.FieldType == typeof(GameObject) ? t.gameObject : f.FieldType.IsAssignableFrom(typeof(RectTransform)) ? t
-                    : t.gameObject.AddComponent(f.FieldType == typeof(TMPro.TMP_Text) ? typeof(TMPro.TextMeshProUGUI) : f.FieldType));
-            }
-        }
-
         /// <summary>A container object linked to its field, with the named fields under it.</summary>
         static RectTransform Group(Component c, Transform parent, string container, params string[] fields)
         {
             var g = Child<RectTransform>(parent, container);
             c.Link(container, g.gameObject);
-            Under(c, g, fields);
+            Deserializer.Fill(c, g, fields);
             return g;
         }
 
@@ -296,7 +283,7 @@ namespace Example
             Group(score, details, "damageNumContainer", "damageNumText", "damageScoreText", "damageLineObj", "damageFixLineObj", "damageFixNumText");
             Group(score, details, "doubleShotNumContainer", "doubleShotNumText", "doubleShotScoreText", "doubleShotLineObj");
             Group(score, scoreBase, "finalJudgeContainer", "finalScoreText", "finalMaxScoreText");
-            Under(score, history, "findNumText2", "findMaxNumText2");
+            Deserializer.Fill(score, history, "findNumText2", "findMaxNumText2");
             Group(score, history, "remainWordListContainer", "remainWordListText", "remainWordListContainerRect");
             score.resultHeartImageObjList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Image>(scoreBase, "resultHeart" + i).gameObject));
             score.resultHeartRequireScoreTextList.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.Text>(scoreBase, "resultHeartRequireScore" + i)));
@@ -420,7 +407,7 @@ namespace Example
             ["TestSceneManager"] = () =>
             {
                 var m = Root<TestSceneManager>();
-                Under(m, Child<RectTransform>(m, "textsParentRect").transform, "text1", "text2");
+                Deserializer.Fill(m, Child<RectTransform>(m, "textsParentRect").transform, "text1", "text2");
                 m.Link("textsParentRect", m.text1.transform.parent);
                 m.text1.text = "TEST";
                 m.text2.text = "SCENE";
@@ -429,7 +416,7 @@ namespace Example
             {
                 var m = Root<TestSceneManager2>();
                 m.Link("particleObjList", new[] { Child<ParticleSystem>(m, "particle").gameObject });
-                Under(m, m.transform, "centerText", "doubleShotText");
+                Deserializer.Fill(m, m.transform, "centerText", "doubleShotText");
                 m.centerText.text = "CENTER";
                 m.doubleShotText.text = "DOUBLE SHOT!";
             },

@@ -43,10 +43,10 @@ namespace StubEngine
                     if (!IsEngineType(c.GetType()) && !NoAutoFill.Contains(c.GetType())) Fill(c);
         }
 
-        /// <summary>Fills the component's null serialized fields; fresh objects go under the given parent (default: the component's object).</summary>
-        public static void Fill(Component c, Transform under = null)
+        /// <summary>Fills the component's null serialized fields (or only the named ones); fresh objects go under the given parent (default: the component's object).</summary>
+        public static void Fill(Component c, Transform under = null, params string[] only)
         {
-            foreach (var f in SerializedFields(c.GetType()))
+            foreach (var f in SerializedFields(c.GetType()).Where(f => only.Length == 0 || only.Contains(f.Name)))
             {
                 if (f.GetValue(c) != null) continue;
                 var ft = f.FieldType;
