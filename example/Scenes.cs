@@ -326,9 +326,17 @@ namespace Example
         {
             var t = Self(Root<T>());
             var child = Child<RectTransform>(t, "child");
-            t.Link("childRectTransform", child).Link("text", Child<TMPro.TextMeshProUGUI>(child, "text"));
-            ((TMPro.TMP_Text)Deserializer.SerializedFields(typeof(T)).Single(f => f.Name == "text").GetValue(t)).rectTransform.sizeDelta = new Vector2(1200, 60);
-            return t.gameObject;
+            var text = Child<TMPro.TextMeshProUGUI>(child, "text");
+            text.rectTransform.sizeDelta = new Vector2(1200, 60);
+            return t.Link("childRectTransform", child).Link("text", text).gameObject;
+        }
+
+        /// <summary>A menu button with its label, placed by its own transform.</summary>
+        static ConfigMenu MenuButton(Component parent, string name, string label)
+        {
+            var b = Mouse(Child<ConfigMenu>(parent, name));
+            b.Link("text", Child<UnityEngine.UI.Text>(b, "text")).text.text = label;
+            return b.Link("selfRect", b.transform);
         }
 
         static ConfigMenu CloseMenu(Component parent)
@@ -395,12 +403,7 @@ namespace Example
                 m.shotWordRankLayoutGroup.AddRange(Enumerable.Range(0, 3).Select(i => Child<UnityEngine.UI.HorizontalLayoutGroup>(result, "shotWordRankLayout" + i)));
                 var list = Child<RectTransform>(m, "endingListParent");
                 m.Link("endingListParent", list.gameObject).Link("endingListParentRect", Child<RectTransform>(list, "endingList"));
-                m.afterCommonButtonsConfigMenus.AddRange(new[] { "ENDING_BUTTON_TWITTER", "ENDING_BUTTON_STORE_PAGE", "ENDING_BUTTON_EXIT" }.Select(label =>
-                {
-                    var b = Mouse(Child<ConfigMenu>(list, label));
-                    b.Link("text", Child<UnityEngine.UI.Text>(b, "text")).text.text = label;
-                    return b.Link("selfRect", b.transform);
-                }));
+                m.afterCommonButtonsConfigMenus.AddRange(new[] { "ENDING_BUTTON_TWITTER", "ENDING_BUTTON_STORE_PAGE", "ENDING_BUTTON_EXIT" }.Select(label => MenuButton(list, label, label)));
             },
             ["TalkScene"] = TalkScene,
             // test scenes
@@ -447,17 +450,10 @@ namespace Example
                 m.Link("beforeContentObj", before.gameObject);
                 var seeResult = Child<RectTransform>(before, "seeResultButtonParentRect");
                 m.Link("seeResultButtonParentRect", seeResult);
-                var progress = Mouse(Child<ConfigMenu>(seeResult, "beforeProgressButton"));
-                progress.Link("text", Child<UnityEngine.UI.Text>(progress, "text")).text.text = "CHAPTER_RESULT_SEE_RESULT";
-                m.Link("beforeProgressButtonConfigMenu", progress.Link("selfRect", progress.transform));
+                m.Link("beforeProgressButtonConfigMenu", MenuButton(seeResult, "beforeProgressButton", "CHAPTER_RESULT_SEE_RESULT"));
                 var buttons = Child<RectTransform>(m, "afterCommonButtonsParentRect");
                 m.Link("afterCommonButtonsParentRect", buttons);
-                m.afterCommonButtonsConfigMenus.AddRange(new[] { "CHAPTER_RESULT_SHARE", "CHAPTER_RESULT_NEXT" }.Select(label =>
-                {
-                    var b = Mouse(Child<ConfigMenu>(buttons, label));
-                    b.Link("text", Child<UnityEngine.UI.Text>(b, "text")).text.text = label;
-                    return b.Link("selfRect", b.transform);
-                }));
+                m.afterCommonButtonsConfigMenus.AddRange(new[] { "CHAPTER_RESULT_SHARE", "CHAPTER_RESULT_NEXT" }.Select(label => MenuButton(buttons, label, label)));
                 m.Link("afterEffectPrefab", Prefab("Scene/Effect"));
                 foreach (var text in new[] { "clearChapterPreTitleText", "clearChapterTitleText", "clearText", "clearChapterDescText" })
                     m.Link(text, Child<UnityEngine.UI.Text>(before, text));

@@ -211,7 +211,7 @@ namespace StubEngine
         }
         static void Sweep()
         {
-            foreach (var go in gameObjects.Where(g => g.destroyed).ToList()) gameObjects.Remove(go);
+            gameObjects.RemoveAll(g => g.destroyed);
             allComponents.RemoveAll(c => c.destroyed);
             awoken.RemoveWhere(c => c.destroyed);
             started.RemoveWhere(c => c.destroyed);
