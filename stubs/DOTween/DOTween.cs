@@ -264,7 +264,7 @@ namespace DG.Tweening
         public static TweenerCore<Vector3, Vector3, Plugins.Options.VectorOptions> To(Core.DOGetter<Vector3> getter, Core.DOSetter<Vector3> setter, Vector3 endValue, float duration)
             => ShortcutExtensions.Make<Vector3, Vector3, Plugins.Options.VectorOptions>(() => getter(), v => setter(v), endValue, duration, null);
         public static TweenerCore<Color, Color, Plugins.Options.ColorOptions> ToAlpha(Core.DOGetter<Color> getter, Core.DOSetter<Color> setter, float endValue, float duration)
-            => ShortcutExtensions.Make<Color, Color, Plugins.Options.ColorOptions>(() => getter(), v => setter(v), default, duration, null, start => { start.a = endValue; return start; });
+            => ShortcutExtensions.Make<Color, Color, Plugins.Options.ColorOptions>(() => getter(), v => setter(v), default, duration, null, start => ShortcutExtensions.WithAlpha(start, endValue));
     }
 
     public static class DOVirtual

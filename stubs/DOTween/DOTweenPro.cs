@@ -65,7 +65,7 @@ namespace DG.Tweening
         }
 
         public Tweener DOFadeChar(int i, float end, float d)
-            => ShortcutExtensions.Make<Color, Color, ColorOptions>(() => GetCharColor(i), v => SetCharColor(i, v), default, d, target, s => { s.a = end; return s; });
+            => ShortcutExtensions.Make<Color, Color, ColorOptions>(() => GetCharColor(i), v => SetCharColor(i, v), default, d, target, s => ShortcutExtensions.WithAlpha(s, end));
         public Tweener DOColorChar(int i, Color end, float d)
             => ShortcutExtensions.Make<Color, Color, ColorOptions>(() => GetCharColor(i), v => SetCharColor(i, v), end, d, target);
         public Tweener DOOffsetChar(int i, Vector3 end, float d)

@@ -42,7 +42,7 @@ namespace DG.Tweening
             return DOTween.Add(t);
         }
 
-        static Color WithAlpha(Color c, float a) { c.a = a; return c; }
+        internal static Color WithAlpha(Color c, float a) { c.a = a; return c; }
 
         // Transform
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform t, Vector3 end, float d)

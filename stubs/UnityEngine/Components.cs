@@ -47,8 +47,8 @@ namespace UnityEngine
     }
     public class Material : Object
     {
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public void SetTextureOffset(string n, Vector2 v) => props[n + "_ST"] = v;
+        // rendering is not stood in for: nothing reads a texture offset back
+        public void SetTextureOffset(string n, Vector2 v) { }
     }
     public class Font : Object { }
     public class AudioClip : Object { public float length { get; set; } = 1f; }
@@ -141,10 +141,13 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         Vector3 Origin => new Vector3(transform.position.x, transform.position.y, 0);
-        public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3((p.x - Screen.width / 2f) / PixelsPerUnit, (p.y - Screen.height / 2f) / PixelsPerUnit, p.z) + Origin;
-        public Vector3 WorldToScreenPoint(Vector3 p)
+        public Vector3 ScreenToWorldPoint(Vector3 p) => ScreenToWorld(p, Origin);
+        public Vector3 WorldToScreenPoint(Vector3 p) => WorldToScreen(p, Origin);
+        /// <summary>The rule for a camera whose x and y are at origin.</summary>
+        internal static Vector3 ScreenToWorld(Vector3 p, Vector3 origin) => new Vector3((p.x - Screen.width / 2f) / PixelsPerUnit, (p.y - Screen.height / 2f) / PixelsPerUnit, p.z) + origin;
+        internal static Vector3 WorldToScreen(Vector3 p, Vector3 origin)
         {
-            var d = p - Origin;
+            var d = p - origin;
             return new Vector3(d.x * PixelsPerUnit + Screen.width / 2f, d.y * PixelsPerUnit + Screen.height / 2f, p.z);
         }
         public void Render() { }

@@ -41,12 +41,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Player.Instantiate(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Player.Instantiate(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Player.Instantiate(original, parent, instantiateInWorldSpace);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var o = (T)Player.Instantiate(original, null, false);
-            Player.TransformOf(o).position = position;
-            return o;
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             var o = (T)Player.Instantiate(original, parent, false);
@@ -215,13 +210,7 @@ namespace UnityEngine
         public Vector3 position
         {
             get => parentValue == null ? localPositionValue : parentValue.position + Vector3.Scale(parentValue.lossyScale, localPositionValue);
-            set
-            {
-                if (parentValue == null) { localPositionValue = value; return; }
-                var s = parentValue.lossyScale;
-                var d = value - parentValue.position;
-                localPositionValue = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
-            }
+            set => localPositionValue = parentValue == null ? value : parentValue.InverseTransformPoint(value);
         }
         public Quaternion rotation
         {
