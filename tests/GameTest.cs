@@ -26,6 +26,9 @@ public abstract class GameTest : IDisposable
     /// <summary>The story played from the title's state, waited until its first row.</summary>
     protected void Play(int storyId) { Boot("TitleScene"); StoryManager.playStoryId = storyId; Load("StoryScene"); Run("wait 1"); }
 
+    /// <summary>The mouse at a point of the talk canvas (canvas units, 1.2 screen pixels each).</summary>
+    protected static string Mouse(float x, float y) => "mouse " + (960 + 1.2f * x) + " " + (540 + 1.2f * y);
+
     protected static StageUnit Unit(string name) => UnityEngine.GameObject.Find(name).GetComponent<StageUnit>();
     protected static bool At(string name) => StageSelectManager.Instance.playerObjRect.localPosition == Unit(name).transform.localPosition;
 

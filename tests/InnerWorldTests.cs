@@ -19,8 +19,6 @@ public class InnerWorldTests : GameTest
     /// <summary>The screen without the drifting background words.</summary>
     string Story => string.Join("\n", Screen.Split('\n').Where(l => !l.StartsWith("InnerWorldTalkBgTextObj")));
 
-    static string Mouse(float x, float y) => "mouse " + (960 + 1.2f * x) + " " + (540 + 1.2f * y);
-
     [Fact]
     public void Story103AfterTheTogetherStoryLeadsIntoTheInnerWorldWhereContinueThenReturns()
     {

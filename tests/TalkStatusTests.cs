@@ -20,9 +20,6 @@ public class TalkStatusTests : GameTest
         Run("wait " + wait);
     }
 
-    /// <summary>The mouse at a point of the talk canvas (canvas units, 1.2 screen pixels each).</summary>
-    static string Mouse(float x, float y) => "mouse " + (960 + 1.2f * x) + " " + (540 + 1.2f * y);
-
     /// <summary>Waits out the stage, then reads the score result.</summary>
     string Result()
     {
