@@ -15,12 +15,13 @@ namespace Example
         /// <summary>The local stand-in for Imgur's API, started with the first game.</summary>
         public static ImgurServer Imgur;
 
-        /// <summary>Fresh engine, save folder and table, then the boot and the first scene; debug: a developer build.</summary>
-        public static void Start(string dataDir, string scene = "InitScene", bool debug = false)
+        /// <summary>Fresh engine, save folder and table, then the boot and the first scene; debug: a developer build;
+        /// seed: the random draws' (none: from the clock, as each run of a Unity player differs).</summary>
+        public static void Start(string dataDir, string scene = "InitScene", bool debug = false, int? seed = null)
         {
             if (Player.GameAssemblies.Count == 0) Player.GameAssemblies.Add(typeof(StartupInitializer).Assembly);
-            Player.Reset(dataDir);
-            Define.DEBUG_MODE = Define.SHOW_DEBUG_GUI = debug;
+            Player.Reset(dataDir, seed ?? Environment.TickCount);
+            Define.DEBUG_MODE = Define.SHOW_DEBUG_GUI = Define.SHOW_DEBUG_TITLE_SPECIAL_GUI = debug;
             Scenes.Install();
             // image uploads go to the local Imgur stand-in unless a setting names another server
             var imgur = Environment.GetEnvironmentVariable("IMGUR_API_URL");
@@ -51,34 +52,34 @@ namespace Example
             var arg = parts.Length > 1 ? parts[1] : "";
             try
             {
-            switch (parts[0])
-            {
-                case "key":
-                    Input.PressKey(Key(arg)); Player.Step(); Input.ReleaseKey(Key(arg)); Player.Step();
-                    break;
-                case "hold":
-                    {
-                        var a = arg.Split(' ');
-                        Input.PressKey(Key(a[0])); Player.Run(float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture)); Input.ReleaseKey(Key(a[0])); Player.Step();
+                switch (parts[0])
+                {
+                    case "key":
+                        Input.PressKey(Key(arg)); Player.Step(); Input.ReleaseKey(Key(arg)); Player.Step();
                         break;
-                    }
-                case "press": Hold(arg, true); break;
-                case "release": Hold(arg, false); break;
-                case "mouse":
-                    {
-                        var a = arg.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-                        Input.mousePosition = new Vector3(a[0], a[1]); Player.Step();
-                        break;
-                    }
-                case "click": Click(arg, output); break;
-                case "type": Input.TypeText(arg); Player.Step(); break;
-                case "wait": Player.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-                case "gui": Player.PendingGuiLabel = arg; Player.Step(); break;
-                case "screen": foreach (var s in ScreenLines()) output.WriteLine(s); break;
-                case "log": foreach (var l in Player.Logs) output.WriteLine("[" + l.type + "] " + l.message); break;
-                case "quit": Player.Quit(); return false;
-                default: output.WriteLine("unknown command: " + parts[0]); break;
-            }
+                    case "hold":
+                        {
+                            var a = arg.Split(' ');
+                            Input.PressKey(Key(a[0])); Player.Run(float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture)); Input.ReleaseKey(Key(a[0])); Player.Step();
+                            break;
+                        }
+                    case "press": Hold(arg, true); break;
+                    case "release": Hold(arg, false); break;
+                    case "mouse":
+                        {
+                            var a = arg.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                            Input.mousePosition = new Vector3(a[0], a[1]); Player.Step();
+                            break;
+                        }
+                    case "click": Click(arg, output); break;
+                    case "type": Input.TypeText(arg); Player.Step(); break;
+                    case "wait": Player.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "gui": Player.PendingGuiLabel = arg; Player.Step(); break;
+                    case "screen": foreach (var s in ScreenLines()) output.WriteLine(s); break;
+                    case "log": foreach (var l in Player.Logs) output.WriteLine("[" + l.type + "] " + l.message); break;
+                    case "quit": Player.Quit(); return false;
+                    default: output.WriteLine("unknown command: " + parts[0]); break;
+                }
             }
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
             {
@@ -131,7 +132,7 @@ namespace Example
             }
         }
 
-        /// <summary>The scene name, the BGM playing and its volume, then every visible text in hierarchy order.</summary>
+        /// <summary>The scene name, the BGM playing and its volume, then every visible text (none under a zero scale) in hierarchy order.</summary>
         public static List<string> ScreenLines()
         {
             var lines = new List<string> { "scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name };
@@ -143,7 +144,8 @@ namespace Example
                     string text = c is TMPro.TMP_Text t ? t.GetParsedText() : c is UnityEngine.UI.Text u ? u.text : null;
                     // a TMP text is seen when any of its characters is (their colours are animated one by one)
                     bool seen = c is TMPro.TMP_Text tmp && tmp.textInfo.characterCount > 0 ? tmp.textInfo.meshInfo[0].colors32.Any(k => k.a > 0) : c.color.a > 0;
-                    if (string.IsNullOrWhiteSpace(text) || !c.enabled || !seen) continue;
+                    var scale = c.transform.lossyScale;
+                    if (string.IsNullOrWhiteSpace(text) || !c.enabled || !seen || scale.x == 0 || scale.y == 0) continue;
                     var parent = c.transform.parent;
                     lines.Add((parent != null ? parent.name + "/" : "") + c.gameObject.name + ": " + text.Replace("\n", "\\n"));
                 }

@@ -113,8 +113,8 @@ namespace Example
         static T Ui<T>() where T : Component => Root<T>(null, typeof(Canvas));
 
         /// <summary>A MouseEventDetection on the component's own object, linked to the field.</summary>
-        static T Mouse<T>(T c, string field = "mouseEventDetection") where T : Component
-            => c.Link(field, c.GetComponent<MouseEventDetection>() ?? c.gameObject.AddComponent<MouseEventDetection>());
+        static T Mouse<T>(T c) where T : Component
+            => c.Link("mouseEventDetection", c.GetComponent<MouseEventDetection>() ?? c.gameObject.AddComponent<MouseEventDetection>());
 
         static DialogButton DialogButton(Component parent, string label)
         {
@@ -223,7 +223,7 @@ namespace Example
         /// before a manager shows it), then the shot and effect managers. Text, cursor and effects
         /// share one canvas space at the origin.
         /// </summary>
-        static (RectTransform texts, RectTransform effects, RectTransform cursorRect, Camera uiCamera, TalkNormalHitAnimation normalHit) TalkCommon()
+        static (RectTransform texts, RectTransform effects, Camera uiCamera, TalkNormalHitAnimation normalHit) TalkCommon()
         {
             var common = Root<TalkModeCommonManager>();
             common.cutinMosaicFontMaterials.Add(new Material { name = "cutin_mosaic" });
@@ -255,12 +255,12 @@ namespace Example
             var coins = Root<TalkCoinObjManager>();
             coins.Link("coinObjPrefab", Prefab("Scene/TalkCoinObj")).Link("coinGetTextObjPrefab", Prefab("Scene/TalkCoinGetTextObj"));
             coins.Link("coinGetEffectPrefab", Prefab("Scene/Effect")).Link("coinObjParentRect", effects).Link("cursorObjRect", cursorRect);
-            return (texts, effects, cursorRect, uiCamera, normalHit);
+            return (texts, effects, uiCamera, normalHit);
         }
 
         static void TalkScene()
         {
-            var (texts, _, _, _, _) = TalkCommon();
+            var (texts, _, _, _) = TalkCommon();
             var talk = Root<TalkManager>();
             talk.Link("talkTextPrefab", Prefab("Scene/TalkTextObj")).Link("talkKeyLockPrefab", Prefab("Scene/TalkKeyLockObj"));
             talk.Link("talkTextObjParentRectTransform", texts);
@@ -293,7 +293,7 @@ namespace Example
         /// <summary>The inner world: the shared talk objects, the special cursor outside the wall, the story and its pieces.</summary>
         static void InnerWorldScene()
         {
-            var (texts, effects, _, uiCamera, normalHit) = TalkCommon();
+            var (texts, effects, uiCamera, normalHit) = TalkCommon();
             var special = Root<InnerWorldTalkCursorObjSpecial>(null, typeof(Canvas));
             var specialCursor = Child<RectTransform>(special, "cursor");
             specialCursor.localPosition = new Vector3(-790, 0);
@@ -536,10 +536,7 @@ namespace Example
                 b.Link("text", Child<TMPro.TextMeshProUGUI>(b, "text")).text.rectTransform.sizeDelta = new Vector2(400, 60);
                 return b.gameObject;
             },
-            ["Scene/TalkKeyLockObj"] = () =>
-            {
-                return Self(Root<TalkKeyLockObj>()).gameObject;
-            },
+            ["Scene/TalkKeyLockObj"] = () => Self(Root<TalkKeyLockObj>()).gameObject,
             ["Scene/TalkCoinObj"] = () => Spin(Self(Root<TalkCoinObj>(null, typeof(Rigidbody2D)))).gameObject,
             ["Scene/TalkCoinGetTextObj"] = () => Self(Root<TalkCoinGetTextObj>()).gameObject,
             ["Scene/TalkReultHistoryTextContainer"] = () => Root<TalkReultHistoryTextContainer>().gameObject,

@@ -93,6 +93,7 @@ public class EndingSceneManager : MonoBehaviour
                 SaveDataAccessor.SetAfterStayEndContentsStartFlag(true);
                 //all doneは初期化
                 SaveDataAccessor.SetAfterStayEndContentsAllDoneFlag(false);
+                SaveDataAccessor.SetAfterStayEndStoryProgress(0);
             }
                 
             //実績

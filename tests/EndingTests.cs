@@ -41,11 +41,25 @@ public class EndingTests : GameTest
     }
 
     [Fact]
-    public void TheStayEndingStartsTheAfterStayEndContents()
+    public void TheStayEndingStartsTheAfterStayEndContentsOverEachTime()
     {
-        Ending(5);
+        // the content after the stay ending was played to its end once before
+        Boot("TitleScene");
+        SaveDataAccessor.SetStoryDoneFlag(1);
+        SaveDataAccessor.SetInnerSystemWorld(true);
+        SaveDataAccessor.SetAfterStayEndContentsStartFlag(true);
+        SaveDataAccessor.SetAfterStayEndStoryProgress(2);
+        SaveDataAccessor.SetAfterStayEndContentsAllDoneFlag(true);
+        EndingSceneManager.endingNo = 5;
+        Load("EndingScene");
+        Run("wait 2.5");
         Assert.True(SaveDataAccessor.GetEndingDoneFlag(5));
         Assert.True(SaveDataAccessor.GetAfterStayEndContentsStartFlag());
         Assert.False(SaveDataAccessor.GetAfterStayEndContentsAllDoneFlag());
+
+        Load("TitleScene");
+        Run("wait 1", "key Return", "wait 3");
+        Assert.Equal("InnerWorldScene", Scene);
+        Assert.Contains("bodyText: まだここにいる。", Screen);
     }
 }

@@ -14,8 +14,8 @@ public abstract class GameTest : IDisposable
 
     protected GameTest() { Directory.CreateDirectory(DataDir); Player.EchoLog = false; }
 
-    /// <summary>Boots the game from the start (or at a scene) in the test's save folder.</summary>
-    protected void Boot(string scene = "InitScene") { Game.Start(DataDir, scene); Player.Run(0.1f); }
+    /// <summary>Boots the game from the start (or at a scene) in the test's save folder, with a fixed seed.</summary>
+    protected void Boot(string scene = "InitScene") { Game.Start(DataDir, scene, seed: 1); Player.Run(0.1f); }
 
     /// <summary>Loads a scene as the game does (the load happens at the end of the frame).</summary>
     protected void Load(string scene) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); Player.Step(); }
@@ -50,10 +50,16 @@ public abstract class GameTest : IDisposable
 
     protected string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
-    public virtual void Dispose()
+    /// <summary>Fails when an error was logged since the last boot.</summary>
+    protected static void AssertNoErrors()
     {
         var errors = Player.Logs.Where(l => l.type == UnityEngine.LogType.Error || l.type == UnityEngine.LogType.Exception).Select(l => l.message).ToList();
-        try { Directory.Delete(DataDir, true); } catch (IOException) { }
         Assert.True(errors.Count == 0, "logged errors:\n" + string.Join("\n", errors));
+    }
+
+    public virtual void Dispose()
+    {
+        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        AssertNoErrors();
     }
 }

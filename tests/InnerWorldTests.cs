@@ -126,8 +126,9 @@ public class InnerWorldTests : GameTest
         Run("key Return", "wait 3");
         Assert.Contains("bodyText: まだここにいる。", Story);
         Run("key Return", "wait 6");
-        Assert.Contains("InnerWorldPromptTextObj(Clone)/text: system error", Story);
-        Assert.DoesNotContain("system restart", Story);
+        // the prompt ran its lines and hid (scaled to zero): its texts are no longer seen
+        Assert.Contains("bodyText: ことばがおちてくる。", Story);
+        Assert.DoesNotContain("InnerWorldPromptTextObj", Story);
         Run("key Return", "wait 2.5", Mouse(-140, 110), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1");
         Run(Mouse(-140, -90), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 2");
         Assert.NotNull(Object.FindObjectOfType<LetterInputDialog>());

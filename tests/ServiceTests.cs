@@ -72,10 +72,9 @@ public class ServiceTests : GameTest
     [Fact]
     public void TheDebugMenuButtonsDoWhatTheySay()
     {
-        Boot("TitleScene");
-        Define.DEBUG_MODE = true;
-        Define.SHOW_DEBUG_GUI = true;
-        Run("gui Swap Ready Normal End", "wait 0.5");
+        // a developer build, as the example's --debug makes
+        Example.Game.Start(DataDir, "TitleScene", debug: true, seed: 1);
+        Run("wait 0.1", "gui Swap Ready Normal End", "wait 0.5");
         Assert.True(SaveDataAccessor.GetReadyNormalEndFlag());
         Run("gui Debug Player Name", "wait 0.5");
         Assert.Equal("アメリカザリガニ", SaveDataAccessor.GetPlayerName());
@@ -87,13 +86,18 @@ public class ServiceTests : GameTest
         Run("wait 1", "gui SKIP", "wait 1");
         Assert.Equal("StageSelectScene", Scene);
 
-        Define.SHOW_DEBUG_GUI = false;
-        Define.SHOW_DEBUG_TITLE_SPECIAL_GUI = true;
         Load("TitleScene");
         Run("wait 0.5", "gui デバッグ用　セーブデータ変更", "wait 0.3", "key Return", "key Return", "wait 0.3", "key Return", "wait 0.5");
         Assert.True(SaveDataAccessor.GetStoryDoneFlag(1));
         Assert.True(SaveDataAccessor.GetReadyNormalEndFlag());
         Assert.Equal("ななし", SaveDataAccessor.GetPlayerName());
+    }
+
+    /// <summary>The scene logged each error expected of it (removed here) and no other.</summary>
+    static void Logged(params string[] expected)
+    {
+        foreach (var e in expected) Assert.True(Player.Logs.RemoveAll(l => l.message == e) > 0, "not logged: " + e);
+        AssertNoErrors();
     }
 
     [Fact]
@@ -103,27 +107,34 @@ public class ServiceTests : GameTest
         Assert.DoesNotContain("TEST", Screen);
         Run("key Return", "wait 1");
         Assert.Contains("text1: TEST", Screen);
+        Logged();
         Boot("TestSceneManager2");
         Run("key Return", "wait 4");
         Assert.Contains("DOUBLE SHOT!", Screen);
+        Logged();
         Boot("TestSceneManager3");
         Run("wait 0.5", "type 太郎", "key Return", "wait 10");
-        Assert.NotNull(Object.FindObjectOfType<LetterInputDialog>());
+        Assert.Contains("nameBase/nameText: 太郎", Screen);
+        Logged();
         Boot("TestCoin");
         Run("wait 1");
         Assert.True(GameObject.Find("Coin").transform.localPosition.y > -450);
+        Logged();
         Boot("TestShake");
         Run("key Return", "wait 0.1");
         Assert.NotEqual(-10f, Camera.main.transform.position.z);
+        Logged();
         Boot("TestShare");
         Run("key Return", "wait 1");
         Assert.StartsWith("http://twitter.com/intent/tweet?text=", Player.OpenedUrls.Single());
+        Logged("True");
         Boot("TestTMP");
         Run("mouse " + (960 + 1.2f * (-200 + 36 * 6.5f)) + " " + (540 + 1.2f * 12f), "click TestTMP");
-        Assert.Contains(Player.Logs, l => l.message == "かきくにヒット");
+        Logged("か", "おかきにヒット", "ExecTextColorChange4_3", "かきくにヒット", "ExecTextColorChange5_3");
         Boot("Test3DMotion");
         Run("key UpArrow");
         Assert.Contains("trigger:walk", Object.FindObjectOfType<Test3DMotion>().animator.calls);
+        Logged();
         Boot("TestChapterResult");
         Run("click TestChapterResult", "wait 3");
         Assert.Contains("CHAPTER_RESULT_TITLE_PREDICT_COLOR あなた…", Screen);

@@ -60,15 +60,14 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public float timeScale = 1f;
-        public bool isBackwards;
         public object target;
         internal float delay, duration, position;
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         public bool active = true;
-        internal bool relative, speedBased, playing = true, started, ignoreTimeScale, autoKill = true, inSequence, complete;
-        internal float easeAmplitude = 1.70158f, easePeriod;
+        internal bool relative, speedBased, playing = true, started, ignoreTimeScale, inSequence, complete;
+        internal float easeAmplitude = 1.70158f;
         public TweenCallback onComplete, onUpdate;
 
         public bool IsActive() => active;
@@ -104,7 +103,6 @@ namespace DG.Tweening
                 else local = (t - loop * duration) / duration;
             }
             bool back = loopType == LoopType.Yoyo && loop % 2 == 1;
-            if (isBackwards) back = !back;
             float u = back ? 1 - local : local;
             Apply(EvaluateEase(u), loopType == LoopType.Incremental ? loop : 0);
         }
@@ -132,7 +130,7 @@ namespace DG.Tweening
             {
                 complete = true;
                 DOTween.Safe(onComplete);
-                if (autoKill && !inSequence) Kill();
+                if (!inSequence) Kill();
                 return true;
             }
             return false;
@@ -231,7 +229,6 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        public static float timeScale = 1f;
         static readonly List<Tween> tweens = new List<Tween>();
 
         internal static void Safe(TweenCallback cb)
@@ -250,11 +247,11 @@ namespace DG.Tweening
             {
                 if (!t.active) { tweens.Remove(t); continue; }
                 if (!t.playing) continue;
-                t.Update((t.ignoreTimeScale ? unscaledDt : dt) * t.timeScale * timeScale);
+                t.Update((t.ignoreTimeScale ? unscaledDt : dt) * t.timeScale);
                 if (!t.active) tweens.Remove(t);
             }
         }
-        public static void ResetAll() { tweens.Clear(); timeScale = 1f; }
+        public static void ResetAll() => tweens.Clear();
 
         public static Sequence Sequence() => Add(new Sequence());
         public static TweenerCore<float, float, Plugins.Options.FloatOptions> To(Core.DOGetter<float> getter, Core.DOSetter<float> setter, float endValue, float duration)

@@ -1,5 +1,5 @@
-// Stand-in for DOTween Pro: DOTweenAnimation (a component holding one looping tween, created at
-// Start unless paused), DOTweenTMPAnimator (per-character tweens on a TMP text) and the TMP shortcuts.
+// Stand-in for DOTween Pro: DOTweenAnimation (a component that makes at Awake the one tween its
+// fields describe: type, end value, duration, delay, loops, ease), DOTweenTMPAnimator (per-character tweens on a TMP text) and the TMP shortcuts.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Plugins.Options;
@@ -20,7 +20,6 @@ namespace DG.Tweening
         public LoopType loopType;
         public Ease easeType = Ease.OutQuad;
         public bool isRelative;
-        public bool autoPlay = true;
         public Tween tween;
 
         void Awake() => CreateTween();
@@ -35,7 +34,6 @@ namespace DG.Tweening
                 default: return;
             }
             tween.SetDelay(delay).SetLoops(loops, loopType).SetEase(easeType).SetRelative(isRelative);
-            if (!autoPlay) tween.Pause();
         }
         public void DOPlay() => tween?.Play();
         public void DOPause() => tween?.Pause();

@@ -41,7 +41,7 @@ namespace StubEngine
         public static int Frame { get; private set; }
 
         // ---------- reset ----------
-        public static void Reset(string dataPath)
+        public static void Reset(string dataPath, int seed)
         {
             foreach (var go in gameObjects.ToArray()) go.destroyed = true;
             foreach (var c in allComponents) c.destroyed = true;
@@ -51,7 +51,7 @@ namespace StubEngine
             Logs.Clear(); OpenedUrls.Clear(); QuitRequested = false; PendingGuiLabel = null;
             Time.Reset();
             Input.Reset();
-            UnityEngine.Random.Reset();
+            UnityEngine.Random.Reset(seed);
             DG.Tweening.DOTween.ResetAll();
             Application.persistentDataPathValue = dataPath;
             SceneManager.ClearSceneLoaded();

@@ -51,7 +51,7 @@ namespace UnityEngine
         public void SetTextureOffset(string n, Vector2 v) { }
     }
     public class Font : Object { }
-    public class AudioClip : Object { public float length { get; set; } = 1f; }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
