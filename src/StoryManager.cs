@@ -221,10 +221,7 @@ public class StoryManager : MonoBehaviour
                 break;
 
             case "letter":
-                if (_letterObj == null)
-                {
-                    _letterObj = Instantiate(storyLetterObjPrefab, pieceParentRect).GetComponent<StoryLetterObj>();
-                }
+                CreatePieceOnce(ref _letterObj, storyLetterObjPrefab);
                 if (arg0 == "show")
                 {
                     _letterObj.Show(next);
@@ -236,10 +233,7 @@ public class StoryManager : MonoBehaviour
                 break;
 
             case "mail":
-                if (_mailObj == null)
-                {
-                    _mailObj = Instantiate(storyMailObjPrefab, pieceParentRect).GetComponent<StoryMailObj>();
-                }
+                CreatePieceOnce(ref _mailObj, storyMailObjPrefab);
                 if (arg0 == "show")
                 {
                     _mailObj.Show(next);
@@ -251,10 +245,7 @@ public class StoryManager : MonoBehaviour
                 break;
 
             case "think":
-                if (_thinkObj == null)
-                {
-                    _thinkObj = Instantiate(storyCharacterThinkObjPrefab, pieceParentRect).GetComponent<StoryCharacterThinkObj>();
-                }
+                CreatePieceOnce(ref _thinkObj, storyCharacterThinkObjPrefab);
                 switch (arg0)
                 {
                     case "init":
@@ -438,12 +429,20 @@ public class StoryManager : MonoBehaviour
         PlayNextRow();
     }
 
+    /// <summary>
+    /// A story piece is made from its prefab under the piece parent the first time a row needs it.
+    /// </summary>
+    private void CreatePieceOnce<T>(ref T piece, GameObject prefab) where T : Component
+    {
+        if (piece == null)
+        {
+            piece = Instantiate(prefab, pieceParentRect).GetComponent<T>();
+        }
+    }
+
     private void ExecPcCommand(string[] args, Action next)
     {
-        if (_pcObj == null)
-        {
-            _pcObj = Instantiate(storyPcObjPrefab, pieceParentRect).GetComponent<StoryPcObj>();
-        }
+        CreatePieceOnce(ref _pcObj, storyPcObjPrefab);
 
         switch (args[0])
         {
