@@ -5,10 +5,11 @@ using Xunit;
 
 public class EndingTests : GameTest
 {
-    void Ending(int no)
+    /// <summary>The ending scene after the save is set up, waited until its title shows.</summary>
+    void Ending(int no, System.Action setup)
     {
         Boot("TitleScene");
-        SaveDataAccessor.SetReadyNormalEndFlag(true);
+        setup();
         EndingSceneManager.endingNo = no;
         Load("EndingScene");
         Run("wait 2.5");
@@ -17,7 +18,7 @@ public class EndingTests : GameTest
     [Fact]
     public void TheEndingIsSavedShowsItsResultAndListAndItsButtonsOpenPagesOrExitToTheTitle()
     {
-        Ending(3);
+        Ending(3, () => SaveDataAccessor.SetReadyNormalEndFlag(true));
         Assert.True(SaveDataAccessor.GetEndingDoneFlag(3));
         Assert.Contains("ENDING_PRE_TITLE 3", Screen);
         Run("key Return", "wait 0.3");
@@ -44,15 +45,14 @@ public class EndingTests : GameTest
     public void TheStayEndingStartsTheAfterStayEndContentsOverEachTime()
     {
         // the content after the stay ending was played to its end once before
-        Boot("TitleScene");
-        SaveDataAccessor.SetStoryDoneFlag(1);
-        SaveDataAccessor.SetInnerSystemWorld(true);
-        SaveDataAccessor.SetAfterStayEndContentsStartFlag(true);
-        SaveDataAccessor.SetAfterStayEndStoryProgress(2);
-        SaveDataAccessor.SetAfterStayEndContentsAllDoneFlag(true);
-        EndingSceneManager.endingNo = 5;
-        Load("EndingScene");
-        Run("wait 2.5");
+        Ending(5, () =>
+        {
+            SaveDataAccessor.SetStoryDoneFlag(1);
+            SaveDataAccessor.SetInnerSystemWorld(true);
+            SaveDataAccessor.SetAfterStayEndContentsStartFlag(true);
+            SaveDataAccessor.SetAfterStayEndStoryProgress(2);
+            SaveDataAccessor.SetAfterStayEndContentsAllDoneFlag(true);
+        });
         Assert.True(SaveDataAccessor.GetEndingDoneFlag(5));
         Assert.True(SaveDataAccessor.GetAfterStayEndContentsStartFlag());
         Assert.False(SaveDataAccessor.GetAfterStayEndContentsAllDoneFlag());

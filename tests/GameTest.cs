@@ -14,8 +14,8 @@ public abstract class GameTest : IDisposable
 
     protected GameTest() { Directory.CreateDirectory(DataDir); Player.EchoLog = false; }
 
-    /// <summary>Boots the game from the start (or at a scene) in the test's save folder, with a fixed seed.</summary>
-    protected void Boot(string scene = "InitScene") { Game.Start(DataDir, scene, seed: 1); Player.Run(0.1f); }
+    /// <summary>Boots the game from the start (or at a scene) in the test's save folder, with a fixed seed; debug: as the example's --debug.</summary>
+    protected void Boot(string scene = "InitScene", bool debug = false) { Game.Start(DataDir, scene, debug, seed: 1); Player.Run(0.1f); }
 
     /// <summary>Loads a scene as the game does (the load happens at the end of the frame).</summary>
     protected void Load(string scene) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); Player.Step(); }

@@ -72,9 +72,8 @@ public class ServiceTests : GameTest
     [Fact]
     public void TheDebugMenuButtonsDoWhatTheySay()
     {
-        // a developer build, as the example's --debug makes
-        Example.Game.Start(DataDir, "TitleScene", debug: true, seed: 1);
-        Run("wait 0.1", "gui Swap Ready Normal End", "wait 0.5");
+        Boot("TitleScene", debug: true);
+        Run("gui Swap Ready Normal End", "wait 0.5");
         Assert.True(SaveDataAccessor.GetReadyNormalEndFlag());
         Run("gui Debug Player Name", "wait 0.5");
         Assert.Equal("アメリカザリガニ", SaveDataAccessor.GetPlayerName());
