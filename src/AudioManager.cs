@@ -219,7 +219,7 @@ public class AudioManager : MonoBehaviour
         CurrentAudioSource.clip = BgmAudioClipDict[bgmName];
         CurrentAudioSource.time = 0f;
 
-        fadeInCoroutine = fadeIn(CurrentAudioSource, TimeToFade, 0, TargetVolume, fadeDuration);
+        fadeInCoroutine = fadeIn(CurrentAudioSource, TimeToFade, 0, fadeDuration);
         StartCoroutine(fadeInCoroutine);
     }
 
@@ -297,11 +297,15 @@ public class AudioManager : MonoBehaviour
     {
         if (CurrentAudioSource != null)
         {
+            //もしフェードイン、アウトしているなら止める
+            stopFadeOut();
+            stopFadeIn();
+
             CurrentAudioSource.volume = 0;
             CurrentAudioSource.UnPause();
 
             // Fades from 0 to TargetVolume with no delay, resuming from the paused position.
-            fadeInCoroutine = fadeIn(CurrentAudioSource, TimeToFade, 0, TargetVolume, 0f);
+            fadeInCoroutine = fadeIn(CurrentAudioSource, TimeToFade, 0, 0f);
             StartCoroutine(fadeInCoroutine);
         }
     }
@@ -338,7 +342,8 @@ public class AudioManager : MonoBehaviour
         CurrentAudioSource.Play();
     }
 
-    private IEnumerator fadeIn(AudioSource bgm, float timeToFade, float fromVolume, float toVolume, float delay)
+    // Fades to TargetVolume as it is at each step, so a volume change during the fade is kept.
+    private IEnumerator fadeIn(AudioSource bgm, float timeToFade, float fromVolume, float delay)
     {
         if (delay > 0)
         {
@@ -357,7 +362,7 @@ public class AudioManager : MonoBehaviour
             var now = Time.time - start;
             if (now > timeToFade)
             {
-                bgm.volume = toVolume;
+                bgm.volume = TargetVolume;
                 // Cleared on completion so stopFadeIn will not try to stop a finished coroutine.
                 fadeInCoroutine = null;
                 yield break;
@@ -365,9 +370,9 @@ public class AudioManager : MonoBehaviour
             else
             {
                 // Linear fade. With TimeToFade 2, at 0.5 s the volume is a quarter of the way from
-                // fromVolume to toVolume.
+                // fromVolume to TargetVolume.
                 var rate = now / timeToFade;
-                var volume = Mathf.Lerp(fromVolume, toVolume, rate);
+                var volume = Mathf.Lerp(fromVolume, TargetVolume, rate);
                 bgm.volume = volume;
                 yield return null;
             }
@@ -519,8 +524,8 @@ public class AudioManager : MonoBehaviour
         var audioClip = Resources.Load<AudioClip>("Audio/BGM/" + fileName);
         if (audioClip != null)
         {
-            // Cached under the clip's own name, which later lookups by fileName must match.
-            BgmAudioClipDict.Add(audioClip.name, audioClip);
+            // Cached under the requested name, which later lookups use.
+            BgmAudioClipDict.Add(fileName, audioClip);
             return true;
         }
         return false;
@@ -536,7 +541,7 @@ public class AudioManager : MonoBehaviour
         var audioClip = Resources.Load<AudioClip>("Audio/SE/" + fileName);
         if (audioClip != null)
         {
-            SeAudioClipDict.Add(audioClip.name, audioClip);
+            SeAudioClipDict.Add(fileName, audioClip);
             return true;
         }
         return false;
@@ -596,7 +601,7 @@ public class AudioManager : MonoBehaviour
         var clips = Resources.LoadAll<AudioClip>("Audio/BGM");
         foreach (var clip in clips)
         {
-            BgmAudioClipDict.Add(clip.name, clip);
+            BgmAudioClipDict[clip.name] = clip;
         }
     }
 }

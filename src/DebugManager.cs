@@ -33,9 +33,9 @@ public class DebugManager : MonoBehaviour
                     break;
 
                 case "InnerWorldScene":
-                    // Stored progress 0 shows as 1000; the selector button later subtracts 1001,
-                    // so choosing 1005 writes progress 4.
-                    typeId = SaveDataAccessor.GetInnerWorldStoryProgress() + 1000;
+                    // Stored progress 0 shows as 1001, the story it plays; the selector button later
+                    // subtracts 1001, so choosing 1005 writes progress 4.
+                    typeId = SaveDataAccessor.GetInnerWorldStoryProgress() + 1001;
                     break;
 
                 case "StoryScene":
@@ -305,8 +305,8 @@ public class DebugManager : MonoBehaviour
                     }
                     if (GUI.Button(new Rect(20, h * i, w - 40, h), string.Format("story {0}", typeId)))
                     {
-                        // Converts the displayed id back to progress; 1000 becomes -1, so the
-                        // lowest selectable value writes a negative progress.
+                        // Converts the displayed story id (1001 + progress, as StoryManager plays it)
+                        // back to progress; an id below 1001 writes a negative progress.
                         int tmpTypeId = typeId - 1001;
                         SaveDataAccessor.SetInnerWorldStoryProgress(tmpTypeId);
                         SaveDataAccessor.SetInnerWorldTalkProgress(tmpTypeId);
@@ -398,9 +398,9 @@ public class DebugManager : MonoBehaviour
                         }
                         else
                         {
-                            // Repeated presses grow the amount tenfold each time, so the int
-                            // product can overflow.
-                            targetCoinNum = currentCoinNum * 9;
+                            // Repeated presses grow the amount tenfold each time; the total stops at
+                            // int.MaxValue instead of overflowing.
+                            targetCoinNum = (int)System.Math.Min((long)currentCoinNum * 9, int.MaxValue - currentCoinNum);
                         }
 
                         SaveDataAccessor.AddCoinNum(targetCoinNum);

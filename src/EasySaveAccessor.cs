@@ -96,16 +96,16 @@ public class EasySaveAccessor
         {
             // The caches are updated only after the write succeeds.
             ES3.Save(key, value, _fileName);
-            _hasKeyCache[key] = true;
-            _boolDic[key] = value;
         }
         catch (Exception)
         {
-            // A failing save deletes the key and calls itself again. There is no retry count, so
-            // this repeats for as long as the save keeps throwing.
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetBool(key, value);
+            ES3.Save(key, value, _fileName);
         }
+
+        _hasKeyCache[key] = true;
+        _boolDic[key] = value;
     }
 
     public void ToggleBool(string key)
@@ -153,14 +153,16 @@ public class EasySaveAccessor
         try
         {
             ES3.Save(key, value, _fileName);
-            _hasKeyCache[key] = true;
-            _intDic[key] = value;
         }
         catch (Exception)
         {
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetInt(key, value);
+            ES3.Save(key, value, _fileName);
         }
+
+        _hasKeyCache[key] = true;
+        _intDic[key] = value;
     }
 
     public void IncrementInt(string key)
@@ -224,14 +226,16 @@ public class EasySaveAccessor
         try
         {
             ES3.Save(key, value, _fileName);
-            _hasKeyCache[key] = true;
-            _floatDic[key] = value;
         }
         catch (Exception)
         {
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetFloat(key, value);
+            ES3.Save(key, value, _fileName);
         }
+
+        _hasKeyCache[key] = true;
+        _floatDic[key] = value;
     }
 
     #endregion
@@ -272,14 +276,16 @@ public class EasySaveAccessor
         try
         {
             ES3.Save(key, value, _fileName);
-            _hasKeyCache[key] = true;
-            _stringDic[key] = value;
         }
         catch (Exception)
         {
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetString(key, value);
+            ES3.Save(key, value, _fileName);
         }
+
+        _hasKeyCache[key] = true;
+        _stringDic[key] = value;
     }
 
     #endregion
@@ -352,14 +358,16 @@ public class EasySaveAccessor
         try
         {
             ES3.Save(key, value, _fileName);
-            _hasKeyCache[key] = true;
-            _dateTimeDic[key] = value;
         }
         catch (Exception)
         {
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetDate(key, value);
+            ES3.Save(key, value, _fileName);
         }
+
+        _hasKeyCache[key] = true;
+        _dateTimeDic[key] = value;
     }
 
     # region util
@@ -400,16 +408,19 @@ public class EasySaveAccessor
     {
         try
         {
-            // Only the key cache is updated. GetList always reads the file, while GetStringList
-            // and GetIntList return whatever they cached earlier for this key.
+            // GetList always reads the file; the typed caches drop this key below, so GetStringList
+            // and GetIntList read the new list too.
             ES3.Save(key, list, _fileName);
-            _hasKeyCache[key] = true;
         }
         catch (Exception)
         {
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetList(key, list);
+            ES3.Save(key, list, _fileName);
         }
+
+        ClearDicKey(key);
+        _hasKeyCache[key] = true;
     }
 
     public List<T> GetList<T>(string key)
@@ -469,16 +480,18 @@ public class EasySaveAccessor
         try
         {
             ES3.Save(key, list, _fileName);
-            _hasKeyCache[key] = true;
-            // The caller's list instance becomes the cache entry, so later edits to it show up in
-            // GetStringList.
-            _stringListDic[key] = list;
         }
         catch (Exception)
         {
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetStringList(key, list);
+            ES3.Save(key, list, _fileName);
         }
+
+        _hasKeyCache[key] = true;
+        // The caller's list instance becomes the cache entry, so later edits to it show up in
+        // GetStringList.
+        _stringListDic[key] = list;
     }
 
     public List<int> GetIntList(string key)
@@ -514,14 +527,16 @@ public class EasySaveAccessor
         try
         {
             ES3.Save(key, list, _fileName);
-            _hasKeyCache[key] = true;
-            _intListDic[key] = list;
         }
         catch (Exception)
         {
+            // A failing save deletes the key and is tried once more; a second failure reaches the caller.
             DeleteKey(key);
-            SetIntList(key, list);
+            ES3.Save(key, list, _fileName);
         }
+
+        _hasKeyCache[key] = true;
+        _intListDic[key] = list;
     }
 
     #endregion

@@ -56,7 +56,8 @@ public class NetworkHelper : MonoBehaviour
 
     private IEnumerator ExecNetworkAccess<T>(string url,Dictionary<string,string> postParam,System.Action<RESULT,T> callback) where T : new()
     {
-        string postDataStr = JsonUtility.ToJson(postParam);
+        // JsonUtility cannot write a Dictionary, so the parameters go through Json.NET.
+        string postDataStr = Newtonsoft.Json.JsonConvert.SerializeObject(postParam);
 
         var webRequest = new UnityEngine.Networking.UnityWebRequest(url, "POST");
         webRequest.uploadHandler = new UnityEngine.Networking.UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(postDataStr));
@@ -84,16 +85,20 @@ public class NetworkHelper : MonoBehaviour
         {
             string resJsonStr = webRequest.downloadHandler.text;
             Debug.Log(resJsonStr);
+            var result = RESULT.SUCCESS;
+            T resObj;
             try
             {
-                var resObj = JsonUtility.FromJson<T>(resJsonStr);
-                callback(RESULT.SUCCESS, resObj);
+                resObj = JsonUtility.FromJson<T>(resJsonStr);
             }
             catch (System.Exception)
             {
                 Debug.LogError("Json Parse Error");
-                callback(RESULT.FAIL, new T());
+                result = RESULT.FAIL;
+                resObj = new T();
             }
+            // The callback runs once, outside the parse's try, so its own exception is not taken for a parse error.
+            callback(result, resObj);
 
         }
         webRequest.Dispose();

@@ -27,9 +27,12 @@ public static class Rigidbody2DExtension
 {
     public static void Pause(this Rigidbody2D rigidbody2D, GameObject gameObject)
     {
-        // The snapshot is taken before zeroing. Each Pause adds a new component, and each Resume
-        // reads and removes only one.
-        gameObject.AddComponent<Velocity2DTmp>().Set(rigidbody2D);
+        // The snapshot is taken before zeroing. A body already paused keeps its first snapshot, so
+        // one Resume restores the motion however often Pause was called.
+        if (gameObject.GetComponent<Velocity2DTmp>() == null)
+        {
+            gameObject.AddComponent<Velocity2DTmp>().Set(rigidbody2D);
+        }
         rigidbody2D.velocity = Vector2.zero;
         rigidbody2D.angularVelocity = 0f;
         rigidbody2D.gravityScale = 0f;
@@ -45,6 +48,7 @@ public static class Rigidbody2DExtension
         }
 
         vel.Restore(rigidbody2D);
-        Object.Destroy(vel);
+        // Removed at once, so a Pause later in the same frame takes a new snapshot.
+        Object.DestroyImmediate(vel);
     }
 }

@@ -55,6 +55,8 @@ public static class ScreenCapturer
         image.ReadPixels(new Rect(0, 0, image.width, image.height), 0, 0);
         image.Apply();
         RenderTexture.active = prevRT;
+        // The render texture is needed only for this capture; destroying it frees its memory.
+        Object.Destroy(rt);
 
         if (onCompleted != null)
         {

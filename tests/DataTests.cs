@@ -26,5 +26,12 @@ public class DataTests : GameTest
         Boot("TitleScene");
         Assert.False(SaveDataAccessor.GetStoryDoneFlag(3));
         Assert.Equal(7, SaveDataAccessor.GetConfigValue(ConfigCanvas.CONFIG_TYPE.SE));
+
+        // a save that cannot be written is tried once more, then the failure reaches the caller
+        var file = System.IO.Path.Combine(DataDir, "GAME_DATA");
+        System.IO.File.Delete(file);
+        System.IO.Directory.CreateDirectory(file);
+        Assert.ThrowsAny<System.Exception>(() => SaveDataAccessor.SetStoryDoneFlag(4));
+        Assert.ThrowsAny<System.Exception>(() => new EasySaveAccessor(EasySaveAccessor.FILE.GAME_DATA).SetDateNow("date"));
     }
 }

@@ -112,7 +112,7 @@ public class ResultTests : GameTest
         server.Join(5000);
         Assert.Equal(NetworkHelper.RESULT.SUCCESS, got.result);
         Assert.Equal("hello", got.answer.greeting);
-        Assert.Contains("application/json", received);
+        Assert.Contains("{\"name\":\"ななし\"} application/json", received);
 
         listener.Stop();
         NetworkHelper.Instance.Post<Answer>(url, new Dictionary<string, string>(), (r, a) => got = (r, a));

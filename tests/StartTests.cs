@@ -43,6 +43,7 @@ public class StartTests : GameTest
         Assert.True(Object.FindObjectsOfType<TitleSelectPanelButton>().Single(b => b.name == "TitleSelectPanelButton1").IsDisabled());
         Assert.Equal("title", AudioManager.Instance.CurrentAudioSource.clip.name);
         Assert.True(AudioManager.Instance.CurrentAudioSource.isPlaying);
+        AudioManager.Instance.PreloadBgm();
         var words = NgWordMasterManager.Instance.GetUniqueDispWordList("ja");
         Assert.Contains(Object.FindObjectsOfType<TitleBgTextObj>(), o => words.Contains(o.text.text));
     }

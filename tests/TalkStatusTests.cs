@@ -121,6 +121,14 @@ public class TalkStatusTests : GameTest
         Run(Mouse(55, 210), "wait 0.1", "key Return", "wait 1.5", "key Return");
         var coin = Object.FindObjectOfType<TalkCoinObj>();
         Assert.NotNull(coin);
+        // two pauses for one reason (two hits at once), its resume, then another pause and resume: the coin falls on
+        TalkCoinObjManager.Instance.PauseAllCoinMove(TalkCoinObjManager.COIN_PAUSE_REASON.HIT_ANIMATION);
+        TalkCoinObjManager.Instance.PauseAllCoinMove(TalkCoinObjManager.COIN_PAUSE_REASON.HIT_ANIMATION);
+        TalkCoinObjManager.Instance.ResumeAllCoinMove(TalkCoinObjManager.COIN_PAUSE_REASON.HIT_ANIMATION);
+        Player.Step();
+        TalkCoinObjManager.Instance.PauseAllCoinMove(TalkCoinObjManager.COIN_PAUSE_REASON.PAUSE_MENU);
+        TalkCoinObjManager.Instance.ResumeAllCoinMove(TalkCoinObjManager.COIN_PAUSE_REASON.PAUSE_MENU);
+        Assert.Equal(1.5f, coin.GetComponent<Rigidbody2D>().gravityScale);
         for (int i = 0; i < 30 && coin != null; i++)
         {
             Input.mousePosition = TalkCursorObj.Instance.canvas.worldCamera.WorldToScreenPoint(coin.transform.position);

@@ -155,7 +155,9 @@ namespace UnityEngine
             }
             return a;
         }
-        public static T[] LoadAll<T>(string path) where T : Object => new[] { Load<T>(path) }.Where(x => x != null).ToArray();
+        /// <summary>A folder's assets: the placeholders of type T handed out so far under that folder.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+            => assets.Where(a => a.Key.StartsWith(typeof(T).Name + ":" + path.TrimEnd('/') + "/")).Select(a => a.Value).OfType<T>().ToArray();
     }
 
     public static class PlayerPrefs
@@ -207,6 +209,9 @@ namespace UnityEngine
             protected override List<System.Reflection.MemberInfo> GetSerializableMembers(Type t)
                 => t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
                     .Where(f => f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0).Cast<System.Reflection.MemberInfo>().ToList();
+            // as Unity's, a Dictionary is written as a plain object of its serialized fields: none
+            protected override Newtonsoft.Json.Serialization.JsonContract CreateContract(Type t)
+                => typeof(IDictionary).IsAssignableFrom(t) ? CreateObjectContract(t) : base.CreateContract(t);
             protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(System.Reflection.MemberInfo m, Newtonsoft.Json.MemberSerialization ms)
             {
                 var p = base.CreateProperty(m, ms); p.Readable = true; p.Writable = true; return p;

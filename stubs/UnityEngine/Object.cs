@@ -32,6 +32,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Player.Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Player.Destroy(obj, t);
+        public static void DestroyImmediate(Object obj) => Player.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
