@@ -87,19 +87,18 @@ public class ConfigManualCanvas : MonoBehaviour
             return;
         }
 
-        // Decide, cancel and start all close; a frame with several of them pressed plays the sound
-        // repeatedly and calls Hide again on an already closing object.
+        // Decide, cancel and start all close; a frame with several of them pressed closes once.
         if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DECIDE))
         {
             AudioManager.Instance.PlaySe("decide42");
             Hide();
         }
-        if(InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.CANCEL))
+        else if(InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.CANCEL))
         {
             AudioManager.Instance.PlaySe("decide42");
             Hide();
         }
-        if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.START))
+        else if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.START))
         {
             AudioManager.Instance.PlaySe("decide42");
             Hide();

@@ -25,6 +25,11 @@ public class DialogButton : MonoBehaviour {
         text.text = buttonText;
     }
     
+    private void OnDestroy() {
+        // A fill still running stops with the button, so it no longer writes to its image.
+        _activeTween?.Kill();
+    }
+
     /// <summary>
     /// Selecting fills the cover image from 0 to 1; deselecting stops a running fill and clears it
     /// at once.
@@ -32,8 +37,8 @@ public class DialogButton : MonoBehaviour {
     public void SetSelectedState( bool isSelected, float duration = 0.25f ) {
 
         if( isSelected ){
-            // The previous tween is overwritten without being killed, so two selects in a row can
-            // run two fills on the same image.
+            // A fill still running from an earlier select is killed, so only one fills the image.
+            _activeTween?.Kill();
             _activeTween = DOVirtual.Float(0, 1, duration, (value) => {
                 coverImage.fillAmount = value;
             }).SetEase(Ease.OutQuad);

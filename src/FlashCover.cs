@@ -10,6 +10,7 @@ public class FlashCover : MonoBehaviour
     }
     const string PREFAB_PATH = "Prefab/ui/FlashCanvas"; //フェードインアウト用Canvasのパス
     static GameObject _activeFlashCoverObj = null; //アクティブシーンにあるフェードのオブジェクト
+    static Sequence _activeFlashSequence = null; //再生中のフラッシュ
     const float DEFAULT_DURATION = 0.2f; //1フェードにかける時間
 
     public static GameObject GetFlashCoverPrefab()
@@ -76,10 +77,13 @@ public class FlashCover : MonoBehaviour
         }
         fadeObjImage.color = ColorGetter.GetAlphaChangedColor(flashColor2, fromAlpha);
 
+        // A flash still running stops here, so its end does not destroy the canvas this one uses.
+        _activeFlashSequence?.Kill();
         var seqence = DOTween.Sequence();
         seqence.Append(fadeObjImage.DOFade(toAlpha, duration / 2f))
         .Append(fadeObjImage.DOFade(fromAlpha, duration))
         .OnComplete(() => Destroy(_activeFlashCoverObj));
+        _activeFlashSequence = seqence;
         return seqence;
     }
 

@@ -51,8 +51,8 @@ public class InnerWorldNpcTalkAnimationManager : MonoBehaviour
         // プレイヤーが入力したNGワードを取得する
         var playerInputNgWord = SaveDataAccessor.GetPlayerInputNgWord();
 
-        // 入力文字が空の場合は指定リストからランダムな言葉を出力する
-        if (playerInputNgWord == "")
+        // 入力文字が空か単語リストにない場合は指定リストからランダムな言葉を出力する
+        if (playerInputNgWord == "" || NgWordMasterManager.Instance.GetFromWord(playerInputNgWord) == null)
         {
             playerInputNgWord = NgWordMasterManager.Instance.GetRandom().word;
         }
@@ -73,7 +73,7 @@ public class InnerWorldNpcTalkAnimationManager : MonoBehaviour
 
         NgWordMaster ngWordMaster = NgWordMasterManager.Instance.GetFromWord(word);
 
-        // 入力単語が単語リストに存在しなかった場合は開始地点を -1 とする
+        // 単語は上でリストにあるものに絞ってあるので開始地点は見つかる
         int startIndex = word.IndexOf(ngWordMaster.word);
 
         // 撃ち落とす単語を指定する

@@ -301,6 +301,8 @@ public class InnerWorldNpcTalkTextObj : MonoBehaviour
                 .AppendInterval(1.5f)
                 .AppendCallback(() =>
                 {
+                    _loopMoveTweener?.Kill();
+                    _tmproAnimator.Dispose();
                     Destroy(gameObject);
                 });
         });

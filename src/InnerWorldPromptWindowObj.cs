@@ -68,15 +68,16 @@ public class InnerWorldPromptWindowObj : MonoBehaviour
             return;
         }
 
+        // Shown from the start of the open animation, so a Hide during it closes the window; a
+        // close still running ends first.
+        _isShowing = true;
+        selfRect.DOKill(true);
         contentNode.SetActive(true);
 
         // アニメーション
         selfRect.DOScale(1f, 0.5f)
             .OnComplete(() =>
             {
-                // The flag is set only when the open tween ends, so a Show call during the 0.5s
-                // animation opens it again and both callbacks run.
-                _isShowing = true;
                 callback();
             });
     }
@@ -86,19 +87,18 @@ public class InnerWorldPromptWindowObj : MonoBehaviour
     /// </summary>
     public void Hide()
     {
-        // Hide during the open animation does nothing, because _isShowing is still false until
-        // that tween ends.
         if (!_isShowing)
         {
             return;
         }
 
+        // Hidden from the start of the close animation, so a line added during it opens the window
+        // again; an open still running ends first, its line added.
+        _isShowing = false;
+        selfRect.DOKill(true);
+
         // アニメーション
-        selfRect.DOScale(0f, 0.3f)
-            .OnComplete(() =>
-            {
-                _isShowing = false;
-            });
+        selfRect.DOScale(0f, 0.3f);
     }
 
     /// <summary>

@@ -98,8 +98,10 @@ public class InnerWorldSpecialStorySelectManager : MonoBehaviour
 		var normalButtonInfoList = new List<string>();
 		normalButtonInfoList.Add(list[1]);
 		normalButtonInfoList.Add(list[4]);
-		// _jumpLabels is only ever added to, so a second call on the same manager appends after
-		// the old labels and indexes 0 to 2 still point at the first call's labels.
+		// A new choice starts over: its own labels, no hits, no shot in flight.
+		_jumpLabels.Clear();
+		_arrowHitCount = 0;
+		_isDuringShotAnimation = false;
 		_jumpLabels.Add(list[2]);
 		_jumpLabels.Add(list[5]);
 		_jumpLabels.Add(list[6]);
@@ -220,7 +222,7 @@ public class InnerWorldSpecialStorySelectManager : MonoBehaviour
 				// ヒット数が上限に達したら終了
 				_arrowHitCount++;
 				// Two hits end the choice; the flag is left set so no more shots fire while the
-				// panel closes and jumps to the break label.
+				// panel closes and jumps to the break label. The next choice clears both.
 				if (_arrowHitCount >= 2)
 				{
 					// 処理終了

@@ -153,7 +153,8 @@ public class InnerWorldTalkManager : MonoBehaviour
         progressStoryData();
 
 
-        state = STATE.DISP_TEXT;
+        // A prepared stage waits after its first line until the second call.
+        state = onlyTextObjReady ? STATE.ANIMATION_WAIT : STATE.DISP_TEXT;
     }
 
     public void HideAllActiveTextObj()

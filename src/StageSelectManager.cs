@@ -924,7 +924,7 @@ public class StageSelectManager : MonoBehaviour {
     private void ExecPlayerMove(StageUnit nextStageUnit, float duration = 0.2f) {
 
         //章移動の線の場合は、章移動完了までキー入力不可とする
-        if (_currentPlayerStageUnit.stageUnitType == StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER) {
+        if (nextStageUnit.stageUnitType == StageUnit.STAGE_UNIT_TYPE.CHAPTER_CHANGER) {
             _state = STATE.WAITING_ANIMATION_END;
         }
         //章移動線以外は移動時のみ入力不可にする

@@ -309,7 +309,9 @@ public class StageUnit : MonoBehaviour
 
     private void ShowPopUpWindow()
     {
-        // The popup pops in from scale 0 to 1 with an overshoot.
+        // The popup pops in from scale 0 to 1 with an overshoot. A hide still running is killed
+        // first, so its end does not deactivate the popup shown now.
+        this.fukidashiRect.DOKill();
         this.fukidashiRect.localScale = Vector3.zero;
         this.fukidashiRect.gameObject.SetActive(true);
 

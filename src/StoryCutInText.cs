@@ -10,6 +10,9 @@ public class StoryCutInText : MonoBehaviour
     public TMP_Text cutInText;
     public  Material cutinDefaultFontMaterial;
 
+    // 直前の表示のアニメーター（次の表示と破棄時に解放する）
+    private DOTweenTMPAnimator _animator;
+
     private void Awake()
     {
         // The text is cleared on Awake so nothing shows before the first Show.
@@ -28,6 +31,11 @@ public class StoryCutInText : MonoBehaviour
     public void Hide()
     {
         cutInText.text = "";
+    }
+
+    private void OnDestroy()
+    {
+        _animator?.Dispose();
     }
 
     private void UpdateMosaic(string word)
@@ -49,7 +57,8 @@ public class StoryCutInText : MonoBehaviour
 
     private void PlayAnimation()
     {
-        var animator = new DOTweenTMPAnimator(cutInText);
+        _animator?.Dispose();
+        var animator = _animator = new DOTweenTMPAnimator(cutInText);
 
         float totalTime = 0.5f;
         // Each letter animates for a quarter of 0.5s, and start times are spread over the

@@ -59,12 +59,19 @@ public class StorySelectPanelButton : MonoBehaviour
         text.text = buttonText;
     }
 
+    private void OnDestroy()
+    {
+        // A fill still running stops with the button, so it no longer writes to its image.
+        _activeTween?.Kill();
+    }
+
     public void SetSelectedState(bool isSelected)
     {
         if (isSelected)
         {
-            // Each call makes a new tween for the cover fill from 0.5 to 1 over 0.25 s. Only the
-            // last one is kept, and deselecting kills it only while it is still playing.
+            // Each call makes a new tween for the cover fill from 0.5 to 1 over 0.25 s, killing a
+            // fill still running, and deselecting kills it only while it is still playing.
+            _activeTween?.Kill();
             _activeTween = DOVirtual.Float(0.5f, 1f, 0.25f, (value) =>
             {
                 coverImage.fillAmount = value;

@@ -53,11 +53,18 @@ public class TitleSelectPanelButton : MonoBehaviour
         return _isDisabled;
     }
 
+    private void OnDestroy()
+    {
+        // A fill still running stops with the button, so it no longer writes to its image.
+        _activeTween?.Kill();
+    }
+
     public void SetSelectedState(bool isSelected)
     {
         if (isSelected)
         {
-            // Highlight cover grows from 0 to 0.7 fill over 0.25 s.
+            // Highlight cover grows from 0 to 0.7 fill over 0.25 s; a fill still running is killed first.
+            _activeTween?.Kill();
             _activeTween = DOVirtual.Float(0f, 0.7f, 0.25f, (value) => { coverImage.fillAmount = value; }).SetEase(Ease.OutQuad);
         }
         else

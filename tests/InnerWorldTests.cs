@@ -76,6 +76,13 @@ public class InnerWorldTests : GameTest
         Assert.Contains("TalkNormalHitAnimation/text: ぶどう", Story);
         Run("key Return", "wait 2");
         Assert.Contains("bodyText: うたれた。", Story);
+
+        // a saved word the list does not hold: the NPC shoots a word of the list instead
+        SaveDataAccessor.SetPlayerInputNgWord("太郎");
+        Enter(2);
+        Run("wait 7");
+        Assert.Contains("TalkNormalHitAnimation/text: ", Story);
+        Assert.Equal(1, Player.Logs.RemoveAll(l => l.message == "Not found word: 太郎"));
     }
 
     [Fact]
@@ -128,6 +135,9 @@ public class InnerWorldTests : GameTest
         Run("key Return", "wait 6");
         // the prompt ran its lines and hid (scaled to zero): its texts are no longer seen
         Assert.Contains("bodyText: ことばがおちてくる。", Story);
+        // the prepared stage waits after its first line
+        Assert.Contains("りんごがおちる", Story);
+        Assert.DoesNotContain("みかんもおちる", Story);
         Assert.DoesNotContain("InnerWorldPromptTextObj", Story);
         Run("key Return", "wait 2.5", Mouse(-140, 110), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 1");
         Run(Mouse(-140, -90), "wait 0.1", "key Return", "wait 1.5", "key Return", "wait 2");

@@ -239,6 +239,13 @@ namespace DG.Tweening
         }
         internal static T Add<T>(T t) where T : Tween { tweens.Add(t); return t; }
         internal static void Detach(Tween t) => tweens.Remove(t);
+        /// <summary>Kills the running tweens of a target (complete: they jump to their end and call OnComplete).</summary>
+        internal static int Kill(object target, bool complete)
+        {
+            var hit = tweens.Where(t => t.active && t.target == target).ToList();
+            foreach (var t in hit) t.Kill(complete);
+            return hit.Count;
+        }
 
         /// <summary>Driver: advances every running tween by one frame.</summary>
         public static void Step(float dt, float unscaledDt)

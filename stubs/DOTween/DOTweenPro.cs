@@ -47,6 +47,8 @@ namespace DG.Tweening
         readonly Dictionary<int, (Vector3 offset, Vector3 rotation, Vector3 scale)> chars = new Dictionary<int, (Vector3, Vector3, Vector3)>();
 
         public DOTweenTMPAnimator(TMP_Text target) { this.target = target; }
+        // the stand-in listens to no text-change event, so there is nothing to release
+        public void Dispose() { }
 
         (Vector3 offset, Vector3 rotation, Vector3 scale) Get(int i) => chars.TryGetValue(i, out var c) ? c : (Vector3.zero, Vector3.zero, Vector3.one);
         Vector3 GetCharOffset(int i) => Get(i).offset;

@@ -44,6 +44,8 @@ namespace DG.Tweening
 
         internal static Color WithAlpha(Color c, float a) { c.a = a; return c; }
 
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+
         // Transform
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform t, Vector3 end, float d)
             => Make<Vector3, Vector3, VectorOptions>(() => t.localScale, v => t.localScale = v, end, d, t);
