@@ -81,10 +81,8 @@ public class ChapterResultSceneManager : MonoBehaviour
     private void Awake()
     {
         clearChapterPreTitleText.color = ColorGetter.GetAlphaChangedColor(clearChapterPreTitleText.color, 0.0f);
-        // The alpha comes from the pre-title colour, so the title and clear text also take the
-        // pre-title's RGB, fully transparent.
-        clearChapterTitleText.color = ColorGetter.GetAlphaChangedColor(clearChapterPreTitleText.color, 0.0f);
-        clearText.color = ColorGetter.GetAlphaChangedColor(clearChapterPreTitleText.color, 0.0f);
+        clearChapterTitleText.color = ColorGetter.GetAlphaChangedColor(clearChapterTitleText.color, 0.0f);
+        clearText.color = ColorGetter.GetAlphaChangedColor(clearText.color, 0.0f);
         lineImageRect.localScale = new Vector3(0.0f, 1.0f, 1.0f);
         clearChapterDescText.text = "";
         loadingObj.gameObject.SetActive(false);

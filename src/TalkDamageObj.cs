@@ -47,7 +47,7 @@ public class TalkDamageObj : MonoBehaviour
 			if (this._isInScreen || this.IsOutOfScreenVeryFar())
 			{
 				// Reached only after the object has been inside the screen and then left, or when
-				// the far check also holds.
+				// it is also beyond the far bounds, so one shot in from outside can still enter.
 				_isStartShot = false;
 				this._isInScreen = false;
 				//ステージリストから外す
@@ -139,9 +139,9 @@ public class TalkDamageObj : MonoBehaviour
 	//追加の一定距離画面外か判定する
 	private bool IsOutOfScreenVeryFar()
 	{
-		//画面の端
-		float screenEndX = 800 + selfRect.sizeDelta.x;
-		float screenEndY = 450 + selfRect.sizeDelta.y;
+		//画面の端からさらに画面半分（800 x 450）外
+		float screenEndX = 800 * 2 + selfRect.sizeDelta.x;
+		float screenEndY = 450 * 2 + selfRect.sizeDelta.y;
 
 		//対象オブジェの座標
 		Vector3 pos = selfRect.localPosition;

@@ -266,8 +266,8 @@ public class TalkDamageObjManager : MonoBehaviour
                     break;
                 case "OVERLAY_HALF_UP_LEFT":
                     angle = 180f;
-                    decX = -400;
-                    // The start points run from y = -400 to 0.
+                    decX = 0;
+                    // The start points run from y = 0 to 400, the upper half as OVERLAY_HALF_UP_RIGHT.
                     incY = 400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
@@ -278,8 +278,8 @@ public class TalkDamageObjManager : MonoBehaviour
                     break;
                 case "OVERLAY_HALF_DOWN_LEFT":
                     angle = 180f;
-                    decX = 0;
-                    // The start points run from y = 0 to 400.
+                    decX = -400;
+                    // The start points run from y = -400 to 0, the lower half as OVERLAY_HALF_DOWN_RIGHT.
                     incY = 400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
@@ -576,11 +576,11 @@ public class TalkDamageObjManager : MonoBehaviour
         var targetAngle = GetTargetAngle(startPos, cursorObjRect.localPosition);
         // This offset places the first column so that the fan sits on the line to the cursor. With
         // 5 columns the offset is 4, so the columns fire at the target minus 4, minus 2, 0, plus 2
-        // and plus 4. With 4 columns the offset is 5, so they fire at minus 5, minus 3, minus 1
-        // and plus 1.
+        // and plus 4. With 4 columns the offset is 3, so they fire at minus 3, minus 1, plus 1
+        // and plus 3.
         var initialAngle = targetAngle - (
                                             paintData[0].Count % 2 == 0 ?
-                                            shotArgLength * paintData[0].Count / 2f + shotArgLength / 2f : // 偶数個なら軸の両サイド
+                                            shotArgLength * paintData[0].Count / 2f - shotArgLength / 2f : // 偶数個なら軸の両サイド
                                             shotArgLength * Mathf.Floor(paintData[0].Count / 2f) // 奇数個なら軸
                                           );
                             

@@ -215,7 +215,8 @@ public class TalkManager : MonoBehaviour
                 foreach(var tmpSplitedData in tmpSplitedList)
                 {
                     var word_split = tmpSplitedData.Split("@");
-                    if (word_split.Length != 2)
+                    // An entry with no text before "@" is malformed too: an empty text is found everywhere.
+                    if (word_split.Length != 2 || word_split[0] == "")
                     {
                         Debug.LogError("TalkMasterのtarget_word_list[" + talkData.target_word_list + "]の構造がおかしい");
                         continue;

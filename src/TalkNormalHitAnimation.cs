@@ -74,7 +74,7 @@ public class TalkNormalHitAnimation : MonoBehaviour
 
             //ちょっと集中線あけて文字出す
             TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(InstantTimer.Instance.Wait(0.7f,
-                () => { concentrationLineParticle.Play(); }));
+                () => { if (concentrationLineParticle != null) concentrationLineParticle.Play(); }));
         }
         else
         {

@@ -120,8 +120,7 @@ public class TalkPauseMenuManager : MonoBehaviour
         _resultCallback = resultCallback;
 
         _currentCursorIndex = 0;
-        // Places the cursor instantly, but that still starts a zero-length tween whose completion
-        // can enable input before the background fade ends.
+        // Places the cursor instantly; input waits for the background fade below.
         MoveCursol(_currentCursorIndex, true);
 
         bgImage.color = ColorGetter.GetAlphaChangedColor(bgImage.color, 0);
@@ -205,7 +204,8 @@ public class TalkPauseMenuManager : MonoBehaviour
             cursolRect.GetComponent<Image>().DOFade(0, 0f);
 
             cursolRect.GetComponent<Image>().DOFade(defaultColor.a, animationTime);
-            cursolRect.DOScale(1f, animationTime).SetEase(Ease.OutBack).OnComplete(() => { _isKeyInputAvailable = true; });
+            // An instant placement (on Show) leaves input to the background fade.
+            cursolRect.DOScale(1f, animationTime).SetEase(Ease.OutBack).OnComplete(() => { if (!isNoTime) _isKeyInputAvailable = true; });
         }
     }
 

@@ -12,6 +12,11 @@ public class TalkReultHistoryTextContainer : MonoBehaviour
 
     private DOTweenTMPAnimator _tmproAnimator;
 
+    private void OnDestroy()
+    {
+        _tmproAnimator?.Dispose();
+    }
+
     public void SetData(TalkWordResultData talkWordResultData, List<int> alreadyHitWordIdList)
     {
         var body = talkWordResultData.talkMaster.body;
@@ -23,7 +28,8 @@ public class TalkReultHistoryTextContainer : MonoBehaviour
 
         text.text = body;
         // The animator is built after the text is set, so the character indexes match the final,
-        // mosaic-replaced body.
+        // mosaic-replaced body. One from an earlier SetData is released first.
+        _tmproAnimator?.Dispose();
         _tmproAnimator = new DOTweenTMPAnimator(text);
 
 

@@ -132,6 +132,10 @@ public class TalkScoreResultManager : MonoBehaviour
 
     private RESULT_PROGRESS _progress;
 
+    // The layout as the scene sets it, put back before each result (5 lines change it).
+    private float _defaultScoreDetailSpacing;
+    private Vector3 _defaultFinalJudgePos;
+
     public static TalkScoreResultManager Instance
     {
         get
@@ -163,6 +167,8 @@ public class TalkScoreResultManager : MonoBehaviour
     {
         // Hidden until ShowScoreResultAnimation turns it on.
         scoreBaseObj.gameObject.SetActive(false);
+        _defaultScoreDetailSpacing = scoreDetailListParentLayout.spacing;
+        _defaultFinalJudgePos = finalJudgeContainer.GetComponent<RectTransform>().localPosition;
         
         historyContainer.SetActive(false);
     }
@@ -382,6 +388,8 @@ public class TalkScoreResultManager : MonoBehaviour
 
         // Vertical offset of the line list picked by how many lines are visible; counts 1 and 2
         // share one position.
+        scoreDetailListParentLayout.spacing = _defaultScoreDetailSpacing;
+        finalJudgeContainer.GetComponent<RectTransform>().localPosition = _defaultFinalJudgePos;
         float y = 0f;
         switch ( lineNum )
         {
@@ -407,8 +415,8 @@ public class TalkScoreResultManager : MonoBehaviour
                 break;
         }
 
-        // Applied after the switch; spacing and the final container position set for 5 lines are
-        // not restored when a later result shows fewer lines.
+        // Applied after the switch; spacing and the final container position set for 5 lines were
+        // put back before it, so a later result with fewer lines has the scene's layout.
         scoreDetailListParentRect.localPosition = new Vector2( 0, y );
 
         scoreBaseObj.SetActive( true );
@@ -765,6 +773,12 @@ public class TalkScoreResultManager : MonoBehaviour
 
         historyContainer.SetActive(true);
 
+        // An earlier result's lines go first, so the list shows this result's lines only.
+        foreach (Transform oldLine in historyTextObjParentRect)
+        {
+            Destroy(oldLine.gameObject);
+        }
+
         foreach (var talkWordResultData in _talkWordResultDataList)
         {
             GameObject container = Instantiate(historyTextObjPrefab, historyTextObjParentRect);
@@ -782,7 +796,8 @@ public class TalkScoreResultManager : MonoBehaviour
 
         // 次に進むボタンを表示
         historyMenuProgressButtonContainer.SetActive( true );
-        // Added each time the history page opens, so a handler is added again on every result.
+        // Removed first, so opening the page on another result keeps one handler.
+        historyMenuProgressDialogButton.OnClickedByMouse -= OnHistoryMenuProgressButtonClickedByMouse;
         historyMenuProgressDialogButton.OnClickedByMouse += OnHistoryMenuProgressButtonClickedByMouse;
         historyMenuProgressDialogButton.SetSelectedState( true );
     }
@@ -811,9 +826,13 @@ public class TalkScoreResultManager : MonoBehaviour
     private void ExecHistoryListScroll( bool isUp )
     {
         // Converts 750 units per second into normalized position; e.g. 1750 content over a 1000
-        // viewport gives 1.0 per second. Content no taller than the viewport divides by zero or a
-        // negative.
-        float baseScrollValue = 750f / ( historyScrollRect.content.rect.height - historyScrollRect.viewport.rect.height );
+        // viewport gives 1.0 per second. Content no taller than the viewport has nothing to scroll.
+        float scrollableHeight = historyScrollRect.content.rect.height - historyScrollRect.viewport.rect.height;
+        if ( scrollableHeight <= 0 )
+        {
+            return;
+        }
+        float baseScrollValue = 750f / scrollableHeight;
 
         float scrollValue = baseScrollValue * Time.deltaTime;
 

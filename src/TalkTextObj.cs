@@ -153,9 +153,9 @@ public class TalkTextObj : MonoBehaviour
         foreach (string wordData in hiddenWordStrList)
         {
             string[] wordDataSplitted = wordData.Split('@');
-            // Each entry must be exactly "shown@hidden"; a bad entry is logged and skipped, the
-            // rest still load.
-            if (wordDataSplitted.Length != 2)
+            // Each entry must be exactly "shown@hidden" with some shown text; a bad entry is logged
+            // and skipped, the rest still load.
+            if (wordDataSplitted.Length != 2 || wordDataSplitted[0] == "")
             {
                 Debug.LogError("TalkMasterのtarget_word_list[" + talkMaster.target_word_list + "]の構造がおかしい");
                 continue;
@@ -241,7 +241,7 @@ public class TalkTextObj : MonoBehaviour
                     if (SaveDataAccessor.GetConfigValue(ConfigCanvas.CONFIG_TYPE.DIFFICULTY) == 0)
                     {
                         var rowRangeIndex = StringUtility.GetRowStartEndIndexFromCharacterIndex(text.text, hiddenWordResultData.dispWordStartIndex);
-                        ExecTextGradientColorChange(rowRangeIndex.Item1, rowRangeIndex.Item2 - rowRangeIndex.Item1, alreadyHitTextTopColor, alreadyHitTextBottomColor);
+                        ExecTextGradientColorChange(rowRangeIndex.Item1, rowRangeIndex.Item2 - rowRangeIndex.Item1, hintRowTextTopColor, hintRowTextBottomColor);
                     }
                 }
             }
@@ -409,8 +409,9 @@ public class TalkTextObj : MonoBehaviour
                 foreach (var chageTarget in alphaChangeTargetList)
                 {
                     Graphic graphic   = chageTarget;
+                    // Starts with the characters' fade-out, near the end of the move.
                     var     alphaSwith =
-                        graphic.DOFade(0, disappearAnimTime);
+                        graphic.DOFade(0, disappearAnimTime).SetDelay(talkMaster.duration - 0.2f);
 
                     TalkTweenRegistManager.Instance.RegistActiveTweenNormal(alphaSwith);
                 }

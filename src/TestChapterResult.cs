@@ -20,6 +20,9 @@ public class TestChapterResult : MonoBehaviour
     public GameObject effectObj;
     public RectTransform effectParentRect;
 
+    // 再生中のタイトル表示
+    private Coroutine _typeTextCoroutine;
+
     // Start is called before the first frame update
     void Start()
     {
@@ -40,11 +43,13 @@ public class TestChapterResult : MonoBehaviour
 
     private void Exec()
     {
-        // Reset first so a replay starts from an empty title and a hidden body.
+        // Reset first so a replay starts from an empty title and a hidden body; a title still
+        // typing stops, so its callback does not show the body during this run.
         titleText.text = "";
         bodyTextObj.SetActive(false);
+        if (_typeTextCoroutine != null) StopCoroutine(_typeTextCoroutine);
 
-        StartCoroutine(TypeText(StringMasterManager.Instance.Get("CHAPTER_RESULT_TITLE_PREDICT_COLOR", "あなた") + "…", () =>
+        _typeTextCoroutine = StartCoroutine(TypeText(StringMasterManager.Instance.Get("CHAPTER_RESULT_TITLE_PREDICT_COLOR", "あなた") + "…", () =>
         {
             // 待ち
             InstantTimer.Instance.Wait(0.4f / 0.6f, () =>

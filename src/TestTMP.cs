@@ -30,13 +30,12 @@ public class TestTMP : MonoBehaviour, IPointerClickHandler
 
         foreach (var str in findingWords)
         {
-            // IndexOf finds only the first occurrence, so later repeats of a word never match.
-            // When the word is absent it returns -1; then the test below needs index < length - 1,
-            // so clicks on the first characters can still match.
+            // IndexOf finds only the first occurrence, so later repeats of a word never match; an
+            // absent word (-1) matches no click.
             var i = tmp.text.IndexOf(str);
             var length = str.Length;
             // The two words overlap in かき, so a click there can colour both.
-            if (index >= i && index < i + length)
+            if (i >= 0 && index >= i && index < i + length)
             {
                 Debug.LogError(str + "にヒット");
                 ExecTextColorChange(i, length);

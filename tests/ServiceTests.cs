@@ -130,6 +130,12 @@ public class ServiceTests : GameTest
         Boot("TestTMP");
         Run("mouse " + (960 + 1.2f * (-200 + 36 * 6.5f)) + " " + (540 + 1.2f * 12f), "click TestTMP");
         Logged("か", "おかきにヒット", "ExecTextColorChange4_3", "かきくにヒット", "ExecTextColorChange5_3");
+        // a click on the first character of a text without the words hits none
+        var testTmp = Object.FindObjectOfType<TestTMP>();
+        testTmp.GetComponent<TMPro.TextMeshProUGUI>().text = "あいうえお";
+        Run("mouse " + (960 + 1.2f * (-200 + 36 * 0.5f)) + " " + (540 + 1.2f * 12f));
+        testTmp.OnPointerClick(null);
+        Logged("あ");
         Boot("Test3DMotion");
         Run("key UpArrow");
         Assert.Contains("trigger:walk", Object.FindObjectOfType<Test3DMotion>().animator.calls);

@@ -85,6 +85,12 @@ public class TalkStatusTests : GameTest
         Assert.True(TalkCursorObj.Instance.IsInvincible());
         Run("wait 3");
         Assert.Null(Object.FindObjectOfType<TalkDamageObj>());
+
+        // a hazard shot inward from beyond the screen's edge is kept to come in
+        var hazard = Object.Instantiate(Resources.Load<GameObject>("Prefab/talk_damage_obj/damage_ball"), TalkDamageObjManager.Instance.damageObjParentRect).GetComponent<TalkDamageObj>();
+        hazard.ExecShot(new Vector3(-1100, 300), 0, 300, TalkCursorObj.Instance.cursorObjRect);
+        Run("wait 1");
+        Assert.True(hazard != null);
         var result = Result();
         Assert.Contains("damageNumText: 1", result);
         Assert.Contains("damageScoreText: -10", result);

@@ -53,6 +53,25 @@ public class TalkTests : GameTest
     }
 
     [Fact]
+    public void HintModeColoursAWordsRowWithTheHintColourAndAnEntryWithoutShownTextIsSkipped()
+    {
+        Boot("TitleScene");
+        SaveDataAccessor.SetConfigValue(ConfigCanvas.CONFIG_TYPE.DIFFICULTY, 0);
+        SaveDataAccessor.SetTutorialDoneFlag(SaveDataAccessor.TUTORIAL_TYPE.TALK_INITIAL_TUTORIAL, true);
+        // the rows live until the next boot
+        TalkMasterManager.Instance.GetDataList(1)[0].target_word_list = "@りんご,りんご@りんご";
+        TalkManager.playStageId = 1;
+        Load("TalkScene");
+        var textObj = TalkManager.Instance.talkTextPrefab.GetComponent<TalkTextObj>();
+        textObj.hintRowTextTopColor = textObj.hintRowTextBottomColor = new Color32(10, 20, 30, 255);
+        Run("wait 1", "key Return", "wait 4.2");
+        Assert.Contains("0/2", Screen);
+        var line = Object.FindObjectOfType<TalkTextObj>().text.textInfo.meshInfo[0].colors32[1];
+        Assert.Equal((10, 20, 30), (line.r, line.g, line.b));
+        Assert.Equal(2, Player.Logs.RemoveAll(l => l.message.Contains("[@りんご,りんご@りんご]")));
+    }
+
+    [Fact]
     public void PauseResumesRestartsGoesBackToTheMapAndShowsTheManual()
     {
         Stage();
