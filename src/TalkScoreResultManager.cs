@@ -386,10 +386,11 @@ public class TalkScoreResultManager : MonoBehaviour
             lineNum++;
         }
 
-        // Vertical offset of the line list picked by how many lines are visible; counts 1 and 2
-        // share one position.
         scoreDetailListParentLayout.spacing = _defaultScoreDetailSpacing;
         finalJudgeContainer.GetComponent<RectTransform>().localPosition = _defaultFinalJudgePos;
+
+        // Vertical offset of the line list picked by how many lines are visible; counts 1 and 2
+        // share one position.
         float y = 0f;
         switch ( lineNum )
         {
