@@ -438,7 +438,7 @@ public class ChapterResultSceneManager : MonoBehaviour
             if (TalkTempMosaicWordList.GetTempMosaicWordList().Contains(lastWord))
             {
                 int halfIndex = (lastWord.Length / 2);
-                lastWord = lastWord.Substring(0, halfIndex) + Define.MOSAIC_REPALCE_LETTER + lastWord.Substring(halfIndex + 1);
+                lastWord = lastWord.Substring(0, halfIndex) + Define.MOSAIC_REPLACE_LETTER + lastWord.Substring(halfIndex + 1);
             }
 
             foreach (var eightAnswerBodyText in eightAnswerBodyTexts)
@@ -459,7 +459,7 @@ public class ChapterResultSceneManager : MonoBehaviour
                 if (TalkTempMosaicWordList.GetTempMosaicWordList().Contains(word))
                 {
                     int halfIndex = (word.Length / 2);
-                    word = word.Substring(0, halfIndex) + Define.MOSAIC_REPALCE_LETTER + word.Substring(halfIndex + 1);
+                    word = word.Substring(0, halfIndex) + Define.MOSAIC_REPLACE_LETTER + word.Substring(halfIndex + 1);
                 }
                 eightAnswerBodyTexts[i].text = StringMasterManager.Instance.Get(stringKeyList[i], word);
                 resultTextList.Add(eightAnswerBodyTexts[i].text); //共有用
@@ -510,7 +510,7 @@ public class ChapterResultSceneManager : MonoBehaviour
                 // the rest, so length is unchanged. For a five-letter word halfIndex is 2, so
                 // letters 0-1, the replacement, then letters 3-4. An empty word would throw here,
                 // because Substring(1) runs past the end.
-                brainText.text = word.Substring(0, halfIndex) + Define.MOSAIC_REPALCE_LETTER + word.Substring(halfIndex + 1);
+                brainText.text = word.Substring(0, halfIndex) + Define.MOSAIC_REPLACE_LETTER + word.Substring(halfIndex + 1);
             }
         }
     }
@@ -771,7 +771,7 @@ public class ChapterResultSceneManager : MonoBehaviour
         if (TalkTempMosaicWordList.GetTempMosaicWordList().Contains(word))
         {
             int halfIndex = (word.Length / 2);
-            word = word.Substring(0, halfIndex) + Define.MOSAIC_REPALCE_LETTER + word.Substring(halfIndex + 1);
+            word = word.Substring(0, halfIndex) + Define.MOSAIC_REPLACE_LETTER + word.Substring(halfIndex + 1);
         }
         return word;
     }

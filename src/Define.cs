@@ -24,9 +24,9 @@ static public class Define {
 	static public string COLOR_DOUBLE_SHOT = "#FF45DD";
 	static public string COLOR_HINT = "#FFAAAA"; //ヒント表示色(明るい赤)
 	/// <summary>
-	/// Used by DifficultySelectDialog to replace one letter in the middle of a masked word.
+	/// Stands in for the middle letter of a word shown masked.
 	/// </summary>
-	static public string MOSAIC_REPALCE_LETTER = "●"; //仕様上置き替えるの使えないので干渉しないとおもわれるものにしておく
+	static public string MOSAIC_REPLACE_LETTER = "●"; //仕様上置き替えるの使えないので干渉しないとおもわれるものにしておく
 
 	static public int ENDING_5_LAST_BATTLE_CLEAR_STORY_ID = 1016;
 	static public int ENDING_5_LAST_BATTLE_NOT_CLEAR_STORY_ID = 1017;

@@ -47,7 +47,7 @@ public class DifficultySelectDialog : SelectDialog{
 			// becomes the mask letter.
 			if( word.Length != 1 && merit2DisplayText.Contains(word) ){
 				int halfPos = word.Length/2;
-				string mosaicWord = word.Substring(0,halfPos) + Define.MOSAIC_REPALCE_LETTER + word.Substring(halfPos+1,word.Length -(halfPos+1));
+				string mosaicWord = word.Substring(0,halfPos) + Define.MOSAIC_REPLACE_LETTER + word.Substring(halfPos+1,word.Length -(halfPos+1));
 				// Replace changes every occurrence of the word in the text, not only the first.
 				merit2DisplayText = merit2DisplayText.Replace(word,mosaicWord);
 			}

@@ -139,7 +139,7 @@ public class NgWordMasterManager : MasterManager
             // Masks the middle character. For "abcde" the index is 2, giving "ab" + mosaic letter
             // + "de". A one-letter word becomes just the mosaic letter.
             int index = word.Length / 2;
-            return word.Substring(0, index) + Define.MOSAIC_REPALCE_LETTER + word.Substring(index + 1);
+            return word.Substring(0, index) + Define.MOSAIC_REPLACE_LETTER + word.Substring(index + 1);
         }
     }
 

@@ -122,7 +122,7 @@ public class TalkReultHistoryTextContainer : MonoBehaviour
             // and 3, and character 2 becomes the mosaic letter.
             var mosaicStartIndex = mosaicWord.Length / 2;
             var replacedMosaicWordForBodyText = mosaicWord.Substring(0, mosaicStartIndex)
-                                                + Define.MOSAIC_REPALCE_LETTER
+                                                + Define.MOSAIC_REPLACE_LETTER
                                                 + mosaicWord.Substring(mosaicStartIndex + 1);
             bodyText = bodyText.Replace(mosaicWord, replacedMosaicWordForBodyText);
         }

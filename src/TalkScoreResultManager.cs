@@ -880,7 +880,7 @@ public class TalkScoreResultManager : MonoBehaviour
                         // For a word in the temporary mosaic list the middle character is
                         // replaced, e.g. a 5-letter word loses index 2.
                         int centerCharIdx = hiddenWord.Length / 2;
-                        hiddenWord = hiddenWord.Substring( 0, centerCharIdx ) + Define.MOSAIC_REPALCE_LETTER + hiddenWord.Substring( centerCharIdx + 1 );
+                        hiddenWord = hiddenWord.Substring( 0, centerCharIdx ) + Define.MOSAIC_REPLACE_LETTER + hiddenWord.Substring( centerCharIdx + 1 );
                     }
 
                     remainWordList += hiddenWord;
