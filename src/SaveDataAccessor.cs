@@ -126,7 +126,7 @@ public static class SaveDataAccessor
     // ------------------------------ 会話ステージ関連 ------------------------------
 
     /// <summary>
-    ///★取得ロック状態のactian
+    ///★取得ロック状態のaction
     /// </summary>
     public static bool GetTalkStageKeyLockState(int stageId)
     {
@@ -142,7 +142,7 @@ public static class SaveDataAccessor
 
     private static string GetTalkStageKeyLockStateSaveKey(int stageId)
     {
-        return KEY.TALK_STAGE_KEY_LOCK_STATE.ToString() + stageId; ;
+        return KEY.TALK_STAGE_KEY_LOCK_STATE.ToString() + stageId;
     }
 
     /// <summary>
@@ -165,12 +165,12 @@ public static class SaveDataAccessor
 
     private static string GetTalkStageMaxScoreSaveKey(int stageId)
     {
-        return KEY.TALK_STAGE_MAX_SCORE.ToString() + stageId; ;
+        return KEY.TALK_STAGE_MAX_SCORE.ToString() + stageId;
 
     }
 
     /// <summary>
-    /// 指定したステージがクリア済みかどうかをactian
+    /// 指定したステージがクリア済みかどうかをaction
     /// </summary>
     public static bool IsTalkStageCleared(int stageId)
     {
@@ -201,7 +201,7 @@ public static class SaveDataAccessor
     }
 
     /// <summary>
-    /// 会話ステージにヒットしたNGワードID配列リストactian
+    /// 会話ステージにヒットしたNGワードID配列リストaction
     /// </summary>
     public static void SetTalkStageHitWordIdList(int stageId, List<int> ids)
     {
@@ -215,7 +215,7 @@ public static class SaveDataAccessor
 
     private static string GetTalkStageHitWordIdListSaveKey(int stageId)
     {
-        return KEY.TALK_STAGE_HIT_WORD_ID_LIST.ToString() + stageId; ;
+        return KEY.TALK_STAGE_HIT_WORD_ID_LIST.ToString() + stageId;
     }
 
     /// <summary>
@@ -279,7 +279,7 @@ public static class SaveDataAccessor
     {
         // The word itself is part of the key, so the same word in a different spelling or language
         // is counted separately.
-        return KEY.TALK_WORD_HIT_COUNT.ToString() + "_" + word; ;
+        return KEY.TALK_WORD_HIT_COUNT.ToString() + "_" + word;
     }
 
     /// <summary>
@@ -441,7 +441,7 @@ public static class SaveDataAccessor
 
     // ------------------------------ ステータス強化 ------------------------------
 
-    //  アイテムを使ってステータス強化ミニゲームプレイ済みフラグactian
+    //  アイテムを使ってステータス強化ミニゲームプレイ済みフラグaction
     public static bool GetPlayerStatusUpUnitDoneFlag(int unitId)
     {
         return _gameDataAccessor.GetBool(GetPlayerStatusUpUnitDoneFlagSaveKey(unitId));
@@ -454,12 +454,12 @@ public static class SaveDataAccessor
 
     private static string GetPlayerStatusUpUnitDoneFlagSaveKey(int unitId)
     {
-        return KEY.PLAYER_STATUS_UP_UNIT_DONE_FLAG.ToString() + unitId; ;
+        return KEY.PLAYER_STATUS_UP_UNIT_DONE_FLAG.ToString() + unitId;
     }
 
     // ------------------------------ 宝箱 ------------------------------
 
-    // アイテムとして入手済みの宝箱フラグのactian
+    // アイテムとして入手済みの宝箱フラグのaction
     public static bool GetTreasureUnitDoneFlag(int unitId)
     {
         return _gameDataAccessor.GetBool(GetTreasureUnitDoneFlagSaveKey(unitId));
@@ -472,7 +472,7 @@ public static class SaveDataAccessor
 
     private static string GetTreasureUnitDoneFlagSaveKey(int unitId)
     {
-        return KEY.TREASURE_UNIT_DONE_FLAG.ToString() + unitId; ;
+        return KEY.TREASURE_UNIT_DONE_FLAG.ToString() + unitId;
     }
 
     // ------------------------------ ストーリー ------------------------------
@@ -490,7 +490,7 @@ public static class SaveDataAccessor
 
     private static string GetStoryDoneFlagSaveKey(int storyId)
     {
-        return KEY.STORY_DONE_FLAG.ToString() + storyId; ;
+        return KEY.STORY_DONE_FLAG.ToString() + storyId;
     }
 
     // ストーリー特殊フラグのaction
@@ -544,7 +544,7 @@ public static class SaveDataAccessor
         _gameDataAccessor.SetInt(KEY.LAST_PLAYER_STAGE_TYPE_ID.ToString(), typeId);
     }
 
-    // プレイヤーステータスのactian
+    // プレイヤーステータスのaction
     public static int GetStatusLv(PlayerStatusManager.STATUS_TYPE statusType)
     {
         return _gameDataAccessor.GetInt(GetStatusSaveKey(statusType));
@@ -880,29 +880,29 @@ public static class SaveDataAccessor
         }
 
         // TALKクリア
-        var list1 = TalkStageMasterManager.Instance.GetAll();
-        for (int i = 0; i < list1.Count; ++i)
+        var talkStages = TalkStageMasterManager.Instance.GetAll();
+        for (int i = 0; i < talkStages.Count; ++i)
         {
             // 最低値をセットしてクリア済み状態に
-            UpdateTalkStageMaxScoreIfNeeded(list1[i].stage_id, list1[i].heart_require_score_1);
+            UpdateTalkStageMaxScoreIfNeeded(talkStages[i].stage_id, talkStages[i].heart_require_score_1);
 
             // Talkキー取得状態に
-            SetTalkStageKeyLockState(list1[i].stage_id, true);
+            SetTalkStageKeyLockState(talkStages[i].stage_id, true);
         }
         // Written directly here; it is rebuilt from the scores on the first GetTotalHeartNum of
         // the next session.
-        SetTotalHeartNum(list1.Count);
+        SetTotalHeartNum(talkStages.Count);
 
         // ストーリークリア
         var storyIds = new List<int>();
-        var list2 = StoryMasterManager.Instance.GetAll();
-        for (int i = 0; i < list2.Count; ++i)
+        var stories = StoryMasterManager.Instance.GetAll();
+        for (int i = 0; i < stories.Count; ++i)
         {
             // 通常ストーリーのみ（IDが26未満）
-            if (list2[i].story_id < 26 && !storyIds.Contains(list2[i].story_id))
+            if (stories[i].story_id < 26 && !storyIds.Contains(stories[i].story_id))
             {
-                storyIds.Add(list2[i].story_id);
-                SetStoryDoneFlag(list2[i].story_id);
+                storyIds.Add(stories[i].story_id);
+                SetStoryDoneFlag(stories[i].story_id);
             }
         }
     }
@@ -918,27 +918,27 @@ public static class SaveDataAccessor
         }
 
         // TALKクリア
-        var list1 = TalkStageMasterManager.Instance.GetAll();
-        for (int i = 0; i < list1.Count; ++i)
+        var talkStages = TalkStageMasterManager.Instance.GetAll();
+        for (int i = 0; i < talkStages.Count; ++i)
         {
             // 最大値をセットしてパーフェクト状態に
-            UpdateTalkStageMaxScoreIfNeeded(list1[i].stage_id, list1[i].heart_require_score_3);
+            UpdateTalkStageMaxScoreIfNeeded(talkStages[i].stage_id, talkStages[i].heart_require_score_3);
 
             // Talkキー取得状態に
-            SetTalkStageKeyLockState(list1[i].stage_id, true);
+            SetTalkStageKeyLockState(talkStages[i].stage_id, true);
         }
-        SetTotalHeartNum(list1.Count * 3);
+        SetTotalHeartNum(talkStages.Count * 3);
 
         // ストーリークリア
         var storyIds = new List<int>();
-        var list2 = StoryMasterManager.Instance.GetAll();
-        for (int i = 0; i < list2.Count; ++i)
+        var stories = StoryMasterManager.Instance.GetAll();
+        for (int i = 0; i < stories.Count; ++i)
         {
             // 通常ストーリーのみ（IDが26未満）
-            if (list2[i].story_id < 26 && !storyIds.Contains(list2[i].story_id))
+            if (stories[i].story_id < 26 && !storyIds.Contains(stories[i].story_id))
             {
-                storyIds.Add(list2[i].story_id);
-                SetStoryDoneFlag(list2[i].story_id);
+                storyIds.Add(stories[i].story_id);
+                SetStoryDoneFlag(stories[i].story_id);
             }
         }
     }
@@ -955,30 +955,30 @@ public static class SaveDataAccessor
         }
 
         // TALKクリア
-        var list1 = TalkStageMasterManager.Instance.GetAll();
-        for (int i = 0; i < list1.Count; ++i)
+        var talkStages = TalkStageMasterManager.Instance.GetAll();
+        for (int i = 0; i < talkStages.Count; ++i)
         {
             // Filters stages and stories by the same maxId, so the two id ranges must line up. The
             // total heart count is not updated here.
-            if (list1[i].stage_id <= maxId)
+            if (talkStages[i].stage_id <= maxId)
             {
                 // 最低値をセットしてクリア済み状態に
-                UpdateTalkStageMaxScoreIfNeeded(list1[i].stage_id, list1[i].heart_require_score_1);
+                UpdateTalkStageMaxScoreIfNeeded(talkStages[i].stage_id, talkStages[i].heart_require_score_1);
 
                 // Talkキー取得状態に
-                SetTalkStageKeyLockState(list1[i].stage_id, true);
+                SetTalkStageKeyLockState(talkStages[i].stage_id, true);
             }
         }
 
         // ストーリークリア
         var storyIds = new List<int>();
-        var list2 = StoryMasterManager.Instance.GetAll();
-        for (int i = 0; i < list2.Count; ++i)
+        var stories = StoryMasterManager.Instance.GetAll();
+        for (int i = 0; i < stories.Count; ++i)
         {
-            if (list2[i].story_id <= maxId)
+            if (stories[i].story_id <= maxId)
             {
-                storyIds.Add(list2[i].story_id);
-                SetStoryDoneFlag(list2[i].story_id);
+                storyIds.Add(stories[i].story_id);
+                SetStoryDoneFlag(stories[i].story_id);
             }
         }
     }
