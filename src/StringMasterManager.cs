@@ -24,7 +24,7 @@ public class StringMasterManager : MasterManager
     /// The order sets the cycle used by ChangeCurrentLangName(): en, ja, ko, tc, sc, then back to
     /// en.
     /// </summary>
-    private string[] LNAG_NAME_LIST = new string[] { "en", "ja", "ko", "tc", "sc" };
+    private string[] LANG_NAME_LIST = new string[] { "en", "ja", "ko", "tc", "sc" };
     private StringMasterTable table;
     private string currentLangName = "";
 
@@ -89,9 +89,9 @@ public class StringMasterManager : MasterManager
     {
         var langId = 0;
 
-        for (int i = 0; i < LNAG_NAME_LIST.Length; i++)
+        for (int i = 0; i < LANG_NAME_LIST.Length; i++)
         {
-            if (currentLangName == LNAG_NAME_LIST[i])
+            if (currentLangName == LANG_NAME_LIST[i])
             {
                 langId = i;
                 break;
@@ -100,7 +100,7 @@ public class StringMasterManager : MasterManager
 
         // Wraps after the last entry. A name not in the list leaves langId at 0, so it advances to
         // "ja".
-        if (langId >= LNAG_NAME_LIST.Length - 1)
+        if (langId >= LANG_NAME_LIST.Length - 1)
         {
             langId = 0;
         }
@@ -109,7 +109,7 @@ public class StringMasterManager : MasterManager
             langId++;
         }
 
-        currentLangName = LNAG_NAME_LIST[langId];
+        currentLangName = LANG_NAME_LIST[langId];
 
         SetSaveLangName(currentLangName);
     }
@@ -170,8 +170,8 @@ public class StringMasterManager : MasterManager
             // 配列の要素数分、置換処理
             for (var i = 0; i < replaceArgs.Length; i++)
             {
-                var placeHorder = "{" + i + "}";
-                strBdr.Replace(placeHorder, replaceArgs[i]);
+                var placeHolder = "{" + i + "}";
+                strBdr.Replace(placeHolder, replaceArgs[i]);
             }
         }
 
