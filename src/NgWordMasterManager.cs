@@ -109,15 +109,13 @@ public class NgWordMasterManager : MasterManager
             }
         }
 
-        var currentLang = langMasterList[UnityEngine.Random.Range(0, langMasterList.Count)];
-
-        return currentLang;
+        return langMasterList[UnityEngine.Random.Range(0, langMasterList.Count)];
     }
 
     public string GetRandomWordWithoutMosaic(List<string> mosaicWordList)
     {
         string currentLangName = StringMasterManager.Instance.GetCurrentLangName();
-        List<string> NotMosaicList = new List<string>();
+        List<string> notMosaicList = new List<string>();
 
         foreach (var x in table.All)
         {
@@ -125,13 +123,13 @@ public class NgWordMasterManager : MasterManager
             // more in the draw.
             if (x.lang == currentLangName && !mosaicWordList.Contains(x.disp_word))
             {
-                NotMosaicList.Add(x.disp_word);
+                notMosaicList.Add(x.disp_word);
             }
         }
         // もしモザイク付きの単語のみだったらランダムな単語を選んでモザイクをかける
-        if (NotMosaicList.Count > 0)
+        if (notMosaicList.Count > 0)
         {
-            return NotMosaicList[UnityEngine.Random.Range(0, NotMosaicList.Count)];
+            return notMosaicList[UnityEngine.Random.Range(0, notMosaicList.Count)];
         }
         else
         {
@@ -156,11 +154,11 @@ public class NgWordMasterManager : MasterManager
             {
                 string[] chineseWordList = ChineseHelper.GetChinesePinyinArray(x.word);
                 string[] subChineseWordList = ChineseHelper.GetChinesePinyinArray(word);
-                // Looks for the passed word's pinyin inside the row's pinyin. The result is the
-                // start position, or -1.
-                int length = IndexOfStringSubsequence(subChineseWordList, chineseWordList);
+                // Looks for the row's pinyin inside the passed word's pinyin. The result is its
+                // start in the passed word, or -1.
+                int startIndex = IndexOfStringSubsequence(subChineseWordList, chineseWordList);
 
-                if (length >= 0)
+                if (startIndex >= 0)
                 {
                     if (ngWord != null)
                     {
@@ -169,13 +167,13 @@ public class NgWordMasterManager : MasterManager
                         if (ngWord.word.Length < x.word.Length)
                         {
                             ngWord = x;
-                            index = length;
+                            index = startIndex;
                         }
                     }
                     else
                     {
                         ngWord = x;
-                        index = length;
+                        index = startIndex;
                     }
                 }
             }
@@ -190,14 +188,14 @@ public class NgWordMasterManager : MasterManager
         // wordをngWordの単語に置き換える
         // NGワードマスターはlangが同じかつword(differenceに変換する前の単語)が被りがないことが保証されているのでリフレクションを使う
         Type type = ngWord.GetType();
-        PropertyInfo wordMethod = type.GetProperty("word");
+        PropertyInfo wordProperty = type.GetProperty("word");
 
-        if (wordMethod != null)
+        if (wordProperty != null)
         {
-            string convertWord = word.Substring(index, ngWord.word.Length); ;
+            string convertWord = word.Substring(index, ngWord.word.Length);
             // This writes to the table row itself, so later reads of this row see the converted
             // word.
-            wordMethod.SetValue(ngWord, convertWord, null);
+            wordProperty.SetValue(ngWord, convertWord, null);
         }
 
         return ngWord;
