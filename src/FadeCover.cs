@@ -64,24 +64,24 @@ public class FadeCover : MonoBehaviour
 
         float fromAlpha = (fadeType == FADE_TYPE.FADE_IN) ? 1f : 0f;
         float toAlpha = (fadeType == FADE_TYPE.FADE_IN) ? 0f : 1f;
-        Color flashColor;
+        Color coverColor;
         switch (fadeColor)
         {
             case FADE_COLOR.RED:
-                flashColor = new Color(1f, 0.2f, 0.2f);
+                coverColor = new Color(1f, 0.2f, 0.2f);
                 break;
             case FADE_COLOR.WHITE:
-                flashColor = new Color(1f, 1f, 1f);
+                coverColor = new Color(1f, 1f, 1f);
                 break;
             case FADE_COLOR.TRUE_BLACK:
-                flashColor = Color.black;
+                coverColor = Color.black;
                 break;
             default:
             case FADE_COLOR.BLACK:
-                flashColor = new Color(0.11f, 0.11f, 0.11f);
+                coverColor = new Color(0.11f, 0.11f, 0.11f);
                 break;
         }
-        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(flashColor, fromAlpha);
+        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(coverColor, fromAlpha);
 
         var tweener = fadeObjImage.DOFade(toAlpha, duration).OnComplete(
             () =>
@@ -100,7 +100,7 @@ public class FadeCover : MonoBehaviour
         Image fadeObjImage = _activeFadeCoverObj.GetComponentInChildren<Image>();
 
         float fromAlpha = 1f;
-        Color flashColor = new Color(0.11f, 0.11f, 0.11f);
-        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(flashColor, fromAlpha);
+        Color coverColor = new Color(0.11f, 0.11f, 0.11f);
+        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(coverColor, fromAlpha);
     }
 }

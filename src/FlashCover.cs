@@ -55,36 +55,36 @@ public class FlashCover : MonoBehaviour
         Image fadeObjImage = _activeFlashCoverObj.GetComponentInChildren<Image>();
         float fromAlpha = 0f;
         var toAlpha = 0.3f;
-        Color flashColor2;
+        Color coverColor;
         switch (flashColor)
         {
             case (FADE_COLOR.WHITE):
-                flashColor2 = new Color(1f,1f,1f);
+                coverColor = new Color(1f,1f,1f);
                 break;
             case (FADE_COLOR.BLACK):
-                flashColor2 = new Color(0.11f,0.11f,0.11f);
+                coverColor = new Color(0.11f,0.11f,0.11f);
                 break;
             case (FADE_COLOR.RED):
-                flashColor2 = new Color(1f,0.2f,0.2f);
+                coverColor = new Color(1f,0.2f,0.2f);
                 break;
 
             case (FADE_COLOR.TRUE_BLACK):
-                flashColor2 = Color.black;
+                coverColor = Color.black;
                 break;
             default:
-                flashColor2 = new Color(0.11f,0.11f,0.11f);
+                coverColor = new Color(0.11f,0.11f,0.11f);
                 break;
         }
-        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(flashColor2, fromAlpha);
+        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(coverColor, fromAlpha);
 
         // A flash still running stops here, so its end does not destroy the canvas this one uses.
         _activeFlashSequence?.Kill();
-        var seqence = DOTween.Sequence();
-        seqence.Append(fadeObjImage.DOFade(toAlpha, duration / 2f))
+        var sequence = DOTween.Sequence();
+        sequence.Append(fadeObjImage.DOFade(toAlpha, duration / 2f))
         .Append(fadeObjImage.DOFade(fromAlpha, duration))
         .OnComplete(() => Destroy(_activeFlashCoverObj));
-        _activeFlashSequence = seqence;
-        return seqence;
+        _activeFlashSequence = sequence;
+        return sequence;
     }
 
     public static void ReadyCover()
@@ -94,7 +94,7 @@ public class FlashCover : MonoBehaviour
         Image fadeObjImage = _activeFlashCoverObj.GetComponentInChildren<Image>();
 
         float fromAlpha = 1f;
-        Color flashColor = new Color(0.11f, 0.11f, 0.11f);
-        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(flashColor, fromAlpha);
+        Color coverColor = new Color(0.11f, 0.11f, 0.11f);
+        fadeObjImage.color = ColorGetter.GetAlphaChangedColor(coverColor, fromAlpha);
     }
 }
