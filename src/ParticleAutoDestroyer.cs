@@ -20,16 +20,16 @@ public class ParticleAutoDestroyer : MonoBehaviour
         {
             yield return new WaitForSeconds(0.5f);
 
-            bool isAllEnded = false;
+            bool isAnyAlive = false;
             foreach (var ps in _particleSystems)
             {
                 if (ps.IsAlive())
                 {
-                    isAllEnded = true;
+                    isAnyAlive = true;
                     break;
                 }
             }
-            if (isAllEnded) continue;
+            if (isAnyAlive) continue;
 
             if (OnlyDeactivate)
             {
