@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 ///     EasySaveの各メソッドをアクセスしやすくしたもの
 ///     EasySaveAccessorのインスタンスをnewして使用（SaveWrapperとかで1クラスで）
-///     注意:EasyCacheにLocation（保存場所）はセットしないほうがよい（保存したキーがリストで消せなくなる）。
+///     注意:EasySaveにLocation（保存場所）はセットしないほうがよい（保存したキーがリストで消せなくなる）。
 ///     注意:ディスクへの書き込みを少なくするために、各Getメソッドでは辞書を保存／参照している。
 /// </summary>
 public class EasySaveAccessor
@@ -554,10 +554,10 @@ public class EasySaveAccessor
         byte[] bytes = ES3.Serialize(serializableObject);
         // It is stored as a Base64 string through SetString, so the string cache also holds this
         // key.
-        string savedPlayer = Convert.ToBase64String(bytes);
+        string classBase64 = Convert.ToBase64String(bytes);
 
         // 上記でシリアライズした文字列を保存する
-        SetString(key, savedPlayer);
+        SetString(key, classBase64);
     }
 
     public T GetClass<T>(string key)
