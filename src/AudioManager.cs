@@ -570,7 +570,7 @@ public class AudioManager : MonoBehaviour
     public void SetSeVolume(int value)
     {
         // Config value in tenths. A setting of 7 gives 0.7.
-        seVolume = (float)value / 10f;
+        seVolume = value / 10f;
     }
 
     public float GetSeVolume()
@@ -581,7 +581,7 @@ public class AudioManager : MonoBehaviour
     public void SetBgmVolume(int value)
     {
         // Scaled by defaultVolume. A setting of 5 gives 0.8 × 0.5 = 0.4.
-        TargetVolume = defaultVolume * (float)value / 10f;
+        TargetVolume = defaultVolume * value / 10f;
 
         if (CurrentAudioSource != null)
         {

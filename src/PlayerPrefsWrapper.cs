@@ -15,7 +15,7 @@ public static class PlayerPrefsWrapper
     public static bool GetBool(string key)
     {
         int value = PlayerPrefs.GetInt(key, 0);
-        return (value == 1) ? true : false;
+        return value == 1;
     }
 
     public static void SetBool(string key, bool flag)
