@@ -307,9 +307,9 @@ public class DebugManager : MonoBehaviour
                     {
                         // Converts the displayed story id (1001 + progress, as StoryManager plays it)
                         // back to progress; an id below 1001 writes a negative progress.
-                        int tmpTypeId = typeId - 1001;
-                        SaveDataAccessor.SetInnerWorldStoryProgress(tmpTypeId);
-                        SaveDataAccessor.SetInnerWorldTalkProgress(tmpTypeId);
+                        int progress = typeId - 1001;
+                        SaveDataAccessor.SetInnerWorldStoryProgress(progress);
+                        SaveDataAccessor.SetInnerWorldTalkProgress(progress);
                         ReloadScene();
                     }
                     if (GUI.Button(new Rect(w - 20, h * i++, 20, h), ">"))
