@@ -58,7 +58,7 @@ public class TestChapterResult : MonoBehaviour
                 var rect = bodyTextObj.GetComponent<RectTransform>();
                 // Scaled from zero so DOScale can pop it in over 0.1 seconds with an overshoot.
                 rect.localScale = Vector3.zero;
-                var tweener = rect.DOScale(1, 0.1f).SetEase(Ease.OutBack);
+                rect.DOScale(1, 0.1f).SetEase(Ease.OutBack);
 
                 effectObj.SetActive(true);
                 AudioManager.Instance.PlaySe("result_disp");

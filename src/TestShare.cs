@@ -14,8 +14,8 @@ public class TestShare : MonoBehaviour
     {
         if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DECIDE))
         {
-            // A null image is passed to check the upload and posting path; the result is only
-            // logged.
+            // A null camera captures the whole screen to check the upload and posting path; the
+            // result is only logged.
             ShareTweet.Instance.UploadAndTweet(null, Define.IMGUR_CLIENT_ID, "テスト", new string[]{ "test" }, (result) =>
             {
                 Debug.LogError(result);
@@ -23,5 +23,5 @@ public class TestShare : MonoBehaviour
             });
         }
     }
+    #endregion
 }
-#endregion
