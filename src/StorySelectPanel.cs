@@ -55,7 +55,7 @@ public class StorySelectPanel : MonoBehaviour
                     _currentCursorIndex = _storySelectPanelButtonList.Count - 1;
                 }
             }
-            MoveCursol(_currentCursorIndex);
+            MoveCursor(_currentCursorIndex);
         }
         if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DOWN))
         {
@@ -71,7 +71,7 @@ public class StorySelectPanel : MonoBehaviour
                     _currentCursorIndex = 0;
                 }
             }
-            MoveCursol(_currentCursorIndex);
+            MoveCursor(_currentCursorIndex);
         }
     }
 
@@ -96,7 +96,7 @@ public class StorySelectPanel : MonoBehaviour
         }
         _currentCursorIndex = -1;
         // The starting state is drawn with no cursor sound.
-        MoveCursol(_currentCursorIndex, true);
+        MoveCursor(_currentCursorIndex, true);
 
         bgImage.color = ColorGetter.GetAlphaChangedColor(bgImage.color, 0f);
         baseObj.SetActive(true);
@@ -124,7 +124,7 @@ public class StorySelectPanel : MonoBehaviour
         }
 
         _currentCursorIndex = _storySelectPanelButtonList.IndexOf(storySelectPanelButton);
-        MoveCursol(_currentCursorIndex);
+        MoveCursor(_currentCursorIndex);
     }
 
     private void OnButtonClickedByMouse(StorySelectPanelButton storySelectPanelButton)
@@ -171,7 +171,7 @@ public class StorySelectPanel : MonoBehaviour
         });
     }
 
-    private void MoveCursol(int cursolIndex, bool isNoSound = false)
+    private void MoveCursor(int cursorIndex, bool isNoSound = false)
     {
         if (!isNoSound)
         {
@@ -180,7 +180,7 @@ public class StorySelectPanel : MonoBehaviour
 
         for (int i = 0; i < _storySelectPanelButtonList.Count; i++)
         {
-            _storySelectPanelButtonList[i].SetSelectedState(i == cursolIndex);
+            _storySelectPanelButtonList[i].SetSelectedState(i == cursorIndex);
         }
     }
 

@@ -96,7 +96,7 @@ public class TalkPauseMenuManager : MonoBehaviour
                     _currentCursorIndex = buttonRectList.Count - 1;
                 }
 
-                MoveCursol(_currentCursorIndex);
+                MoveCursor(_currentCursorIndex);
             }
 
             if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DOWN))
@@ -107,7 +107,7 @@ public class TalkPauseMenuManager : MonoBehaviour
                     _currentCursorIndex = 0;
                 }
 
-                MoveCursol(_currentCursorIndex);
+                MoveCursor(_currentCursorIndex);
             }
         }
     }
@@ -121,7 +121,7 @@ public class TalkPauseMenuManager : MonoBehaviour
 
         _currentCursorIndex = 0;
         // Places the cursor instantly; input waits for the background fade below.
-        MoveCursol(_currentCursorIndex, true);
+        MoveCursor(_currentCursorIndex, true);
 
         bgImage.color = ColorGetter.GetAlphaChangedColor(bgImage.color, 0);
 
@@ -179,9 +179,9 @@ public class TalkPauseMenuManager : MonoBehaviour
     /// <summary>
     /// カーソルを移動させる
     /// </summary>
-    /// <param name="cursolIndex"></param>
+    /// <param name="cursorIndex"></param>
     /// <param name="isNoTime"></param>
-    private void MoveCursol(int cursolIndex, bool isNoTime = false)
+    private void MoveCursor(int cursorIndex, bool isNoTime = false)
     {
         // Each cursor move blocks input until the scale tween completes, so presses during the
         // 0.15 s animation are ignored.
@@ -192,7 +192,7 @@ public class TalkPauseMenuManager : MonoBehaviour
         //移動中は下から登場し、移動が終わったら定位置にある
         {
             //ワープみたいにメニューへとカーソルを移動させる
-            cursolRect.DOMove(buttonRectList[cursolIndex].position, 0f);
+            cursolRect.DOMove(buttonRectList[cursorIndex].position, 0f);
 
             //スライドしてきたみたいに横へ移動する
             cursolRect.DOScaleX(0.5f, 0f);

@@ -144,7 +144,7 @@ public class TitleSceneManager : MonoBehaviour
             }
         }
 
-        MoveCursol(_currentCursorIndex, true);
+        MoveCursor(_currentCursorIndex, true);
 
         // In these states the start label becomes a question and the glitch plays before BGM
         // resumes and the letters start spinning.
@@ -208,7 +208,7 @@ public class TitleSceneManager : MonoBehaviour
                 }
             }
 
-            MoveCursol(_currentCursorIndex);
+            MoveCursor(_currentCursorIndex);
         }
 
         if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DOWN))
@@ -227,7 +227,7 @@ public class TitleSceneManager : MonoBehaviour
                 }
             }
 
-            MoveCursol(_currentCursorIndex);
+            MoveCursor(_currentCursorIndex);
         }
     }
 
@@ -246,7 +246,7 @@ public class TitleSceneManager : MonoBehaviour
 
         _currentCursorIndex = titleSelectPanelButtonList.IndexOf(titleSelectPanelButton);
 
-        MoveCursol(_currentCursorIndex);
+        MoveCursor(_currentCursorIndex);
     }
 
     private void OnButtonClickedByMouse(TitleSelectPanelButton titleSelectPanelButton)
@@ -361,7 +361,7 @@ public class TitleSceneManager : MonoBehaviour
         }
     }
 
-    private void MoveCursol(int cursolIndex, bool isNoSound = false)
+    private void MoveCursor(int cursorIndex, bool isNoSound = false)
     {
         if (!isNoSound)
         {
@@ -370,7 +370,7 @@ public class TitleSceneManager : MonoBehaviour
 
         for (int i = 0; i < titleSelectPanelButtonList.Count; i++)
         {
-            titleSelectPanelButtonList[i].SetSelectedState(i == cursolIndex);
+            titleSelectPanelButtonList[i].SetSelectedState(i == cursorIndex);
         }
     }
 

@@ -68,7 +68,7 @@ public class TitleSelectPanel : MonoBehaviour
                 }
             }
 
-            MoveCursol(_currentCursorIndex);
+            MoveCursor(_currentCursorIndex);
         }
 
         if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DOWN))
@@ -86,7 +86,7 @@ public class TitleSelectPanel : MonoBehaviour
                     _currentCursorIndex = 0;
                 }
             }
-            MoveCursol(_currentCursorIndex);
+            MoveCursor(_currentCursorIndex);
         }
     }
 
@@ -109,7 +109,7 @@ public class TitleSelectPanel : MonoBehaviour
 
         _currentCursorIndex = -1;
         // Clears every highlight without the cursor sound, so opening the menu is silent.
-        MoveCursol(_currentCursorIndex, true);
+        MoveCursor(_currentCursorIndex, true);
 
         // Start fully transparent so the fade always runs from 0 up to the captured alpha.
         bgImage.color = ColorGetter.GetAlphaChangedColor(bgImage.color, 0);
@@ -152,7 +152,7 @@ public class TitleSelectPanel : MonoBehaviour
         });
     }
 
-    private void MoveCursol(int cursolIndex, bool isNoSound = false)
+    private void MoveCursor(int cursorIndex, bool isNoSound = false)
     {
         if (!isNoSound)
         {
@@ -161,8 +161,8 @@ public class TitleSelectPanel : MonoBehaviour
 
         for (int i = 0; i < _TitleSelectPanelButtonList.Count; i++)
         {
-            //cursolIndex == -1なら、すべて未選択状態になる
-            _TitleSelectPanelButtonList[i].SetSelectedState(i == cursolIndex);
+            //cursorIndex == -1なら、すべて未選択状態になる
+            _TitleSelectPanelButtonList[i].SetSelectedState(i == cursorIndex);
         }
     }
 
