@@ -20,7 +20,7 @@ public class TitleSelectPanel : MonoBehaviour
     /// moving.
     /// </summary>
     private int _currentCursorIndex = -1;
-    private List<TitleSelectPanelButton> _TitleSelectPanelButtonList = new List<TitleSelectPanelButton>();
+    private List<TitleSelectPanelButton> _titleSelectPanelButtonList = new List<TitleSelectPanelButton>();
 
     bool _isKeyInputAvailable;
 
@@ -64,7 +64,7 @@ public class TitleSelectPanel : MonoBehaviour
                 _currentCursorIndex--;
                 if (_currentCursorIndex < 0)
                 {
-                    _currentCursorIndex = _TitleSelectPanelButtonList.Count - 1;
+                    _currentCursorIndex = _titleSelectPanelButtonList.Count - 1;
                 }
             }
 
@@ -81,7 +81,7 @@ public class TitleSelectPanel : MonoBehaviour
             {
                 // Wraps downward. With 3 buttons, DOWN at index 2 goes to 0.
                 _currentCursorIndex++;
-                if (_currentCursorIndex >= _TitleSelectPanelButtonList.Count)
+                if (_currentCursorIndex >= _titleSelectPanelButtonList.Count)
                 {
                     _currentCursorIndex = 0;
                 }
@@ -104,7 +104,7 @@ public class TitleSelectPanel : MonoBehaviour
             button.SetText(buttonTitle);
             button.SetSelectedState(false);
 
-            _TitleSelectPanelButtonList.Add(button);
+            _titleSelectPanelButtonList.Add(button);
         }
 
         _currentCursorIndex = -1;
@@ -159,17 +159,17 @@ public class TitleSelectPanel : MonoBehaviour
             AudioManager.Instance.PlaySe("cursor8");
         }
 
-        for (int i = 0; i < _TitleSelectPanelButtonList.Count; i++)
+        for (int i = 0; i < _titleSelectPanelButtonList.Count; i++)
         {
             //cursorIndex == -1なら、すべて未選択状態になる
-            _TitleSelectPanelButtonList[i].SetSelectedState(i == cursorIndex);
+            _titleSelectPanelButtonList[i].SetSelectedState(i == cursorIndex);
         }
     }
 
     public void DisableButtonSelect()
     {
         _isKeyInputAvailable = false;
-        foreach (var button in _TitleSelectPanelButtonList)
+        foreach (var button in _titleSelectPanelButtonList)
         {
             button.SetSelectedState(false);
         }
@@ -177,6 +177,6 @@ public class TitleSelectPanel : MonoBehaviour
 
     public List<TitleSelectPanelButton> GetButtonList()
     {
-        return _TitleSelectPanelButtonList;
+        return _titleSelectPanelButtonList;
     }
 }
