@@ -57,7 +57,7 @@ public class ConfigMenu : MonoBehaviour
         if (mouseEventDetection != null)
         {
             mouseEventDetection.OnHoverEnter += OnHoverEnterByMouse;
-            mouseEventDetection.OnClicked += OnClickedByMsueuse;
+            mouseEventDetection.OnClicked += OnMenuClickedByMouse;
         }
 
         if (leftArrowMouseEventDetection != null)
@@ -164,7 +164,7 @@ public class ConfigMenu : MonoBehaviour
         OnSelectedByMouse?.Invoke(this);
     }
 
-    private void OnClickedByMsueuse()
+    private void OnMenuClickedByMouse()
     {
         OnClickedByMouse?.Invoke(this);
     }
