@@ -210,7 +210,7 @@ public class InnerWorldTalkManager : MonoBehaviour
 
     }
 
-    public STATE GetSate()
+    public STATE GetState()
     {
         return state;
     }
@@ -358,22 +358,22 @@ public class InnerWorldTalkManager : MonoBehaviour
     /// <returns></returns>
     private float GetTimeScaleWithSkipMode()
     {
-        float timesScale = 0;
+        float timeScale = 0;
         // The scale is 0 during a hit animation, damage or pause, so talk progress stops; while
         // fast-forwarding it is 5, so progress runs five times as fast.
         if (isDuringHitAnimation || isDuringDamage || state == InnerWorldTalkManager.STATE.PAUSE)
         {
-            timesScale = 0;
+            timeScale = 0;
         }
         else if (isFastButtonPressing)
         {
-            timesScale = FAST_MODE_MULTI_NUM;
+            timeScale = FAST_MODE_MULTI_NUM;
         }
         else
         {
-            timesScale = 1;
+            timeScale = 1;
         }
-        return timesScale;
+        return timeScale;
     }
 
     /// <summary>
@@ -382,20 +382,20 @@ public class InnerWorldTalkManager : MonoBehaviour
     /// <returns></returns>
     private float GetTimeScaleWithSkipModeThroughHitAnimation()
     {
-        float timesScale = 0;
+        float timeScale = 0;
         if (state == InnerWorldTalkManager.STATE.PAUSE)
         {
-            timesScale = 0;
+            timeScale = 0;
         }
         else if (isFastButtonPressing)
         {
-            timesScale = FAST_MODE_MULTI_NUM;
+            timeScale = FAST_MODE_MULTI_NUM;
         }
         else
         {
-            timesScale = 1;
+            timeScale = 1;
         }
-        return timesScale;
+        return timeScale;
     }
     public void RegistTalkHiddenWordResultData(TalkMaster talkMaster, List<TalkHiddenWordResultData> list)
     {

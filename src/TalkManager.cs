@@ -424,7 +424,7 @@ public class TalkManager : MonoBehaviour
         return state != STATE.PAUSE && state != STATE.RESULT && state != STATE.RESULT_BUTTON_WAIT && state != STATE.SCENE_CHANGE && state != STATE.KEY_LOCK_ANIMATION_WAIT && state != STATE.TUTORIAL_WAIT;
     }
 
-    public STATE GetSate()
+    public STATE GetState()
     {
         return state;
     }

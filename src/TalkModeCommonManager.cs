@@ -74,11 +74,11 @@ public class TalkModeCommonManager : MonoBehaviour
     {
         if (_isInnerWorld)
         {
-            return InnerWorldTalkManager.Instance.GetSate() == InnerWorldTalkManager.STATE.PAUSE;
+            return InnerWorldTalkManager.Instance.GetState() == InnerWorldTalkManager.STATE.PAUSE;
         }
         else
         {
-            return TalkManager.Instance.GetSate() == TalkManager.STATE.PAUSE;
+            return TalkManager.Instance.GetState() == TalkManager.STATE.PAUSE;
         }
     }
 

@@ -158,6 +158,6 @@ public class TalkStatusTests : GameTest
         Load("TalkScene");
         Run("wait 12");
         Assert.Null(Object.FindObjectOfType<TalkKeyLockObj>());
-        Assert.Equal(TalkManager.STATE.RESULT, TalkManager.Instance.GetSate());
+        Assert.Equal(TalkManager.STATE.RESULT, TalkManager.Instance.GetState());
     }
 }

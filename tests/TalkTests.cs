@@ -76,15 +76,15 @@ public class TalkTests : GameTest
     {
         Stage();
         Run("key Escape", "wait 0.2");
-        Assert.Equal(TalkManager.STATE.PAUSE, TalkManager.Instance.GetSate());
+        Assert.Equal(TalkManager.STATE.PAUSE, TalkManager.Instance.GetState());
         Run("key Escape", "wait 0.2");
-        Assert.NotEqual(TalkManager.STATE.PAUSE, TalkManager.Instance.GetSate());
+        Assert.NotEqual(TalkManager.STATE.PAUSE, TalkManager.Instance.GetState());
 
         Run("key P", "wait 0.2", "key DownArrow", "key DownArrow", "key Return", "wait 0.2");
         Assert.NotNull(Object.FindObjectOfType<ConfigManualCanvas>());
         Run("key Return", "wait 0.2", "key UpArrow", "key UpArrow", "key Return", "wait 1.5");
         Assert.Equal("TalkScene", Scene);
-        Assert.Equal(TalkManager.STATE.ANIMATION_WAIT, TalkManager.Instance.GetSate());
+        Assert.Equal(TalkManager.STATE.ANIMATION_WAIT, TalkManager.Instance.GetState());
 
         Run("wait 4", "key Escape", "wait 0.2", "key DownArrow", "key Return", "wait 1.5");
         Assert.Equal("StageSelectScene", Scene);
