@@ -22,7 +22,7 @@ public class LetterInputDialog : MonoBehaviour {
 				NONE,
 				LETTER_SELECT,
 				OVERLAY_DIALOG_WAIT,
-				ANIMATOION_WAIT,
+				ANIMATION_WAIT,
 		}
 
 		/// <summary>
@@ -214,12 +214,12 @@ public class LetterInputDialog : MonoBehaviour {
 		}
 
 		public void ShowSpecialAnimation(Volume glitchVolume, Action callback) {
-				_state = STATE.ANIMATOION_WAIT;
+				_state = STATE.ANIMATION_WAIT;
 				letterInputSpecialAnimation.PlayAnimation(glitchVolume, callback);
 		}
 
 		public void ShowSpecialAnimationForEnding1(Action callback) {
-				_state = STATE.ANIMATOION_WAIT;
+				_state = STATE.ANIMATION_WAIT;
 
 				foreach (var obj in hideObjectList) {
 						obj.SetActive(false);
@@ -229,7 +229,7 @@ public class LetterInputDialog : MonoBehaviour {
 		}
 
 		public void ShowSmileAnimationForEnding1(Action callback) {
-				_state = STATE.ANIMATOION_WAIT;
+				_state = STATE.ANIMATION_WAIT;
 				letterInputSpecialAnimation.PlaySmileAnimationForEnding1(callback);
 		}
 
@@ -268,16 +268,16 @@ public class LetterInputDialog : MonoBehaviour {
 				float distance = float.MaxValue;
 
 				foreach (var rect in _activeSpButtonRectList) {
-						float _distance = Vector2.Distance(rect.position, cursorRect.position);
-						if (_distance < distance) {
-								distance = _distance;
+						float spButtonDistance = Vector2.Distance(rect.position, cursorRect.position);
+						if (spButtonDistance < distance) {
+								distance = spButtonDistance;
 								rectTransform = rect;
 						}
 				}
 
-				var distance_ = Vector2.Distance(deleteButtonRect.position, cursorRect.position);
-				if (distance_ < distance) {
-						distance = distance_;
+				var distanceDelete = Vector2.Distance(deleteButtonRect.position, cursorRect.position);
+				if (distanceDelete < distance) {
+						distance = distanceDelete;
 						rectTransform = deleteButtonRect;
 				}
 
@@ -351,15 +351,15 @@ public class LetterInputDialog : MonoBehaviour {
 		private void PlayNameBaseNgAnimation() {
 				// Shakes right by 10, left by 20, then right by 10, ending where it started, 0.15
 				// seconds in total; overlapping shakes could leave an offset.
-				var moveRadian = Vector2.right * 10.0f;
+				var moveOffset = Vector2.right * 10.0f;
 
 				 AudioManager.Instance.PlaySe("beap_cant", 1.0f);
 
 				var seq = DOTween.Sequence();
 				seq
-						.Append(nameBaseRect.DOLocalMove(moveRadian, 0.05f).SetRelative())
-						.Append(nameBaseRect.DOLocalMove(-moveRadian * 2.0f, 0.05f).SetRelative())
-						.Append(nameBaseRect.DOLocalMove(moveRadian, 0.05f).SetRelative());
+						.Append(nameBaseRect.DOLocalMove(moveOffset, 0.05f).SetRelative())
+						.Append(nameBaseRect.DOLocalMove(-moveOffset * 2.0f, 0.05f).SetRelative())
+						.Append(nameBaseRect.DOLocalMove(moveOffset, 0.05f).SetRelative());
 		}
 
 		private void TryRemoveChildGameObject(Component root, string path) {
