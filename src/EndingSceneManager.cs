@@ -100,7 +100,7 @@ public class EndingSceneManager : MonoBehaviour
             SetAchievement();
             cursorObj.SetActive(true);
             _isReceiveKey = true;
-            state = STATE.ENDING_TITLE_KEY_INPUT_WAITE;
+            state = STATE.ENDING_TITLE_KEY_INPUT_WAIT;
         });
     }
 
@@ -139,7 +139,7 @@ public class EndingSceneManager : MonoBehaviour
         switch (state)
         {
             //タイトル
-            case STATE.ENDING_TITLE_KEY_INPUT_WAITE:
+            case STATE.ENDING_TITLE_KEY_INPUT_WAIT:
                 if (InputWrapper.Instance.GetDecideKeyDownOrMouseLeftClick())
                 {
                     state = STATE.WAIT;
@@ -154,18 +154,18 @@ public class EndingSceneManager : MonoBehaviour
                         ShowEndingListContent();
 
                         _isReceiveKey = true;
-                        state = STATE.ENDING_LIST_KEY_INPUT_WAITE;
+                        state = STATE.ENDING_LIST_KEY_INPUT_WAIT;
                     }
                     else
                     {
                         ShowResultDetailContent();
 
                         _isReceiveKey = true;
-                        state = STATE.ENDING_RESULT_DETAIL_KEY_INPUT_WAITE;
+                        state = STATE.ENDING_RESULT_DETAIL_KEY_INPUT_WAIT;
                     }
                 }
                 break;
-            case STATE.ENDING_RESULT_DETAIL_KEY_INPUT_WAITE:
+            case STATE.ENDING_RESULT_DETAIL_KEY_INPUT_WAIT:
                 if (InputWrapper.Instance.GetDecideKeyDownOrMouseLeftClick())
                 {
                     state = STATE.WAIT;
@@ -177,10 +177,10 @@ public class EndingSceneManager : MonoBehaviour
                     ShowEndingListContent();
 
                     _isReceiveKey = true;
-                    state = STATE.ENDING_LIST_KEY_INPUT_WAITE;
+                    state = STATE.ENDING_LIST_KEY_INPUT_WAIT;
                 }
                 break;
-            case STATE.ENDING_LIST_KEY_INPUT_WAITE:
+            case STATE.ENDING_LIST_KEY_INPUT_WAIT:
                 // Decide uses the key only, because mouse clicks in the list go through the
                 // ConfigMenu click handler.
                 if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.DECIDE))
@@ -240,7 +240,7 @@ public class EndingSceneManager : MonoBehaviour
         var heartMaxNum = GetMaxHeartNum();
         // Hearts are capped at 75 so the display never shows more than the maximum, and the rank
         // points gain at most 75 from hearts.
-        var heartNum = Mathf.Min(SaveDataAccessor.GetTotalHeartNum(), heartMaxNum);;
+        var heartNum = Mathf.Min(SaveDataAccessor.GetTotalHeartNum(), heartMaxNum);
         heartNumText.text =  StringMasterManager.Instance.Get("NUM_MIN_MAX", new string[] { heartNum.ToString(), heartMaxNum.ToString() });
 
         //叫んだ言葉
@@ -390,7 +390,7 @@ public class EndingSceneManager : MonoBehaviour
     {
         // Mouse hover is ignored outside the list state or while a dialog is open, matching
         // keyboard input.
-        if (!_isReceiveKey || state != STATE.ENDING_LIST_KEY_INPUT_WAITE)
+        if (!_isReceiveKey || state != STATE.ENDING_LIST_KEY_INPUT_WAIT)
         {
             return;
         }
@@ -406,7 +406,7 @@ public class EndingSceneManager : MonoBehaviour
 
     private void OnAfterConfigMenuClickedByMouse(ConfigMenu configMenu)
     {
-        if (!_isReceiveKey || state != STATE.ENDING_LIST_KEY_INPUT_WAITE)
+        if (!_isReceiveKey || state != STATE.ENDING_LIST_KEY_INPUT_WAIT)
         {
             return;
         }
@@ -669,9 +669,9 @@ public class EndingSceneManager : MonoBehaviour
     
     private enum STATE
     {
-        ENDING_TITLE_KEY_INPUT_WAITE, //タイトル入力待ち
-        ENDING_RESULT_DETAIL_KEY_INPUT_WAITE, //結果詳細入力待ち
-        ENDING_LIST_KEY_INPUT_WAITE, //リスト入力待ち
+        ENDING_TITLE_KEY_INPUT_WAIT, //タイトル入力待ち
+        ENDING_RESULT_DETAIL_KEY_INPUT_WAIT, //結果詳細入力待ち
+        ENDING_LIST_KEY_INPUT_WAIT, //リスト入力待ち
         WAIT, //動作中
     }
 }
