@@ -50,10 +50,8 @@ public class DialogButton : MonoBehaviour {
             }
             coverImage.fillAmount = 0f;
         }
-        // The colours are literals here; the white matches Define.COLOR_WHITE, but there is no
-        // link between them.
         text.color = isSelected
-            ? ColorGetter.GetColorFromHTMLColorCode("#EEEEEE")
+            ? ColorGetter.GetColorFromHTMLColorCode(Define.COLOR_WHITE)
             : ColorGetter.GetColorFromHTMLColorCode("#5D5152");
     }
 

@@ -255,7 +255,7 @@ public class InnerWorldNpcTalkTextObj : MonoBehaviour
                 // turns, about Y over 1 second.
                 if (isHeadShot && i == index)
                 {
-                    _tmproAnimator.DOColorChar(i, ColorGetter.GetColorFromHTMLColorCode("#FFC746"), 0);
+                    _tmproAnimator.DOColorChar(i, ColorGetter.GetColorFromHTMLColorCode(Define.COLOR_HEAD_SHOT), 0);
 
                     TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(
                         _tmproAnimator.DORotateChar(i, new Vector3(0, 1800, 0), 1f, RotateMode.FastBeyond360).SetEase(Ease.OutQuad)

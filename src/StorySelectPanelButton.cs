@@ -87,7 +87,7 @@ public class StorySelectPanelButton : MonoBehaviour
             coverImage.fillAmount = 0f;
         }
 
-        text.color = isSelected ? ColorGetter.GetColorFromHTMLColorCode("#EEEEEE") : ColorGetter.GetColorFromHTMLColorCode("#5D5152");
+        text.color = isSelected ? ColorGetter.GetColorFromHTMLColorCode(Define.COLOR_WHITE) : ColorGetter.GetColorFromHTMLColorCode("#5D5152");
 
     }
 

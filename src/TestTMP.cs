@@ -54,7 +54,7 @@ public class TestTMP : MonoBehaviour, IPointerClickHandler
         {
             if (i >= index && i < index + length)
             {
-                tmpAnimator.DOColorChar(i, ColorGetter.GetColorFromHTMLColorCode("#FF5454"), 0);
+                tmpAnimator.DOColorChar(i, ColorGetter.GetColorFromHTMLColorCode(Define.COLOR_NORMAL_HIT_RED), 0);
             }
         }
     }

@@ -79,7 +79,7 @@ public class TitleSelectPanelButton : MonoBehaviour
             coverImage.fillAmount = 0f;
         }
 
-        text.color = isSelected ? ColorGetter.GetColorFromHTMLColorCode("#EEEEEE") : ColorGetter.GetColorFromHTMLColorCode("#5D5152");
+        text.color = isSelected ? ColorGetter.GetColorFromHTMLColorCode(Define.COLOR_WHITE) : ColorGetter.GetColorFromHTMLColorCode("#5D5152");
 
         // Applied after the colour choice, so disabled entries show at half alpha whether selected
         // or not.
