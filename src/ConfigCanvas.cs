@@ -48,9 +48,7 @@ public class ConfigCanvas : MonoBehaviour
     {
         var prefab = Resources.Load(prefabPath) as GameObject;
         var instantiate = Instantiate(prefab);
-        var component = instantiate.GetComponent<ConfigCanvas>();
-
-        return component;
+        return instantiate.GetComponent<ConfigCanvas>();
     }
 
     public static void SimpleShow(Action callback = null)

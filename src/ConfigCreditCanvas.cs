@@ -24,9 +24,7 @@ public class ConfigCreditCanvas : MonoBehaviour
     {
         var prefab = Resources.Load(prefabPath) as GameObject;
         var instantiate = Instantiate(prefab);
-        var component = instantiate.GetComponent<ConfigCreditCanvas>();
-
-        return component;
+        return instantiate.GetComponent<ConfigCreditCanvas>();
     }
 
     public static void SimpleShow(Action callback = null)

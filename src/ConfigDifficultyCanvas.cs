@@ -31,9 +31,7 @@ public class ConfigDifficultyCanvas : MonoBehaviour
     {
         var prefab = Resources.Load(prefabPath) as GameObject;
         var instantiate = Instantiate(prefab);
-        var component = instantiate.GetComponent<ConfigDifficultyCanvas>();
-
-        return component;
+        return instantiate.GetComponent<ConfigDifficultyCanvas>();
     }
 
     public static void SimpleShow(bool isCanCancel, Action callback = null)

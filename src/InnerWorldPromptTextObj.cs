@@ -28,11 +28,9 @@ public class InnerWorldPromptTextObj : MonoBehaviour
     {
         text.text = "";
 
-        var tempStr = body;
-
-        for (int i = 0; i < tempStr.Length; i++)
+        for (int i = 0; i < body.Length; i++)
         {
-            var charStr = tempStr[i];
+            var charStr = body[i];
 
             // 表示スキップ
             if (InputWrapper.Instance.GetStorySkipKeyPressing())

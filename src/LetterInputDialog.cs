@@ -80,8 +80,7 @@ public class LetterInputDialog : MonoBehaviour {
 
 		public static LetterInputDialog CreateInstance() {
 				var obj = Instantiate(Resources.Load(prefabPath)) as GameObject;
-				var component = obj.GetComponent<LetterInputDialog>();
-				return component;
+				return obj.GetComponent<LetterInputDialog>();
 		}
 
 		private void Awake() {

@@ -26,9 +26,7 @@ public class SelectDialog : DefaultDialog {
 
     public static SelectDialog CreateInstance(){
         var obj = (GameObject)Instantiate(Resources.Load(prefabPath));
-        var dialog = obj.GetComponent<SelectDialog>();
-
-        return dialog;
+        return obj.GetComponent<SelectDialog>();
     }
 
     /// <summary>
@@ -61,16 +59,14 @@ public class SelectDialog : DefaultDialog {
                     ExecDecide();
                     return;
                 } else {
-                    var am = AudioManager.Instance;
-                    am.PlaySe("cursor8", 1f); 
+                    AudioManager.Instance.PlaySe("cursor8", 1f); 
                     _selectedButtonIndex = 0;
                     UpdateSelectedCoverObj();
                 }
             }
 
             if(InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.LEFT)) {
-                var am = AudioManager.Instance;
-                am.PlaySe("cursor8", 1f); 
+                AudioManager.Instance.PlaySe("cursor8", 1f); 
 
                 // With two buttons LEFT and RIGHT both toggle between 0 and 1; from -1 LEFT picks
                 // 1 and RIGHT picks 0.
@@ -83,8 +79,7 @@ public class SelectDialog : DefaultDialog {
             }
 
             if(InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.RIGHT)) {
-                var am = AudioManager.Instance;
-                am.PlaySe("cursor8", 1f); 
+                AudioManager.Instance.PlaySe("cursor8", 1f); 
 
                 if(_selectedButtonIndex == 1) {
                     _selectedButtonIndex = 0;

@@ -22,9 +22,7 @@ public class SelectOverlay : DefaultDialog
 
     public static SelectOverlay CreateInstance(){
         var obj = (GameObject)Instantiate(Resources.Load(prefabPath));
-        var dialog = obj.GetComponent<SelectOverlay>();
-
-        return dialog;
+        return obj.GetComponent<SelectOverlay>();
     }        
 
     /// <summary>

@@ -44,10 +44,9 @@ public class StoryCutInText : MonoBehaviour
 
         if (isContain)
         {
-            int index = 0;
             // Mosaic words always use the first mosaic material, and this needs at least one entry
             // in the list.
-            cutInText.fontSharedMaterial = cutinMosaicFontMaterials[index];
+            cutInText.fontSharedMaterial = cutinMosaicFontMaterials[0];
         }
         else
         {

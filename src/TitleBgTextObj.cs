@@ -115,8 +115,7 @@ public class TitleBgTextObj : MonoBehaviour
         Vector3 endPosition = new Vector3(startPosition.x, startPosition.y, -9f + zPos);
         moveDirection = (endPosition - this.transform.position).normalized;
 
-        float randomRate = 1;
-        text.DOFade(randomRate, 2f);
+        text.DOFade(1f, 2f);
     }
 
     /// <summary>

@@ -16,9 +16,7 @@ public class TitleBodyDialog : DefaultDialog {
 
     public static TitleBodyDialog CreateInstance(){
         var obj = (GameObject)Instantiate(Resources.Load(prefabPath));
-        var dialog = obj.GetComponent<TitleBodyDialog>();
-
-        return dialog;
+        return obj.GetComponent<TitleBodyDialog>();
     }
 
     /// <summary>

@@ -21,8 +21,7 @@ public class TitleBodySelectDialog : SelectDialog {
     /// </summary>
     public static new TitleBodySelectDialog CreateInstance(){
         var obj = (GameObject)Instantiate(Resources.Load(prefabPath));
-        var dialog = obj.GetComponent<TitleBodySelectDialog>();
-        return dialog;
+        return obj.GetComponent<TitleBodySelectDialog>();
     }
 
     public static void SimpleShow(string title, string body, Action<bool> callback=null) {
