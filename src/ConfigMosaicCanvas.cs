@@ -353,8 +353,8 @@ public class ConfigMosaicCanvas :MonoBehaviour
             var currentLevel = GetCurrentMosaicLevel();
             // Arrows hide at the ends of the range: at level 0 there is no left arrow, at level 2
             // no right arrow.
-            left = currentLevel == 0 ? false : true;
-            right = currentLevel == 2 ? false : true;
+            left = currentLevel != 0;
+            right = currentLevel != 2;
         }
 
         return (left, right);
@@ -391,7 +391,7 @@ public class ConfigMosaicCanvas :MonoBehaviour
             OnSpecialButtonSelectedByMouse(configMenu);
             return;
         }
-        ExecLeftRight(isLeft: (dir == ConfigMenu.ARROW_DIR.LEFT) ? true : false);
+        ExecLeftRight(isLeft: dir == ConfigMenu.ARROW_DIR.LEFT);
     }
 
     private void OnSpecialButtonClickedByMouse(ConfigMenu configMenu)
@@ -473,7 +473,7 @@ public class ConfigMosaicCanvas :MonoBehaviour
 
         // Columns are rounded up from the item count over the constraint count; e.g. 25 words with
         // 4 rows gives 7 columns, the last holding one word.
-        _maxColumns = Mathf.CeilToInt((float)uniqueDispWordList.Count / (float)gridLayoutGroup.constraintCount);
+        _maxColumns = Mathf.CeilToInt((float)uniqueDispWordList.Count / gridLayoutGroup.constraintCount);
         _maxRows = gridLayoutGroup.constraintCount;
 
 
