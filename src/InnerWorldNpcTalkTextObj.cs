@@ -134,7 +134,7 @@ public class InnerWorldNpcTalkTextObj : MonoBehaviour
         }
 
         // 開始秒から徐々に足す形に指定
-        float totalDelay = 0.4f / _tmproAnimator.textInfo.characterCount;
+        float delayInterval = 0.4f / _tmproAnimator.textInfo.characterCount;
 
         // 透過指定があれば透過する
         float targetAlpha = talkMaster.text_alpha != 0 ? talkMaster.text_alpha : 1.0f;
@@ -145,7 +145,7 @@ public class InnerWorldNpcTalkTextObj : MonoBehaviour
             DOTween.Sequence().
                 Append(_tmproAnimator.DOFadeChar(i, targetAlpha, 0.4f).SetEase(Ease.Linear)).
                 Join(_tmproAnimator.DOScaleChar(i, 1, 0.4f).SetEase(Ease.OutBack)).
-                SetDelay(totalDelay * i);
+                SetDelay(delayInterval * i);
         }
 
         foreach (var alphaChangeTarget in alphaChangeTargetList)

@@ -172,19 +172,19 @@ public class InnerWorldSpecialStorySelectManager : MonoBehaviour
 		var cursorPos = cursorObjRect.position;
 		// The screen point is taken at fire time, so hits are tested where the cursor was when
 		// shot, not where it is on landing.
-		var cursorWorldPos = RectTransformUtility.WorldToScreenPoint(uiCamera, cursorObjRect.position);
+		var cursorScreenPos = RectTransformUtility.WorldToScreenPoint(uiCamera, cursorObjRect.position);
 		var instance = Instantiate(talkArrowObjPrefab, uiEffectCanvasRect);
 		var talkArrowObj = instance.GetComponent<TalkArrowObj>();
 		talkArrowObj.ExecArrowMove(0, goalUiPos, () =>
 		{
-			HitJudge(talkArrowObj, cursorPos, cursorWorldPos, goalUiPos);
+			HitJudge(talkArrowObj, cursorPos, cursorScreenPos, goalUiPos);
 		});
 	}
 
 	/// <summary>
 	/// 矢印のあたり判定
 	/// </summary>
-	private void HitJudge(TalkArrowObj talkArrowObj, Vector3 cursorPos, Vector3 cursorWorldPos, Vector3 goalUiPos)
+	private void HitJudge(TalkArrowObj talkArrowObj, Vector3 cursorPos, Vector3 cursorScreenPos, Vector3 goalUiPos)
 	{
 		talkArrowObj.Destroy();
 
@@ -198,7 +198,7 @@ public class InnerWorldSpecialStorySelectManager : MonoBehaviour
 
 			// Buttons are checked in list order and the first one hit ends the loop, so one arrow
 			// breaks at most one button.
-			var hitResultDataList = storySelectPanelButton.OnClick(cursorWorldPos, uiCamera);
+			var hitResultDataList = storySelectPanelButton.OnClick(cursorScreenPos, uiCamera);
 			if (hitResultDataList == null || hitResultDataList.Count == 0)
 			{
 				continue;

@@ -223,12 +223,12 @@ public class LetterInputSpecialAnimation : MonoBehaviour
         targetText.text = stringBuilder.ToString();
                     
         // ランダム表示用の一定のスパンを待つ
-        var _timer = float.MaxValue;
+        var seTimer = float.MaxValue;
         while (targetIndices.Count > 0)
         {
-            if (_timer >= 0.1f)
+            if (seTimer >= 0.1f)
             {
-                _timer = 0.0f;
+                seTimer = 0.0f;
                 AudioManager.Instance.PlaySe("dialog_face_disp");
             }
 
@@ -239,10 +239,10 @@ public class LetterInputSpecialAnimation : MonoBehaviour
                     break;
                 }
 
-                var updateCount = UnityEngine.Random.Range(0, targetIndices.Count);
-                var updateIndex = targetIndices[updateCount];
+                var pickIndex = UnityEngine.Random.Range(0, targetIndices.Count);
+                var updateIndex = targetIndices[pickIndex];
                 stringBuilder[updateIndex] = body[updateIndex];
-                targetIndices.RemoveAt(updateCount);
+                targetIndices.RemoveAt(pickIndex);
             }
 
             targetText.text = stringBuilder.ToString();
@@ -277,7 +277,7 @@ public class LetterInputSpecialAnimation : MonoBehaviour
                 break;
             }
 
-            _timer += Time.timeSinceLevelLoad - startTime;
+            seTimer += Time.timeSinceLevelLoad - startTime;
         }
         callback?.Invoke();
     }
