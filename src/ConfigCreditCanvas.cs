@@ -76,12 +76,12 @@ public class ConfigCreditCanvas : MonoBehaviour
         // key is held.
         if (InputWrapper.Instance.GetKeyPressing(InputWrapper.KEY_TYPE.UP))
         {
-            ExecHistoryListScroll(true);
+            ExecCreditListScroll(true);
         }
 
         if (InputWrapper.Instance.GetKeyPressing(InputWrapper.KEY_TYPE.DOWN))
         {
-            ExecHistoryListScroll(false);
+            ExecCreditListScroll(false);
         }
     }
 
@@ -111,7 +111,7 @@ public class ConfigCreditCanvas : MonoBehaviour
         Hide();
     }
 
-    private void ExecHistoryListScroll(bool isUp)
+    private void ExecCreditListScroll(bool isUp)
     {
         var allListSize = scrollRect.content.rect.height;
         var listSizeViewMode = scrollRect.viewport.rect.height;

@@ -220,11 +220,11 @@ public class StageSelectManager : MonoBehaviour {
     }
 
     //章数を返す。なんらかのエラーでセットされていない場合、1を返す
-    private int GetChapterFromStageUnit(StageUnit stagUnit) {
+    private int GetChapterFromStageUnit(StageUnit stageUnit) {
         int retChapter = 1;
         // Stage units sit two levels under their chapter parent. Any other nesting falls through
         // to chapter 1.
-        GameObject stageUnitParent = stagUnit.gameObject.transform.parent.parent.gameObject;
+        GameObject stageUnitParent = stageUnit.gameObject.transform.parent.parent.gameObject;
         for(int i = 0; i < stageUnitsChapterParentList.Count; i++) {
             if(stageUnitsChapterParentList[i] == stageUnitParent) {
                 retChapter = i + 1;

@@ -81,9 +81,9 @@ public class StageUnit : MonoBehaviour
         {
             case STAGE_UNIT_TYPE.TALK:
                 this.stageNoText.text = this.stageUnitTypeId.ToString();
-                foreach (var hearObj in this.hearObjList)
+                foreach (var heartObj in this.hearObjList)
                 {
-                    hearObj.SetActive(false);
+                    heartObj.SetActive(false);
                 }
 
                 this.fukidashiRect.gameObject.SetActive(false);
@@ -229,7 +229,7 @@ public class StageUnit : MonoBehaviour
         callback.Invoke();
     }
 
-    // staheのステージ遂行条件を満たしているかを返す
+    // stageのステージ遂行条件を満たしているかを返す
     public bool IsCanStartStage()
     {
         switch (this.stageUnitType)

@@ -285,8 +285,8 @@ public class StoryPcObj : MonoBehaviour
         {
             // The fake byte count grows with progress; at 50% it is 1 to 3 times 6, so between 6.0
             // and 18.0.
-            float byte2 = UnityEngine.Random.Range(1f, 3f) * (1f + _currentProgressPer / 10f);
-            execProcessString = StringMasterManager.Instance.Get("STORY_PC_TEXT_EXEC_BYTE", new string[]{ byte2.ToString("F1") });
+            float execBytes = UnityEngine.Random.Range(1f, 3f) * (1f + _currentProgressPer / 10f);
+            execProcessString = StringMasterManager.Instance.Get("STORY_PC_TEXT_EXEC_BYTE", new string[]{ execBytes.ToString("F1") });
         }
 
         lineTextList[1].text = StringMasterManager.Instance.Get("STORY_PC_TEXT_EXEC_PROGRESS", new string[]{

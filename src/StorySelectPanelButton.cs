@@ -243,15 +243,15 @@ public class StorySelectPanelButton : MonoBehaviour
 
     private void RegistBreakAnimation(int i)
     {
-        float durationF = 1f;
+        float duration = 1f;
         // Each axis turns a whole 0, 1 or 2 full turns, so characters end upright while fading
         // out.
         Vector3 randomRotate = new Vector3(360f * UnityEngine.Random.Range(0, 3), 360f * UnityEngine.Random.Range(0, 3), 360f * UnityEngine.Random.Range(0, 3));
-        TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(_tmproAnimator.DORotateChar(i, randomRotate, durationF, RotateMode.FastBeyond360).SetEase(Ease.OutQuad));
+        TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(_tmproAnimator.DORotateChar(i, randomRotate, duration, RotateMode.FastBeyond360).SetEase(Ease.OutQuad));
 
-        Vector3 p = new Vector3(UnityEngine.Random.Range(-400f, 400f), UnityEngine.Random.Range(-400f, 400f), UnityEngine.Random.Range(-10f, 10f));
-        TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(_tmproAnimator.DOOffsetChar(i, p, durationF).SetEase(Ease.OutQuad));
-        TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(_tmproAnimator.DOFadeChar(i, 0f, durationF).SetEase(Ease.OutQuad));
+        Vector3 moveVector = new Vector3(UnityEngine.Random.Range(-400f, 400f), UnityEngine.Random.Range(-400f, 400f), UnityEngine.Random.Range(-10f, 10f));
+        TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(_tmproAnimator.DOOffsetChar(i, moveVector, duration).SetEase(Ease.OutQuad));
+        TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(_tmproAnimator.DOFadeChar(i, 0f, duration).SetEase(Ease.OutQuad));
     }
 
     public bool IsBroken()
