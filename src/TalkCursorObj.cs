@@ -35,7 +35,7 @@ public class TalkCursorObj : MonoBehaviour
 	private float _totalMoveSecSum;
 	private float _invincibleTimer;
 	private float defaultAlpha;
-	private const float INVINCIVLE_TIME = 1.5f;
+	private const float INVINCIBLE_TIME = 1.5f;
 
 	//決定キーが押された時の点滅
 	private DG.Tweening.Tween _invincibleBlinkTween;
@@ -142,11 +142,11 @@ public class TalkCursorObj : MonoBehaviour
 		//座標をクランプ
 		//カーソルオブジェの画素サイズ48から、このオブジェの中心で射撃点判定が取られるので
 		//移動可能エリアの上下左右に発生する移動不可領域は少し狭めに取って、移動可能エリアの端ギリギリが射撃点になるようにしているっぽい。
-		float andjestSize = 48; //カーソルの画像サイズ
+		float adjustSize = 48; //カーソルの画像サイズ
 		// Keeps the centre within x ±752 and y ±402, which is 800 and 450 minus the 48 margin.
 		cursorObjRect.localPosition = new Vector2(
-			Mathf.Clamp(cursorObjRect.localPosition.x, -800.0f + andjestSize, 800.0f - andjestSize),
-			Mathf.Clamp(cursorObjRect.localPosition.y, -450.0f + andjestSize, 450.0f - andjestSize));
+			Mathf.Clamp(cursorObjRect.localPosition.x, -800.0f + adjustSize, 800.0f - adjustSize),
+			Mathf.Clamp(cursorObjRect.localPosition.y, -450.0f + adjustSize, 450.0f - adjustSize));
 
 		//押下無敵処理
 		if (IsInvincible())
@@ -185,10 +185,10 @@ public class TalkCursorObj : MonoBehaviour
 	public void StartInvincible()
 	{
 		// Calling again restarts the full 1.5 seconds.
-		_invincibleTimer = INVINCIVLE_TIME;
+		_invincibleTimer = INVINCIBLE_TIME;
 		
 		//点滅
-		_invincibleBlinkTween = selfImage.DOFade(0.1f, INVINCIVLE_TIME).SetEase(Ease.OutFlash, 20, 0.4f);
+		_invincibleBlinkTween = selfImage.DOFade(0.1f, INVINCIBLE_TIME).SetEase(Ease.OutFlash, 20, 0.4f);
 		TalkTweenRegistManager.Instance.RegistActiveTweenNormal(_invincibleBlinkTween);
 	}
 

@@ -24,7 +24,7 @@ public class TalkNormalHitAnimation : MonoBehaviour
     /// <summary>
     /// Counts consecutive head shots; any normal hit resets it to zero.
     /// </summary>
-    private int _headShotConitnueCount;
+    private int _headShotContinueCount;
 
     private Color defaultTextColor;
 
@@ -55,14 +55,14 @@ public class TalkNormalHitAnimation : MonoBehaviour
             AudioManager.Instance.PlaySe("bat");
             // Pitch rises 0.1 per consecutive head shot and caps at 2.0, e.g. the fourth in a row
             // plays at 1.3.
-            var pitch = Mathf.Min(1.0f + _headShotConitnueCount * 0.1f, 2.0f);
+            var pitch = Mathf.Min(1.0f + _headShotContinueCount * 0.1f, 2.0f);
             AudioManager.Instance.PlaySeWithPitch("alert", pitch);
 
             TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(mainCamera.transform
                 .DOPunchPosition(new Vector3(0, 0, 0.7f), 0.7f, 15, 0.5f).SetRelative());
 
             // Incremented after computing the pitch, so the first head shot plays at 1.0.
-            _headShotConitnueCount++;
+            _headShotContinueCount++;
 
             var hitEffect = Instantiate(headShotHitEffectParticlePrefab, uiEffectCanvasRect)
                 .GetComponent<RectTransform>();
@@ -85,7 +85,7 @@ public class TalkNormalHitAnimation : MonoBehaviour
             Instantiate(normalHitEffectPrefab, uiEffectCanvasRect).GetComponent<RectTransform>().localPosition =
                 (Vector2)hitPos;
 
-            _headShotConitnueCount = 0;
+            _headShotContinueCount = 0;
         }
 
         // Hidden before the text is set, so the new word does not flash at full alpha before the

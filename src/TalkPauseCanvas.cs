@@ -48,11 +48,11 @@ public class TalkPauseCanvas : MonoBehaviour
         var canvas = GetComponent<Canvas>();
         // Renders onto the first stacked camera tagged UICamera; if none is found the canvas keeps
         // whatever camera it had.
-        foreach (var component in Camera.main.GetUniversalAdditionalCameraData().cameraStack)
+        foreach (var camera in Camera.main.GetUniversalAdditionalCameraData().cameraStack)
         {
-            if (component.tag == "UICamera")
+            if (camera.tag == "UICamera")
             {
-                canvas.worldCamera = component;
+                canvas.worldCamera = camera;
 
                 break;
             }
@@ -133,13 +133,13 @@ public class TalkPauseCanvas : MonoBehaviour
         }
 
         _configMenus = new List<ConfigMenu>();
-        foreach (var condigType in _currentMenuTypes)
+        foreach (var configType in _currentMenuTypes)
         {
             var configMenu = Instantiate(menuObjPrefab, contentNode).GetComponent<ConfigMenu>();
             configMenu.OnSelectedByMouse += OnConfigMenuSelectedByMouse;
             configMenu.OnClickedByMouse += OnConfigMenuClickedByMouse;
 
-            configMenu.SetText(GetMenuText(condigType));
+            configMenu.SetText(GetMenuText(configType));
 
             _configMenus.Add(configMenu);
         }

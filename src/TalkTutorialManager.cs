@@ -394,7 +394,7 @@ public class TalkTutorialManager : MonoBehaviour
 													//================
 													//	実演データを取得
 													//================
-													TalkMaster talkMaster = TalkMasterManager.Instance.GetDataList((int)10004)[0];   //	10004 はチュートリアル会話ループ
+													TalkMaster talkMaster = TalkMasterManager.Instance.GetDataList(10004)[0];   //	10004 はチュートリアル会話ループ
 
 													//================
 													//	会話テキストを実演する
@@ -465,7 +465,7 @@ public class TalkTutorialManager : MonoBehaviour
 															//================
 															//	コールバック置き場
 															//================
-															Action callbackAfterAllDialogEndAfrerHitAnimetionEnd = () =>
+															Action callbackAfterAllDialogEndAfterHitAnimationEnd = () =>
 															{
 																//--------------------------------
 																//	チュートリアルを完了としてセットする
@@ -501,7 +501,7 @@ public class TalkTutorialManager : MonoBehaviour
 															//================
 															//	セリフたちを表示する
 															//================
-															ShowDialogFromKeys(dialogDispKeys, callbackAfterAllDialogEndAfrerHitAnimetionEnd);
+															ShowDialogFromKeys(dialogDispKeys, callbackAfterAllDialogEndAfterHitAnimationEnd);
 														}
 													);
 												};
@@ -652,7 +652,7 @@ public class TalkTutorialManager : MonoBehaviour
 			//================
 			//	実演データを取得
 			//================
-			TalkMaster talkMaster = TalkMasterManager.Instance.GetDataList((int)10005)[0];   //	10005 はチュートリアルスローループ
+			TalkMaster talkMaster = TalkMasterManager.Instance.GetDataList(10005)[0];   //	10005 はチュートリアルスローループ
 
 			//================
 			//	会話テキストを実演する
@@ -758,7 +758,7 @@ public class TalkTutorialManager : MonoBehaviour
 							//================
 							//	実演データを取得
 							//================
-							TalkMaster battleTalkMaster = TalkMasterManager.Instance.GetDataList((int)10006)[0];   //	10006 はチュートリアル激昂会話ループ
+							TalkMaster battleTalkMaster = TalkMasterManager.Instance.GetDataList(10006)[0];   //	10006 はチュートリアル激昂会話ループ
 
 							//================
 							//	会話テキストを実演する
@@ -836,7 +836,7 @@ public class TalkTutorialManager : MonoBehaviour
 									//================
 									//	コールバック置き場
 									//================
-									Action callbackAfterAllDialogEndAfrerHitAnimetionEnd = () =>
+									Action callbackAfterAllDialogEndAfterHitAnimationEnd = () =>
 									{
 										//--------------------------------
 										//	カバーオブジェクトを表示する
@@ -909,7 +909,7 @@ public class TalkTutorialManager : MonoBehaviour
 									//================
 									//	セリフたちを表示する
 									//================
-									ShowDialogFromKeys(dialogDispKeys, callbackAfterAllDialogEndAfrerHitAnimetionEnd);
+									ShowDialogFromKeys(dialogDispKeys, callbackAfterAllDialogEndAfterHitAnimationEnd);
 								}
 							);
 						};
