@@ -64,7 +64,7 @@ public class TalkManager : MonoBehaviour
 
     //スキップ
     private bool isFastButtonPressing = false;
-    private bool isDurionSlowMode = false;
+    private bool isDuringSlowMode = false;
     /// <summary>
     /// Fast-forward multiplier: one real second advances five seconds of talk time.
     /// </summary>
@@ -211,10 +211,10 @@ public class TalkManager : MonoBehaviour
             {
                 // Entries are comma separated as "text@id". An entry without exactly one "@" is
                 // logged and skipped, so it adds nothing to the maximum.
-                var tmpSplitedList = StringUtility.RemoveNewLines(talkData.target_word_list).Split(",");
-                foreach(var tmpSplitedData in tmpSplitedList)
+                var targetWordEntries = StringUtility.RemoveNewLines(talkData.target_word_list).Split(",");
+                foreach(var targetWordEntry in targetWordEntries)
                 {
-                    var word_split = tmpSplitedData.Split("@");
+                    var word_split = targetWordEntry.Split("@");
                     // An entry with no text before "@" is malformed too: an empty text is found everywhere.
                     if (word_split.Length != 2 || word_split[0] == "")
                     {
@@ -276,7 +276,7 @@ public class TalkManager : MonoBehaviour
             if (InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.CANCEL) || InputWrapper.Instance.GetKeyDown(InputWrapper.KEY_TYPE.START))
             {
                 //時止め中ならスロー終了
-                if (isDurionSlowMode)
+                if (isDuringSlowMode)
                 {
                     EndSlowMode();
                 }
@@ -339,7 +339,7 @@ public class TalkManager : MonoBehaviour
             }
             else
             {
-                if (isDurionSlowMode)
+                if (isDuringSlowMode)
                 {
                     if (!InputWrapper.Instance.GetSlowKeyPressing())
                     {
@@ -360,7 +360,7 @@ public class TalkManager : MonoBehaviour
         if (IsCanFastState())
         {
             //ボタンでスキップ機能
-            if (_isFastForwardAvailable && !isDurionSlowMode)
+            if (_isFastForwardAvailable && !isDuringSlowMode)
             {
                 isFastButtonPressing = InputWrapper.Instance.GetFastForwardKeyPressing();
             }
@@ -562,7 +562,7 @@ public class TalkManager : MonoBehaviour
         }));
     }
 
-    private void ExistStoryImmediately()
+    private void ExitStoryImmediately()
     {
         AudioManager.Instance.StopBgmImmediately();
     }
@@ -768,7 +768,7 @@ public class TalkManager : MonoBehaviour
             TalkCursorClickManager.Instance.SetArrowShotAvailableStatus(false);
 
             //スローモード終了
-            if (isDurionSlowMode)
+            if (isDuringSlowMode)
             {
                 EndSlowMode();
             }
@@ -940,7 +940,7 @@ public class TalkManager : MonoBehaviour
     }
 
     //------------------------------------------------------------------------
-    //  TimdDelta管理
+    //  TimeDelta管理
     //------------------------------------------------------------------------
 
     //スキップモードの倍率
@@ -976,7 +976,7 @@ public class TalkManager : MonoBehaviour
         {
             timeScaleMulti = FAST_MODE_MULTI_NUM;
         }
-        else if (isDurionSlowMode)
+        else if (isDuringSlowMode)
         {
             timeScaleMulti = SLOW_MODE_MULTI_NUM;
         }
@@ -1004,7 +1004,7 @@ public class TalkManager : MonoBehaviour
         {
             timeScaleMulti = FAST_MODE_MULTI_NUM;
         }
-        else if (isDurionSlowMode)
+        else if (isDuringSlowMode)
         {
             timeScaleMulti = SLOW_MODE_MULTI_NUM;
         }
@@ -1105,7 +1105,7 @@ public class TalkManager : MonoBehaviour
     public void SetArrowAnimationPauseState(bool state)
     {
         isDuringHitAnimation = state;
-        if (isDuringHitAnimation && isDurionSlowMode)
+        if (isDuringHitAnimation && isDuringSlowMode)
         {
             EndSlowMode();
         }
@@ -1149,7 +1149,7 @@ public class TalkManager : MonoBehaviour
         // Taking damage also ends time-stop. Together with the check in Update, this means
         // time-stop cannot restart until the damage state clears.
         isDuringDamage = state;
-        if (isDuringDamage && isDurionSlowMode)
+        if (isDuringDamage && isDuringSlowMode)
         {
             EndSlowMode();
         }
@@ -1205,7 +1205,7 @@ public class TalkManager : MonoBehaviour
 
     private void StartSlowMode()
     {
-        isDurionSlowMode = true;
+        isDuringSlowMode = true;
 
         AudioManager.Instance.PlaySe("slow_start");
         slowStartParticle.Play();
@@ -1240,12 +1240,12 @@ public class TalkManager : MonoBehaviour
     /// </summary>
     public void EndSlowMode()
     {
-        if (isDurionSlowMode == false)
+        if (isDuringSlowMode == false)
         {
             return;
         }
 
-        isDurionSlowMode = false;
+        isDuringSlowMode = false;
 
         AudioManager.Instance.StopLoopSe();
 
@@ -1277,10 +1277,10 @@ public class TalkManager : MonoBehaviour
         {
             if (talkData.target_word_list != "")
             {
-                var tmpSplitedList = StringUtility.RemoveNewLines(talkData.target_word_list).Split(",");
-                foreach (var tmpSplitedData in tmpSplitedList)
+                var targetWordEntries = StringUtility.RemoveNewLines(talkData.target_word_list).Split(",");
+                foreach (var targetWordEntry in targetWordEntries)
                 {
-                    var word_split = tmpSplitedData.Split("@");
+                    var word_split = targetWordEntry.Split("@");
                     if (word_split.Length != 2)
                     {
                         Debug.LogError("TalkMasterのtarget_word_list[" + talkData.target_word_list + "]の構造がおかしい");
