@@ -83,9 +83,8 @@ public class TalkTextObj : MonoBehaviour
         // テキスト
         text.text = "";
 
-        foreach (var chageTarget in alphaChangeTargetList)
+        foreach (Graphic graphic in alphaChangeTargetList)
         {
-            Graphic graphic   = chageTarget;
             // Start fully transparent; StartTextAnimation fades these in, so they stay hidden
             // during any delay.
             graphic.color = ColorGetter.GetAlphaChangedColor(graphic.color, 0);
@@ -109,8 +108,7 @@ public class TalkTextObj : MonoBehaviour
         // config value picks the material by index.
         if (_talkMaster.is_check_body_mosaic && IsContainMosaicWordFromBodyText(_talkMaster.body))
         {
-            Material materialForRendering = CommonResourceGetter.Instance.mosaicFontMaterials[(int)SaveDataAccessor.GetConfigValue(ConfigCanvas.CONFIG_TYPE.WORD_MOSAIC)];
-            text.fontSharedMaterial = materialForRendering;
+            text.fontSharedMaterial = CommonResourceGetter.Instance.mosaicFontMaterials[SaveDataAccessor.GetConfigValue(ConfigCanvas.CONFIG_TYPE.WORD_MOSAIC)];
         }
 
         if (TalkModeCommonManager.Instance.IsInnerWorldNow())
@@ -283,9 +281,8 @@ public class TalkTextObj : MonoBehaviour
             _isNowClickable = true;
         }));
 
-        foreach (var chageTarget in alphaChangeTargetList)
+        foreach (Graphic graphic in alphaChangeTargetList)
         {
-            Graphic graphic   = chageTarget;
             var alphaChanger = 
                 graphic.DOFade(wordAlpha, 0.4f);
 
@@ -406,14 +403,13 @@ public class TalkTextObj : MonoBehaviour
                     TalkTweenRegistManager.Instance.RegistActiveTweenNormal(seq);
                 }
 
-                foreach (var chageTarget in alphaChangeTargetList)
+                foreach (Graphic graphic in alphaChangeTargetList)
                 {
-                    Graphic graphic   = chageTarget;
                     // Starts with the characters' fade-out, near the end of the move.
-                    var     alphaSwith =
+                    var     alphaSwitch =
                         graphic.DOFade(0, disappearAnimTime).SetDelay(talkMaster.duration - 0.2f);
 
-                    TalkTweenRegistManager.Instance.RegistActiveTweenNormal(alphaSwith);
+                    TalkTweenRegistManager.Instance.RegistActiveTweenNormal(alphaSwitch);
                 }
             }
         }
@@ -537,24 +533,24 @@ public class TalkTextObj : MonoBehaviour
     {
         for (int i = 0; i < 5; i++)
         {
-            var pos2 = pos;
+            var checkPos = pos;
             switch (i)
             {
                 case 1:
-                    pos2 += new Vector3(offset, 0);
+                    checkPos += new Vector3(offset, 0);
                     break;
                 case 2:
-                    pos2 += new Vector3(-offset, 0);
+                    checkPos += new Vector3(-offset, 0);
                     break;
                 case 3:
-                    pos2 += new Vector3(0, offset);
+                    checkPos += new Vector3(0, offset);
                     break;
                 case 4:
-                    pos2 += new Vector3(0, -offset);
+                    checkPos += new Vector3(0, -offset);
                     break;
             }
 
-            var index = GetClickTextIndex(pos2, camera);
+            var index = GetClickTextIndex(checkPos, camera);
             if (index >= 0)
             {
                 return index;
@@ -698,9 +694,8 @@ public class TalkTextObj : MonoBehaviour
                            RegistBreakAnimation(i);
                        }
 
-                       foreach (var chageTarget in alphaChangeTargetList)
+                       foreach (Graphic graphic in alphaChangeTargetList)
                        {
-                           Graphic graphic = chageTarget;
                            var breakModeAlphaSwitch = graphic.DOFade(0, 1.0f);
 
                            TalkTweenRegistManager.Instance.RegistActiveTweenHitAnimation(breakModeAlphaSwitch);
