@@ -690,9 +690,9 @@ public class ChapterResultSceneManager : MonoBehaviour
                         }
                         else
                         {
-                            shareText = StringMasterManager.Instance.Get("CHAPTER_RESULT_SHARE_TEXT", SaveDataAccessor.GetPlayerName(), GetResultTitle(dispChapter)); ;
+                            shareText = StringMasterManager.Instance.Get("CHAPTER_RESULT_SHARE_TEXT", SaveDataAccessor.GetPlayerName(), GetResultTitle(dispChapter));
                         }
-                            shareText += "\n\n----\n" + _shareTextDetail + "\n----\n\n" + StringMasterManager.Instance.Get("CHAPTER_RESULT_SHARE_GAME_URL", Define.URL_GAME_INFO);
+                        shareText += "\n\n----\n" + _shareTextDetail + "\n----\n\n" + StringMasterManager.Instance.Get("CHAPTER_RESULT_SHARE_GAME_URL", Define.URL_GAME_INFO);
 
                         // The upload callback may come after the two-second timer or before it.
                         // Both paths restore the buttons, and the flag above makes sure only one

@@ -16,12 +16,12 @@ public class TalkCoinGetTextObj : MonoBehaviour
         selfRect.localPosition = pos;
 
         float moveDuration = 1.0f;
-        float fadeDuration = 0.8f;
+        float fadeDelay = 0.8f;
 
 
         selfRect.DOLocalMoveY(pos.y + 70, moveDuration).SetEase(Ease.OutQuad);
         // Fade starts after 0.8s and lasts 0.2s, so the object is destroyed as the 1s rise ends.
-        text.DOFade(0, moveDuration - fadeDuration).SetEase(Ease.OutQuad).SetDelay(fadeDuration).OnComplete((() =>
+        text.DOFade(0, moveDuration - fadeDelay).SetEase(Ease.OutQuad).SetDelay(fadeDelay).OnComplete((() =>
         {
             Destroy(this.gameObject);
         }));

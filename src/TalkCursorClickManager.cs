@@ -110,7 +110,7 @@ public class TalkCursorClickManager : MonoBehaviour
 		Vector3 cursorPos = cursorObjRect.position;
 		// Text hit tests take this screen point. Lock hit tests take the world position in
 		// cursorPos.
-		var cursorWorldPos = RectTransformUtility.WorldToScreenPoint (uiCamera, cursorObjRect.position);
+		var cursorScreenPos = RectTransformUtility.WorldToScreenPoint (uiCamera, cursorObjRect.position);
 
 		//矢印オブジェ生成
 		GameObject obj = Instantiate (talkArrowObjPrefab, uiEffectCanvasRect) as GameObject;
@@ -123,19 +123,19 @@ public class TalkCursorClickManager : MonoBehaviour
 			if (TalkModeCommonManager.Instance.IsInnerWorldNow())
 			{
 				//インナーワールド用の処理
-				InnerWorldModeHitJudge(talkArrowObj, cursorPos, cursorWorldPos, goalUiPos);
+				InnerWorldModeHitJudge(talkArrowObj, cursorPos, cursorScreenPos, goalUiPos);
 			}
 			else
 			{
 				//通常処理
-				NormalModeHitJudge(talkArrowObj, cursorPos, cursorWorldPos, goalUiPos);
+				NormalModeHitJudge(talkArrowObj, cursorPos, cursorScreenPos, goalUiPos);
 			}
 
 		});
 	}
 
 	//通常時のヒット判定
-	private void NormalModeHitJudge(TalkArrowObj talkArrowObj, Vector3 cursorPos, Vector3 cursorWorldPos, Vector3 goalUiPos)
+	private void NormalModeHitJudge(TalkArrowObj talkArrowObj, Vector3 cursorPos, Vector3 cursorScreenPos, Vector3 goalUiPos)
 	{
 		//鍵のヒット判定
 		foreach (TalkKeyLockObj lockObj in TalkManager.Instance.GetActiveTalkKeyLockObjList())
@@ -168,7 +168,7 @@ public class TalkCursorClickManager : MonoBehaviour
 		//ヒット判定
 		foreach (TalkTextObj talkObj in TalkManager.Instance.GetActiveTalkTextObjList()) {
 			//ヒット判定処理
-			var hitResultDataList = talkObj.OnClick(cursorWorldPos, uiCamera, _headShotLv);
+			var hitResultDataList = talkObj.OnClick(cursorScreenPos, uiCamera, _headShotLv);
 			//ヒットしていたら演出カットイン
 			if (hitResultDataList != null && hitResultDataList.Count > 0) {
 				//ダブルヒットか
@@ -218,7 +218,7 @@ public class TalkCursorClickManager : MonoBehaviour
 	}
 
 	//インナーワールド用のヒット判定
-	private void InnerWorldModeHitJudge(TalkArrowObj talkArrowObj, Vector3 cursorPos, Vector3 cursorWorldPos, Vector3 goalUiPos)
+	private void InnerWorldModeHitJudge(TalkArrowObj talkArrowObj, Vector3 cursorPos, Vector3 cursorScreenPos, Vector3 goalUiPos)
 	{
 		//文字のヒット判定
 		talkArrowObj.Destroy();
@@ -226,7 +226,7 @@ public class TalkCursorClickManager : MonoBehaviour
 		//ヒット判定
 		foreach (TalkTextObj talkObj in InnerWorldTalkManager.Instance.GetActiveTalkTextObjList()) {
 			//ヒット判定処理
-			var hitResultDataList = talkObj.OnClick(cursorWorldPos, uiCamera, _headShotLv);
+			var hitResultDataList = talkObj.OnClick(cursorScreenPos, uiCamera, _headShotLv);
 			//ヒットしていたら演出カットイン
 			if (hitResultDataList != null && hitResultDataList.Count > 0) {
 				//1回だけヒット判定する

@@ -478,8 +478,8 @@ public class TalkDamageObjManager : MonoBehaviour
     {
         // The mode is read once and captured, so the state that is reset 0.3 seconds later belongs
         // to the same manager that was set, even if the mode changes in between.
-        var _isInnerWorld = TalkModeCommonManager.Instance.IsInnerWorldNow();
-        if (_isInnerWorld)
+        var isInnerWorld = TalkModeCommonManager.Instance.IsInnerWorldNow();
+        if (isInnerWorld)
         {
             InnerWorldTalkManager.Instance.SetDuringDamageState(true);
             InnerWorldTalkManager.Instance.IncrementDamageCount();
@@ -509,7 +509,7 @@ public class TalkDamageObjManager : MonoBehaviour
             // Invincibility starts only after the effect ends, not at the moment of impact.
             TalkCursorObj.Instance.StartInvincible();
             TalkCursorObj.Instance.SetIsCanMoveStatus(true);
-            if (_isInnerWorld)
+            if (isInnerWorld)
             {
                 InnerWorldTalkManager.Instance.SetDuringDamageState(false);
             }

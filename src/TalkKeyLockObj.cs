@@ -120,7 +120,7 @@ public class TalkKeyLockObj : MonoBehaviour
             float moveDuration = Vector2.Distance(new Vector2(talkMaster.pos_from_x, talkMaster.pos_from_y), new Vector2(talkMaster.pos_to_x, talkMaster.pos_to_y)) / 500f;
             // In the out-and-back mode, duration is the pause at the far point, not the total
             // time.
-            var yoyoStopTime = talkMaster.duration; ;
+            var yoyoStopTime = talkMaster.duration;
 
             tweener = selfRectTransform.DOLocalMove(new Vector3(talkMaster.pos_to_x, talkMaster.pos_to_y), moveDuration).SetEase(Ease.OutBack)
                 .OnComplete(() =>

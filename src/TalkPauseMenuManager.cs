@@ -132,7 +132,7 @@ public class TalkPauseMenuManager : MonoBehaviour
 
         float bgAppendAnimationTimeSec = 0.10f;
 
-        bgImage.DOFade(_bgDefaultAlpha, bgAppendAnimationTimeSec * 1)
+        bgImage.DOFade(_bgDefaultAlpha, bgAppendAnimationTimeSec)
             .OnComplete(() => { _isKeyInputAvailable = true; });
     }
 
@@ -169,7 +169,7 @@ public class TalkPauseMenuManager : MonoBehaviour
         buttonContainer.SetActive(false);
         float bgAppendAnimationTimeSec = 0.10f;
 
-        bgImage.DOFade(0, bgAppendAnimationTimeSec * 1).OnComplete(() =>
+        bgImage.DOFade(0, bgAppendAnimationTimeSec).OnComplete(() =>
         {
             baseObj.SetActive(false);
             callback();
