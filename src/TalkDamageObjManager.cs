@@ -67,9 +67,9 @@ public class TalkDamageObjManager : MonoBehaviour
             var interval = 0f;
 
             var instanceNum = 0; // 何回まで同時に生成するか
-            var decX = 0f;
+            var laneStart = 0f;
             var incX = 0f;
-            var incY = 0f;
+            var laneStep = 0f;
 
             switch (master.shot_type)
             {
@@ -152,15 +152,15 @@ public class TalkDamageObjManager : MonoBehaviour
                     }
                     break;
                 case "HOMING_DOWN":
-                    decX = -750;
+                    laneStart = -750;
                     // This spreads shot_num start points evenly from x = -750 to 750 at y = 500.
                     // For example, 4 shots start at -750, -250, 250 and 750.
-                    incY = 1500f / (master.shot_num - 1);
+                    laneStep = 1500f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
                         // The position is declared inside the loop so that each delayed lambda
                         // keeps its own start point rather than sharing the last one.
-                        var tempStartPos = new Vector3(decX + incY * i, 500, 0);
+                        var tempStartPos = new Vector3(laneStart + laneStep * i, 500, 0);
                         interval = i * master.interval;
 						TalkTweenRegistManager.Instance.RegistActiveTweenNormal(InstantTimer.Instance.Wait(interval, () =>
 						{
@@ -170,13 +170,13 @@ public class TalkDamageObjManager : MonoBehaviour
                     }
                     break;
                 case "HOMING_RIGHT":
-                    decX = -400;
+                    laneStart = -400;
                     // This spreads the start points evenly from y = -400 to 400 on the x = -850
                     // edge. For example, 5 shots give a spacing of 200.
-                    incY = 800f / (master.shot_num - 1);
+                    laneStep = 800f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        var tempStartPos = new Vector3(-850, decX + incY * i, 0);
+                        var tempStartPos = new Vector3(-850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
 						TalkTweenRegistManager.Instance.RegistActiveTweenNormal(InstantTimer.Instance.Wait(interval, () =>
 						{
@@ -186,11 +186,11 @@ public class TalkDamageObjManager : MonoBehaviour
                     }
                     break;
                 case "HOMING_LEFT":
-                    decX = -400;
-                    incY = 800f / (master.shot_num - 1);
+                    laneStart = -400;
+                    laneStep = 800f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        var tempStartPos = new Vector3(850, decX + incY * i, 0);
+                        var tempStartPos = new Vector3(850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
 						TalkTweenRegistManager.Instance.RegistActiveTweenNormal(InstantTimer.Instance.Wait(interval, () =>
 						{
@@ -203,21 +203,21 @@ public class TalkDamageObjManager : MonoBehaviour
                     // Angles are in degrees, counted anticlockwise from +x with y up: 270 moves
                     // down, 90 moves up, 180 moves left and 0 moves right.
                     angle = 270f;
-                    decX = -750;
+                    laneStart = -750;
                     // A single shot is placed at x = 0, the centre, instead of at the left end of
                     // the spread.
                     if (master.shot_num == 1)
 					{
-                        decX = 0;
-                        incY = 0;
+                        laneStart = 0;
+                        laneStep = 0;
                     }
                     else
 					{
-                        incY = 1500f / (master.shot_num - 1);
+                        laneStep = 1500f / (master.shot_num - 1);
                     }
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(decX + incY * i, 500, 0);
+                        startPos = new Vector3(laneStart + laneStep * i, 500, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
@@ -235,22 +235,22 @@ public class TalkDamageObjManager : MonoBehaviour
                     break;
                 case "OVERLAY_UP":
                     angle = 90f;
-                    decX = -750;
-                    incY = 1500f / (master.shot_num - 1);
+                    laneStart = -750;
+                    laneStep = 1500f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(decX + incY * i, -500, 0);
+                        startPos = new Vector3(laneStart + laneStep * i, -500, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_LEFT":
                     angle = 180f;
-                    decX = -400;
-                    incY = 800f / (master.shot_num - 1);
+                    laneStart = -400;
+                    laneStep = 800f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(850, decX + incY * i, 0);
+                        startPos = new Vector3(850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
@@ -266,84 +266,84 @@ public class TalkDamageObjManager : MonoBehaviour
                     break;
                 case "OVERLAY_HALF_UP_LEFT":
                     angle = 180f;
-                    decX = 0;
+                    laneStart = 0;
                     // The start points run from y = 0 to 400, the upper half as OVERLAY_HALF_UP_RIGHT.
-                    incY = 400f / (master.shot_num - 1);
+                    laneStep = 400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(850, decX + incY * i, 0);
+                        startPos = new Vector3(850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_HALF_DOWN_LEFT":
                     angle = 180f;
-                    decX = -400;
+                    laneStart = -400;
                     // The start points run from y = -400 to 0, the lower half as OVERLAY_HALF_DOWN_RIGHT.
-                    incY = 400f / (master.shot_num - 1);
+                    laneStep = 400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(850, decX + incY * i, 0);
+                        startPos = new Vector3(850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_HALF_CENTER_LEFT":
                     angle = 180f;
-                    decX = -200;
+                    laneStart = -200;
                     // The start points run from y = -200 to 200.
-                    incY = 400f / (master.shot_num - 1);
+                    laneStep = 400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(850, decX + incY * i, 0);
+                        startPos = new Vector3(850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_RIGHT":
                     angle = 0f;
-                    decX = -400;
-                    incY = 800f / (master.shot_num - 1);
+                    laneStart = -400;
+                    laneStep = 800f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(-850, decX + incY * i, 0);
+                        startPos = new Vector3(-850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_HALF_UP_RIGHT":
                     angle = 0f;
-                    decX = 400;
+                    laneStart = 400;
                     // The step is negative, so index 0 starts at the top. The start points run
                     // from y = 400 down to 0.
-                    incY = -400f / (master.shot_num - 1);
+                    laneStep = -400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(-850, decX + incY * i, 0);
+                        startPos = new Vector3(-850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_HALF_DOWN_RIGHT":
                     angle = 0f;
-                    decX = 0;
+                    laneStart = 0;
                     // The start points run from y = 0 down to -400.
-                    incY = -400f / (master.shot_num - 1);
+                    laneStep = -400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(-850, decX + incY * i, 0);
+                        startPos = new Vector3(-850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_HALF_CENTER_RIGHT":
                     angle = 0f;
-                    decX = 200;
+                    laneStart = 200;
                     // The start points run from y = 200 down to -200.
-                    incY = -400f / (master.shot_num - 1);
+                    laneStep = -400f / (master.shot_num - 1);
                     for (var i = 0; i < master.shot_num; i++)
                     {
-                        startPos = new Vector3(-850, decX + incY * i, 0);
+                        startPos = new Vector3(-850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
@@ -359,8 +359,8 @@ public class TalkDamageObjManager : MonoBehaviour
                     break;
                 case "OVERLAY_RIGHT_EMPTY":
                     angle = 0f;
-                    decX = -400;
-                    incY = 800f / (master.shot_num - 1);
+                    laneStart = -400;
+                    laneStep = 800f / (master.shot_num - 1);
 
                     var emptyPosList = new List<int>();
                     var emptyNum = int.Parse(master.shot_type_arg);
@@ -389,15 +389,15 @@ public class TalkDamageObjManager : MonoBehaviour
                         {
                             continue;
                         }
-                        startPos = new Vector3(-850, decX + incY * i, 0);
+                        startPos = new Vector3(-850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_RIGHT_EMPTY_INDEX":
                     angle = 0f;
-                    decX = -400;
-                    incY = 800f / (master.shot_num - 1);
+                    laneStart = -400;
+                    laneStep = 800f / (master.shot_num - 1);
 
                     var rightEmptyIndex = int.Parse(master.shot_type_arg);
                     for (var i = 0; i < master.shot_num; i++)
@@ -408,15 +408,15 @@ public class TalkDamageObjManager : MonoBehaviour
                         {
                             continue;
                         }
-                        startPos = new Vector3(-850, decX + incY * i, 0);
+                        startPos = new Vector3(-850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
                     break;
                 case "OVERLAY_LEFT_EMPTY_INDEX":
                     angle = 180f;
-                    decX = -400;
-                    incY = 800f / (master.shot_num - 1);
+                    laneStart = -400;
+                    laneStep = 800f / (master.shot_num - 1);
 
                     var leftEmptyIndex = int.Parse(master.shot_type_arg);
                     for (var i = 0; i < master.shot_num; i++)
@@ -425,7 +425,7 @@ public class TalkDamageObjManager : MonoBehaviour
                         {
                             continue;
                         }
-                        startPos = new Vector3(850, decX + incY * i, 0);
+                        startPos = new Vector3(850, laneStart + laneStep * i, 0);
                         interval = i * master.interval;
                         InstantiateDamageObjWithDelay(prefab, startPos, angle, master.speed, interval);
                     }
